@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace ColorMyWorld
+{
+    public class UI_CardNotice:UIBase<UI_CardNotice>
+    {
+        public ChangeTextByLanguage closeText;
+        public ChangeTextByLanguage goText;
+        public ButtonBase closeBtn;
+        public ButtonBase goBtn;
+        [HideInInspector]
+        public ImageListSceneManager imageListSceneManager;
+        void Start()
+        {
+            RenveVanHelper.Track("flipCard", 0, "", "");
+            goText.SetText("Card:goView");
+            closeText.SetText("Piece:later");
+            closeBtn.InitButton(null, (obj) => 
+            {
+                RenveVanHelper.Track("flipCard", 2, "", "");
+                Close(); 
+            }, 
+                ButtonBase.EffectTypes.SCALE);
+            goBtn.InitButton(null, (obj) => 
+            { 
+                RenveVanHelper.Track("flipCard", 1, "", "");
+                gameObject.SetActive(false);
+                Close();
+                UIBase<UI_CardPage>.Create(PageRequire.PageDic["UI_CardPage"], imageListSceneManager.screenCenter.transform, uiCardPage =>
+                {
+                    uiCardPage.imageListSceneManager = imageListSceneManager;
+                });
+            }, 
+            ButtonBase.EffectTypes.SCALE);
+        }
+    }
+}

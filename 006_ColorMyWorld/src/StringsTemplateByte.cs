@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Assertions;
+using TORVILOR;
+
+[Serializable]
+public class StringsTemplateByte
+{
+	public StringsTemplate[] data;
+	public StringsTemplate[] data_chinese;
+
+	[NonSerialized]
+	private Dictionary<string,Dictionary<string,StringsTemplate>> _dataDic;
+	private Dictionary<string, Dictionary<string, StringsTemplate>> msData
+	{ 
+		get
+		{
+			if(_dataDic == null)
+			{
+				_dataDic = new Dictionary<string, Dictionary<string, StringsTemplate>>();
+				_dataDic["english"] = data.ToDictionary((StringsTemplate t)=>t.key+"");
+				_dataDic["chinese"] = data_chinese.ToDictionary((StringsTemplate t)=>t.key+"");
+			}
+			return _dataDic;
+		} 
+	}
+	public Dictionary<string, Dictionary<string, StringsTemplate>> Dic
+	{ 
+		get
+		{
+			return msData;
+		} 
+	}
+
+	static StringsTemplateByte _instance;
+
+	public static StringsTemplateByte Instance
+	{
+		get
+		{
+			if(_instance == null)
+			{
+				Reload("Config/StringsTemplateByte");
+			}
+
+			return _instance;
+		}
+	}
+
+	public static void Reload(string path)
+	{
+		if (string.IsNullOrEmpty(path))
+		{
+			Debug.LogError("Error Empty Path");
+			return;
+		}
+
+		TextAsset text = Resources.Load<TextAsset>(path);
+
+		if (text)
+		{
+			BinaryFormatter bf = new BinaryFormatter();
+			MemoryStream buffer = new MemoryStream(text.bytes);
+			_instance = bf.Deserialize(buffer) as StringsTemplateByte;
+
+			if (_instance == null)
+			{
+				Debug.LogError(path + " format not RIGHT!");
+				return;
+			}
+		}
+		else
+		{
+			Debug.LogError(path + " not be FOUND!");
+		}
+	}
+	
+	public List<StringsTemplate> Lis(params object[] keys)
+	{
+		string keystr = "";
+		foreach(object o in keys)
+		{
+			keystr += o + ":";
+		}
+
+		List<StringsTemplate> list = new List<StringsTemplate>();
+		string lanuageStr = TORVILOR.SettingReader.ScriptableObject.Language.ToString().ToLower();
+		Dictionary<string, StringsTemplate> stringsData;
+		if(msData.ContainsKey(lanuageStr))
+		{
+			stringsData = msData[lanuageStr];
+		}
+		else
+		{
+			stringsData = msData["english"];
+		}
+		foreach (StringsTemplate value in stringsData.Values)
+		{
+			if((value.key+":").StartsWith(keystr))
+			{
+				list.Add(value);
+			}
+		}
+		return list;
+	}
+
+	public StringsTemplate Tem(params object[] keys)
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder(""+keys[0]);
+
+		if (keys.Length > 1)
+			for (int i = 1; i < keys.Length; i++)
+				sb.Append(":").Append(""+keys[i]);
+
+		string lanuageStr = TORVILOR.SettingReader.ScriptableObject.Language.ToString().ToLower();
+		StringsTemplate template;
+		if(msData.ContainsKey(lanuageStr) &&
+			msData[lanuageStr].TryGetValue(sb.ToString(), out template))
+		{
+			return template;
+		}
+		else if(msData["english"].TryGetValue(sb.ToString(), out template))
+		{
+			return template;
+		}
+		return null;
+	}
+
+	[Serializable]
+	public class StringsTemplate
+	{
+		public string key;
+		public string remark;
+		public string Text;
+	}
+}
