@@ -5,7 +5,6 @@ using DG.Tweening;
 
 using TORVILOR;
 using Spine.Unity;
-using LBI18N;
 
 public class LaunchSceneScript : MonoBehaviour {
 	public RectTransform Panel_EN;

@@ -1,4 +1,3 @@
-using LBMiniJSON;
 using UnityEngine;
 using TORVILOR.LitJson;
 using LBLibraryLRUCache;

@@ -134,7 +134,7 @@ public class I18N
     public static keyValuePair GetRandomPromoteGame()
     {
         List<string> keys = new List<string>();
-        string channelName = PelreNix.Instance.GetChannelName().ToLower();
+        string channelName = LBNative.Instance.GetChannelName().ToLower();
         foreach (var value in mPromoteGamesDic)
         {
             if (value.Key.ToLower().Contains(channelName))

@@ -2,8 +2,6 @@
  * Declares the shared enums that the platform bridges use to pick interstitial locations and to
  * report ad consent status.
  */
-using TORVILOR.DonkeyBI;
-using Prime31;
 using UnityEngine;
 /**
  * 包括Unity在内的多平台管理和调用Native层操作的类

@@ -101,6 +101,7 @@ namespace TORVILOR
                 if (_native == null)
                 {
                     _native = new LBNative_Android();
+                    LBNativeReceiver.Create();
                 }
                 return _native;
             }
@@ -772,7 +773,7 @@ namespace TORVILOR
             return CallAction_Retstr(3006);
         }
         #region FEED_LIST
-        public virtual void ShowFeedList(float x, float y, float width, float height)
+        public virtual void ShowFeedList(float x = 0, float y = 0, float width = 0, float height = 0)
         {
             string allInOne = x.ToString("0.00") + "|||" + y.ToString("0.00") + "|||" + width.ToString("0.00") + "|||" +
                               height.ToString("0.00");

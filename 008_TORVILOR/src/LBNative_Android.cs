@@ -9,9 +9,7 @@
 using System;
 using System.Text;
 using UnityEngine;
-using Prime31;
 using System.IO;
-using UnityEngine.iOS;
 using UnityEngine.Scripting;
 /**
  * Android平台调用Native操作的实现类

@@ -7,8 +7,6 @@
  * class, and the signature check always passes.
  */
 using System;
-using AOT;
-using Prime31;
 using UnityEngine;
 using UnityEngine.Scripting;
 
@@ -135,6 +133,15 @@ namespace TORVILOR
         public override void SaveTextureToSystemAlbum(Texture2D texture, String folderName = "")
         {
             //没实现
+        }
+
+        public override void SaveLastScreenshotToSystemAlbum(String folderName = "")
+        {
+            //没实现
+        }
+
+        public override void StartBanner()
+        {
         }
         #endregion const
 

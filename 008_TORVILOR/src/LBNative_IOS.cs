@@ -8,7 +8,6 @@
  */
 using System;
 using UnityEngine;
-using Prime31;
 using System.IO;
 using System.Text;
 using UnityEngine.Scripting;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DownloadModule;
 using Game.ColoringMyWorld.CSScripts.Common;
-using I18NPipeline;
 
 namespace ColorMyWorld
 {

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Collections;
 using UnityEngine;
-using ContainerCore.Main;
 using AssetBundleBrowser;
 using System;
-using Naive.TorvilorBase;
 using AssetBundleBrowser.AssetBundlePacker;
 using TORVILOR;
 using WebP;
@@ -59,7 +57,7 @@ namespace DownloadModule
 
             _resNode = new ResConfigData();
 
-            BELNEROUtil.CheckAndCreatePath(DownLoadResources.GetResourceRootPath() + "/");
+            CJQUtil.CheckAndCreatePath(DownLoadResources.GetResourceRootPath() + "/");
 
             var path = DownLoadResources.GetResourceRootPath() + _resNodeConfigPath;
             if (LBNative.Instance.IsPathExist(path))
@@ -232,7 +230,7 @@ namespace DownloadModule
             _resNode = tData;
 
             //本地的保存配置数据
-            BELNEROUtil.CheckAndCreatePath(DownLoadResources.GetResourceRootPath() + _resNodeConfigPath);
+            CJQUtil.CheckAndCreatePath(DownLoadResources.GetResourceRootPath() + _resNodeConfigPath);
             JsonTool.SaveJson(DownLoadResources.GetResourceRootPath() + _resNodeConfigPath, _resNode);
         }
 

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace ColorMyWorld
+{
+    /// <summary>The game's wrapper over its second analytics service: events with their values in order.</summary>
+    public static class RenveVanHelper
+    {
+        private const string SERVICE = "RenveVan";
+
+        public static void Track(string eventName, params object[] values)
+        {
+            var parameters = new Dictionary<string, object>();
+            for (int i = 0; i < values.Length; i++)
+                parameters["p" + i] = values[i];
+            StandIn.Analytics.Track(SERVICE, eventName, parameters);
+        }
+    }
+}

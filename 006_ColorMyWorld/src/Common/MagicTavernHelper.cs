@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's wrapper over its event analytics service: Init names the app, events tracked before
+/// Init wait in a queue and go out in order once it runs. ColorPageTimeCount is the whole seconds
+/// since the last "colorStart" event.
+/// </summary>
+public static class MagicTavernHelper
+{
+    private const string SERVICE = "MagicTavern";
+    private static string s_appId;
+    private static readonly List<KeyValuePair<string, object[]>> s_pending = new List<KeyValuePair<string, object[]>>();
+    private static float s_colorStartTime;
+
+    public static int ColorPageTimeCount
+    {
+        get { return Mathf.FloorToInt(Time.realtimeSinceStartup - s_colorStartTime); }
+    }
+
+    public static void Init(string appId, string appKey)
+    {
+        s_appId = appId;
+        StandIn.Analytics.Track(SERVICE, "init", new Dictionary<string, object> { { "appId", appId } });
+        foreach (var e in s_pending)
+            Send(e.Key, e.Value);
+        s_pending.Clear();
+    }
+
+    public static void TriggerAppStartEvent()
+    {
+        Track("appStart");
+    }
+
+    public static void Track(string eventName, params object[] values)
+    {
+        if (eventName == "colorStart")
+            s_colorStartTime = Time.realtimeSinceStartup;
+        if (s_appId == null)
+            s_pending.Add(new KeyValuePair<string, object[]>(eventName, values));
+        else
+            Send(eventName, values);
+    }
+
+    private static void Send(string eventName, object[] values)
+    {
+        var parameters = new Dictionary<string, object>();
+        for (int i = 0; i < values.Length; i++)
+            parameters["p" + i] = values[i];
+        StandIn.Analytics.Track(SERVICE, eventName, parameters);
+    }
+}
