@@ -26,7 +26,9 @@ namespace Host
 
                 var canvas = EngineLoop.Placeholder("LaunchCanvas");
                 canvas.AddComponent<Canvas>();
-                canvas.AddComponent<Launch>();
+                var launch = canvas.AddComponent<Launch>();
+                launch.sgZH.gameObject.SetActive(false);
+                launch.sgEN.gameObject.SetActive(false);
                 canvas.AddComponent<LaunchSceneScript>();
             });
 

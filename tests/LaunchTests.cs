@@ -26,5 +26,32 @@ namespace Tests
             Assert.True(launch.sgEN.gameObject.activeSelf);
             Assert.True(string.IsNullOrEmpty(launch.copyRightText.text));
         }
+    
+
+        [Fact]
+        public void AChinesePhoneShowsTheChineseSplashAndTheCopyright()
+        {
+            StandIn.Settings.Language = "chinese";
+            I18N.Get("LOADING"); // I18N reads the phone's language again on each lookup; this process already looked up in English
+            SceneManager.LoadScene(Host.Scenes.Launch);
+            EngineLoop.RunUntilQuit(600);
+
+            var launch = Object.FindObjectOfType<Launch>();
+            Assert.True(launch.sgZH.gameObject.activeSelf);
+            Assert.False(launch.sgEN.gameObject.activeSelf);
+            Assert.Equal(SettingReader.ScriptableObject.GetCopyRightString(), launch.copyRightText.text);
+            Assert.True(launch.HealthText.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AnotherPackageNameQuitsAtThePackageCheck()
+        {
+            StandIn.Settings.PackageName = "com.example.other";
+            SceneManager.LoadScene(Host.Scenes.Launch);
+            EngineLoop.RunUntilQuit(600);
+
+            Assert.True(EngineLoop.QuitRequested);
+            Assert.True(Logged("Package Name Mismatch"));
+        }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DownloadModule;
+using TORVILOR;
 using UnityEngine;
 using Xunit;
 
@@ -26,8 +27,42 @@ namespace Tests
             Assert.True(File.Exists(DownloadManager.Instance.GetDownloadFilePath(eDownloadType.CategoryInfoType, 1)));
             Assert.Equal(0f, progress.First());
             Assert.Equal(1f, progress.Last());
-            Assert.NotNull(server.ProductInfo);
             Assert.Contains(server.ProductInfo, p => p.product_code == "cmw_bulb_5");
+        }
+
+        [Fact]
+        public void ASecondStartDownloadsOnlyWhatChanged()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+
+            // The same phone starts the game again after the card picture 201 changed on the server.
+            EngineLoop.Reset();
+            LBNative._native = null;
+            Server.Touch(201);
+            var requests = new List<string>();
+            Server.Log = line => { lock (requests) requests.Add(line); };
+            StartGameBehindLicenceCheck();
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+
+            var downloads = requests.Where(r => r.Contains("/colormyworld/")).ToList();
+            Assert.Single(downloads);
+            Assert.Contains("img_webp/201/", downloads[0]);
+        }
+
+        [Fact]
+        public void WithoutTheServerTheClockFallsBackToTheLocalOneAndTheStartStops()
+        {
+            StandIn.Settings.ServerPort = 1;   // nothing listens there
+            StartGameBehindLicenceCheck();
+            EngineLoop.Run(120);
+
+            var time = ServerManager.Instance.ServerTime;
+            Assert.InRange(time.NowStamp - System.DateTimeOffset.Now.ToUnixTimeSeconds(), -5, 5);
+            Assert.True(Logged("启用本地时间"));
+            Assert.True(Logged("no resource config"));
+            Assert.NotEqual(Host.Scenes.Home, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
     }
 }

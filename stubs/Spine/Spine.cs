@@ -56,6 +56,12 @@ namespace Spine
             return entry;
         }
 
+        /// <summary>The entry playing on the track, or null.</summary>
+        public TrackEntry GetCurrent(int trackIndex)
+        {
+            return trackIndex < tracks.Count ? tracks[trackIndex] : null;
+        }
+
         public void ClearTracks()
         {
             for (int i = 0; i < tracks.Count; i++)

@@ -162,8 +162,11 @@ namespace UnityEngine
         }
         internal static SKBitmap Decode(byte[] data)
         {
-            using var decoded = SKBitmap.Decode(data);
+            SKBitmap decoded;
+            try { decoded = SKBitmap.Decode(data); }
+            catch (ArgumentNullException) { return null; } // no codec for these bytes
             if (decoded == null) return null;
+            using var owned = decoded;
             var info = new SKImageInfo(decoded.Width, decoded.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
             var bitmap = new SKBitmap(info);
             return decoded.CopyTo(bitmap, SKColorType.Rgba8888) ? bitmap : null;

@@ -63,20 +63,20 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Setting it on turns the group's others off; the group keeps one on unless allowSwitchOff.</summary>
-        public bool isOn
+        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+
+        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
+
+        void Set(bool value, bool sendCallback)
         {
-            get { return m_IsOn; }
-            set
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (m_Group && IsActive() && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
             {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                if (m_Group && IsActive() && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
-                {
-                    m_IsOn = true;
-                    m_Group.NotifyToggleOn(this);
-                }
-                onValueChanged.Invoke(m_IsOn);
+                m_IsOn = true;
+                m_Group.NotifyToggleOn(this, sendCallback);
             }
+            if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -95,10 +95,13 @@ namespace UnityEngine.UI
         public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
         public bool AnyTogglesOn() { return m_Toggles.Exists(t => t && t.isOn); }
 
-        public void NotifyToggleOn(Toggle toggle)
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
             foreach (var t in m_Toggles.ToArray())
-                if (t != toggle && t) t.isOn = false;
+            {
+                if (t == toggle || !t) continue;
+                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+            }
         }
     }
 
