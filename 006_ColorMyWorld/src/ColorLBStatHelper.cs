@@ -1,7 +1,5 @@
 using LIBIISTAT;
 using UnityEngine;
-using LBMiniJSON;
-using SchemaUniRx;
 
 public class ColorLBStatHelper : LBStatHelper
 {
@@ -27,6 +25,7 @@ public class ColorLBStatHelper : LBStatHelper
 	public override void InitMT()
 	{
 		base.InitMT();
+		this.isInit = true;
 		Track(MT_EVENT_DEVICE_INFO,
 			SystemInfo.deviceModel,
 			SystemInfo.operatingSystem,
@@ -40,8 +39,6 @@ public class ColorLBStatHelper : LBStatHelper
 		TotalTime = 0f;
 		MainPageTime = 0f;
 		ColorPageTime = 0f;
-
-		this.isInit = true;
 	}
 
 	protected override void OnApplicationPause(bool pauseStatus)
