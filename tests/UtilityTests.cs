@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DominantColor;
 using UnityEngine;
 using Xunit;
@@ -71,6 +72,24 @@ namespace Tests
         public void TheLocalAddressIsFoundForIPv4()
         {
             Assert.False(string.IsNullOrEmpty(IPManager.GetIP(ADDRESSFAM.IPv4)));
+        }
+    }
+}
+
+namespace Tests
+{
+    public class TableTests : GameTest
+    {
+        [Fact]
+        public void TheTablesAreReadByKeyAndByKeyPrefix()
+        {
+            Assert.Equal("Nature", ThemeTemplateByte.Instance.Tem("2").name);
+            Assert.Equal("cmw_theme_1101", SubThemeTemplateByte.Instance.Tem(1101).productID);
+            Assert.Equal(20, TipStoreTemplateByte.Instance.Tem("2").tipsNum);
+            Assert.Equal(6, ArtistTemplateByte.Instance.Tem("205").lockType);
+            Assert.Equal("206", AllPicSortTemplateByte.Instance.Lis().First().key);
+            Assert.Single(ThemeTemplateByte.Instance.Lis("3"));
+            Assert.Null(ThemeTemplateByte.Instance.Tem("9"));
         }
     }
 }
