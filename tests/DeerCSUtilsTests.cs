@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class DeerCSUtilsTests : GameTest
+    {
+        static List<object> Products()
+        {
+            return new List<object>
+            {
+                new Dictionary<string, object> { { "productID", "cmw_bulb_5" }, { "productPriceNumber", 4.99 }, { "productCurrencyCode", "EUR" } },
+                new Dictionary<string, object> { { "productID", "cmw_bulb_20" }, { "productPrice", "$12.5" } },
+            };
+        }
+
+        [Fact]
+        public void PricesComeFromTheNumberOrFromThePriceText()
+        {
+            Assert.Equal("499", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "cmw_bulb_5", true));
+            Assert.Equal("4.99", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "cmw_bulb_5", false));
+            Assert.Equal("12.50", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "cmw_bulb_20", false));
+            Assert.Equal("0", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "unknown", false));
+            Assert.Equal("EUR", DeerCSUtils.GetProductCurrencyCodeByIapId(Products(), "cmw_bulb_5"));
+            Assert.Equal("USD", DeerCSUtils.GetProductCurrencyCodeByIapId(Products(), "cmw_bulb_20"));
+        }
+
+        [Fact]
+        public void ANewInstallIsAnOldUserUntilItsVersionIsStored()
+        {
+            Assert.Equal(DeerCSUtils.ABConfVersionType.AType, DeerCSUtils.GetCurrentABType());
+            Assert.True(DeerCSUtils.IsOldUser());
+            DeerCSUtils.SetInstallABConfVersion();
+            Assert.False(DeerCSUtils.IsOldUser());
+        }
+
+        [Fact]
+        public void TheCurvePointsEndAtTheEndPoint()
+        {
+            var points = DeerCSUtils.GetBeizerList(Vector3.zero, new Vector3(1, 2, 0), new Vector3(2, 0, 0), 4);
+            Assert.Equal(4, points.Length);
+            Assert.Equal(new Vector3(2, 0, 0), points[3]);
+            Assert.Equal(new Vector3(1, 1, 0), points[1]);
+        }
+    }
+}
