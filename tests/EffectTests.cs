@@ -65,3 +65,31 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class ListenerTests : GameTest
+    {
+        [Fact]
+        public void AListenerReportsClicksAndDragsOfItsObject()
+        {
+            var button = new GameObject("button");
+            var listener = UIEventListener.Get(button);
+            Assert.Same(listener, UIEventListener.Get(button));
+            var seen = new System.Collections.Generic.List<string>();
+            listener.OnClickDown = go => seen.Add("down");
+            listener.OnClickUp = go => seen.Add("up");
+            listener.OnClick = go => seen.Add("click " + go.name);
+            listener.OnDragBegin = go => seen.Add("begin");
+            listener.OnDragEnd = go => seen.Add("end");
+
+            UnityEngine.EventSystems.EventSystem.Click(button);
+            Assert.Equal(new[] { "down", "up", "click button" }, seen);
+
+            seen.Clear();
+            UnityEngine.EventSystems.EventSystem.Drag(button, Vector2.zero, new Vector2(100, 0), 4);
+            Assert.Contains("begin", seen);
+            Assert.Equal("end", seen[seen.Count - 1]);
+        }
+    }
+}
