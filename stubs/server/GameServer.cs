@@ -2,7 +2,8 @@
  * Stand-in of the game's servers: an HttpListener on 127.0.0.1 that answers the game server
  * (/doodle212/client/tm, config, configv2, get_product, dailyupdate, imglog), the ad-timing GET
  * (/review_app/h5/ad_param/v1), native ad images (/native_ad/<id>.png) and the CDN
- * (/colormyworld/<path>), each reply computed from the request and the data files (Content).
+ * (/colormyworld/<path>) and the cross-promotion servers (Promotion), each reply computed from the
+ * request and the data files (Content).
  */
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace StandIn.Server
 
         readonly HttpListener listener = new HttpListener();
         readonly Content content;
+        readonly Promotion promotion;
         readonly string uploadFolder;
         readonly List<Upload> uploads = new List<Upload>();
 
@@ -54,7 +56,9 @@ namespace StandIn.Server
         {
             Port = port;
             this.uploadFolder = uploadFolder;
-            content = new Content(Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "data"));
+            var data = Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "data");
+            content = new Content(data);
+            promotion = new Promotion((JsonObject)JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(data, "promote.json"))));
         }
 
         public static GameServer Start(int port, string uploadFolder = null)
@@ -65,6 +69,16 @@ namespace StandIn.Server
             Task.Run(server.Loop);
             return server;
         }
+
+        /// <summary>The promotion server's more-game switch (data/promote.json's moreGameEnabled).</summary>
+        public bool MoreGameEnabled
+        {
+            get => promotion.MoreGameEnabled;
+            set => promotion.MoreGameEnabled = value;
+        }
+
+        /// <summary>The promotion reports received, each a JSON object, in order.</summary>
+        public IReadOnlyList<JsonObject> PromoteReports => promotion.Reports;
 
         /// <summary>Changes the picture's served bundles, so its md5s in the config change.</summary>
         public void Touch(int imgId) => content.Touch(imgId);
@@ -144,6 +158,8 @@ namespace StandIn.Server
                         return Reply(Envelope(0, "ok", new JsonObject { ["taskinfo"] = content.Tasks((int?)body["configVersion"] ?? 0) }));
                 }
             }
+            else if (Promotion.Serves(path))
+                return promotion.Route(path, ReadBody(request), request.Headers["sign"]);
             else if (path == "/review_app/h5/ad_param/v1")
                 return Reply(new JsonObject { ["msg"] = "successfully", ["data"] = content.AdParam(request.QueryString["channel"]) });
             else if (path.StartsWith("/native_ad/") && path.EndsWith(".png"))

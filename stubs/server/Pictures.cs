@@ -263,5 +263,15 @@ namespace StandIn.Server
                 using (var white = Fill(SKColors.White))
                     canvas.DrawRoundRect(new SKRect(40, 50, 280, 130), 16, 16, white);
             });
+
+        /// <summary>A promoted game's icon or interstitial picture: its colour with a white card.</summary>
+        public static byte[] PromoteImage(string game, int width, int height) =>
+            Draw(width, height, SKEncodedImageFormat.Png, canvas =>
+            {
+                using (var fill = Fill(Hue(game)))
+                    canvas.DrawRect(new SKRect(0, 0, width, height), fill);
+                using (var white = Fill(SKColors.White))
+                    canvas.DrawRoundRect(new SKRect(width / 4f, height / 4f, width * 3 / 4f, height * 3 / 4f), 12, 12, white);
+            });
     }
 }

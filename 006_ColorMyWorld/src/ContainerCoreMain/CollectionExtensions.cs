@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 
 namespace ContainerCoreMain
 {
@@ -12,6 +13,11 @@ namespace ContainerCoreMain
         public static bool IsNotEmpty(this ICollection collection)
         {
             return !collection.IsEmpty();
+        }
+
+        public static T GetRandom<T>(this IList<T> list)
+        {
+            return list[UnityEngine.Random.Range(0, list.Count)];
         }
     }
 }

@@ -22,6 +22,7 @@ namespace MainApp.Scripts.Common
         public void StartGame(string gameName)
         {
             GameName = gameName;
+            MoreGame.PromoteManager.Instance.DoInit();
             var server = ServerManager.Instance;
             server.InitServer();
             server.Initialized(() =>

@@ -741,7 +741,7 @@ namespace MoreGame
       {
         Directory.CreateDirectory(path);
       }
-      return cacheFileNameWithoutExtension + url.GetHashCode().ToString() + Path.GetExtension(url);
+      return cacheFileNameWithoutExtension + CryptUtils.Md5(url) + Path.GetExtension(url);
     }
 
     public string GetVideoFullLocalPath(string url)

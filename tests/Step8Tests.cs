@@ -1,0 +1,134 @@
+using System.IO;
+using System.Linq;
+using MoreGame;
+using TORVILOR;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class Step8Tests : GameTest
+    {
+        static PromoteManager Promote => PromoteManager.Instance;
+
+        string VideoFolder => Path.Combine(DataFolder, "more_game", "video");
+
+        bool InterstitialVideoCached() => Directory.Exists(VideoFolder) && Directory.GetFiles(VideoFolder).Length > 0;
+
+        int IconFiles() => Directory.Exists(Path.Combine(DataFolder, "more_game")) ? Directory.GetFiles(Path.Combine(DataFolder, "more_game"), "*.png").Length : 0;
+
+        /// <summary>Quits the run as the phone would (the worker saves its state) and starts the next one on the same data.</summary>
+        void NextRun()
+        {
+            EngineLoop.Reset();
+            StandIn.Phone.Reset();
+            LBNative._native = null;
+            Host.Scenes.Register();
+            StartGameBehindLicenceCheck();
+        }
+
+        [Fact]
+        public void WorkerFetchesIconsAndInterstitialsCachesThemAndReusesThemNextRun()
+        {
+            var server = StartServer();
+            var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            server.Log = requests.Enqueue;
+            StartGameBehindLicenceCheck();
+            Assert.NotNull(Object.FindObjectOfType<PromoteManager>()); // the game's start started the worker
+
+            Assert.True(EngineLoop.RunUntil(() => Promote.IsEntryDataReady, 600));
+            Assert.Null(Promote.GetRandomIcon(true).icon);
+            Assert.Same(Promote.defaultIcon, Promote.GetRandomIcon().icon);
+            Assert.True(EngineLoop.RunUntil(() => IconFiles() == 4 && InterstitialVideoCached(), 3000));
+            var icon = Promote.GetRandomIcon();
+            Assert.NotSame(Promote.defaultIcon, icon.icon);
+            Assert.Contains(icon.link, new[] { "market://details?id=com.example.puzzleworld", "market://details?id=com.example.petsalon" });
+            Assert.EndsWith("_icon_128.png", icon.textureId);
+            Assert.True(File.Exists(Path.Combine(DataFolder, "more_game", icon.textureId)));
+
+            var shown = Promote.GetInterstitialDisplayModel();
+            Assert.Equal("Puzzle World", shown.gameName);
+            Assert.Equal("Slide the pieces home", shown.gameDesc);
+            Assert.True(shown.isShowSkip);
+            Assert.Equal(3f, shown.videoSkipDelay);
+            var video = Directory.GetFiles(VideoFolder).Single();
+            Assert.Equal("778127b9e28417b742989790192aac0d.mp4", Path.GetFileName(video)); // the same in every process
+            Assert.Equal(Promote.GetVideoFullLocalPath(shown.videoUrl), video);
+            Promote.currentInterstitial = null;
+            Assert.True(EngineLoop.RunUntil(() => Promote.GetInterstitialDisplayModel() != null, 1200));
+            var picture = Promote.GetInterstitialDisplayModel();
+            Assert.Equal("Pet Salon", picture.gameName);
+            Assert.EndsWith("/promote/petsalon_port.png", picture.pictureId);
+
+            while (requests.TryDequeue(out _)) { }
+            NextRun();
+            Assert.True(EngineLoop.RunUntil(() => Promote.IsEntryDataReady, 600));
+            Assert.NotNull(Promote.GetRandomIcon(true).icon);
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady, 600));
+            Assert.Equal(video, Directory.GetFiles(VideoFolder).Single());
+            Assert.DoesNotContain(requests, line => line.Contains(".mp4"));
+        }
+    
+        [Fact]
+        public void QueuedReportsReachTheReportEndpointSignedAndLeaveTheQueue()
+        {
+            var server = StartServer();
+            PlayerPrefs.SetString("MORE_GAME_REPORT_EVENT", "{\"appId\":\"com.example.colormyworld\",\"actionType\":\"saved\"}+++");
+            StartGameBehindLicenceCheck();
+            EngineLoop.Step();
+            for (int i = 0; i < 5; i++)
+                Promote.ReportAd("com.example.petsalon", "click", "pic" + i, "cross", "interstitial", "home", "myart", "", "", "pic" + i);
+
+            Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 5, 900));
+            Assert.Equal("saved", (string)server.PromoteReports[0]["actionType"]);
+            Assert.Equal("pic3", (string)server.PromoteReports[4]["pictureId"]);
+            Assert.Contains("pic4", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
+            Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 6, 900));
+            Assert.Equal("", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
+            Assert.All(server.PromoteReports, r => Assert.Equal("com.example.colormyworld", (string)r["appId"]));
+        }
+
+        [Fact]
+        public void MoreGameCanShowOnlyWhenTheServerEnablesIt()
+        {
+            var server = StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.False(PromoteUIManager.isMoreGameCanShow);
+            Assert.True(EngineLoop.RunUntil(() => PromoteUIManager.isMoreGameCanShow, 600));
+
+            server.MoreGameEnabled = false;
+            NextRun();
+            var finished = new System.Collections.Generic.List<bool>();
+            Promote.OnMoreGameEntryDataFinished = finished.Add;
+            Assert.True(EngineLoop.RunUntil(() => finished.Count == 1, 600));
+            Assert.False(finished[0]);
+            Assert.False(PromoteUIManager.isMoreGameCanShow);
+            Assert.Same(Promote.defaultIcon, Promote.GetRandomIcon(true).icon);
+        }
+
+        static void Tap(float x, float y)
+        {
+            Input.SetTouches(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches();
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void CornerTapsToggleThePromotionLog()
+        {
+            PromoteManager.isPromoteLogEnabled = false;
+            Promote.DoInit();
+            float right = Screen.width - 10, top = Screen.height - 10;
+            Tap(10, top); Tap(right, 10); Tap(10, top); Tap(right, 10);
+            Tap(Screen.width / 2f, Screen.height / 2f);
+            Tap(10, top);
+            Assert.False(PromoteManager.isPromoteLogEnabled);
+
+            Tap(10, top); Tap(right, 10); Tap(10, top); Tap(right, 10); Tap(10, top);
+            Assert.True(PromoteManager.isPromoteLogEnabled);
+            Tap(10, top); Tap(right, 10); Tap(10, top); Tap(right, 10); Tap(10, top);
+            Assert.False(PromoteManager.isPromoteLogEnabled);
+        }
+    }
+}
