@@ -70,6 +70,24 @@ namespace Tests
         }
     
         [Fact]
+        public void AnInterstitialWhoseVideoIsGoneGivesWayAndIsCachedAgain()
+        {
+            var server = StartServer();
+            int asked = 0;
+            server.Log = line => { if (line.Contains("cross/ad_info")) System.Threading.Interlocked.Increment(ref asked); };
+            StartGameBehindLicenceCheck();
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady && asked == 2, 1500));
+            EngineLoop.Step();
+            File.Delete(Directory.GetFiles(VideoFolder).Single());
+
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady, 1200));
+            Assert.Equal("Pet Salon", Promote.GetInterstitialDisplayModel().gameName);
+            Assert.True(EngineLoop.RunUntil(InterstitialVideoCached, 600));
+            Promote.currentInterstitial = null;
+            Assert.Equal("Puzzle World", Promote.GetInterstitialDisplayModel().gameName);
+        }
+
+        [Fact]
         public void QueuedReportsReachTheReportEndpointSignedAndLeaveTheQueue()
         {
             var server = StartServer();
