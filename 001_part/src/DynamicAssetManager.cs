@@ -162,7 +162,7 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
     }
 
     float t = 0;
-    public Texture2D GetTexture(string path, bool textureWritable, string referenceKey = "", bool hasAlpha = true)
+    public Texture2D GetTexture(string path, bool textureWritable = false, string referenceKey = "", bool hasAlpha = true)
     {
         try
         {
@@ -248,7 +248,7 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
         return null;
     }
 
-    public void RemoveTexture(string path, bool textureWritable, string referenceKey = "", bool logInfo = true)
+    public void RemoveTexture(string path, bool textureWritable = false, string referenceKey = "", bool logInfo = true)
     {
         if (string.IsNullOrEmpty(path)) {
             return;

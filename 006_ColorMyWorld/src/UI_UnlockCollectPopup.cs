@@ -6,7 +6,6 @@ using ColorMyWorld;
 using DG.Tweening;
 using DownloadModule;
 using Game.ColoringMyWorld.CSScripts.Common;
-using LB;
 using TORVILOR;
 using TMPro;
 using UnityEngine;

@@ -17,6 +17,7 @@ namespace RSG
     public interface IPromise<T>
     {
         IPromise Then(Action<T> onResolved);
+        IPromise Then(Action<T> onResolved, Action<Exception> onRejected);
         IPromise<R> Then<R>(Func<T, IPromise<R>> onResolved);
         void Done(Action<T> onResolved);
         void Done(Action<T> onResolved, Action<Exception> onRejected);
@@ -66,6 +67,23 @@ namespace RSG
         {
             if (mState == PromiseState.Pending) mHandlers.Add(handler);
             else handler();
+        }
+
+        public IPromise Then(Action<T> onResolved, Action<Exception> onRejected)
+        {
+            var next = new Promise();
+            OnSettled(() =>
+            {
+                if (mState == PromiseState.Rejected)
+                {
+                    try { onRejected(mError); next.Resolve(); }
+                    catch (Exception e) { next.Reject(e); }
+                    return;
+                }
+                try { onResolved(mValue); next.Resolve(); }
+                catch (Exception e) { next.Reject(e); }
+            });
+            return next;
         }
 
         public IPromise Then(Action<T> onResolved)
@@ -119,6 +137,9 @@ namespace RSG
             return next;
         }
     }
+
+    /// <summary>Runs promises that wait on time; the game only holds one.</summary>
+    public class PromiseTimer { }
 
     public class Promise : IPromise
     {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.ColoringMyWorld.CSScripts.Common;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;

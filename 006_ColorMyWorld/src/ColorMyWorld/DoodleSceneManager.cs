@@ -2,17 +2,13 @@ using AssetBundleBrowser.AssetBundlePacker;
 using DG.Tweening;
 using DownloadModule;
 using Game.ColoringMyWorld.CSScripts.Common;
-using GameSetting;
-using LB.PromoteUI;
 using TORVILOR;
-using MagicTavern;
 using RSG;
 using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static TORVILOR.BackKey.BackKeyController;
 
 namespace ColorMyWorld
 {
@@ -151,7 +147,7 @@ namespace ColorMyWorld
             MagicTavernHelper.ColorPageTimeCount += Time.deltaTime;
             if (ready)
             {
-                if (!AdUtil.IsAdsRemoved() && Commons.Utils.GetScreenType() != Commons.Utils.UIType.PAD)
+                if (!AdUtil.IsAdsRemoved() && Commons.Utils.GetScreenType() != Commons.Utils.eScreenType.PAD)
                 {
                     if (displayArea.offsetMin.y < 100f)
                     {

@@ -1,7 +1,6 @@
-using BaseSystem;
 using DG.Tweening;
+using AssetBundleBrowser.AssetBundlePacker;
 using Game.ColoringMyWorld.CSScripts.Common;
-using MagicTavern;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

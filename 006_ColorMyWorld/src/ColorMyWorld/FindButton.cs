@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Game.ColoringMyWorld.CSScripts.Common;
 using TORVILOR;
-using TORVILOR.Punch;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -140,7 +139,7 @@ namespace ColorMyWorld
                     btnFind.transform.position, 1).SetDelay(0.2f).OnComplete(() =>
                     {
                         SoundUtil.PlaySoundEffect("Common:009");
-                        manager.AddOnceParticle(assetPath:"Particles/P001/particle_tipsui.prefab",parent:btnFind.transform);
+                        manager.AddOnceParticle(path:"Particles/P001/particle_tipsui.prefab",parent:btnFind.transform);
                     }));
             }
 

@@ -2,7 +2,6 @@ using Game;
 using Game.ColoringMyWorld.CSScripts;
 using Game.ColoringMyWorld.CSScripts.Common;
 using System.Collections;
-using Game.ColoringMyWorld.CSScripts.MainGame;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,12 +11,8 @@ using Spine;
 using Spine.Unity;
 using DownloadModule;
 using ColorMyWorld;
-using Loading;
-using NativeAd;
 using AssetBundleBrowser.AssetBundlePacker;
-using Entitys;
 using UnityEngine.Events;
-using CJUtil;
 using MoreGame;
 using Commons;
 using UniRx;
@@ -121,6 +116,24 @@ namespace ColorMyWorld
             FindReady,
             MyArtReady,
             CollectReady,
+            /// <summary>The gallery's name for GalleryReady.</summary>
+            Ready = GalleryReady,
+            /// <summary>The find page's name for FindReady.</summary>
+            Normal = FindReady,
+        }
+        /// <summary>The collect page's name for CollectReady.</summary>
+        public static class State
+        {
+            public const int Collection = (int)StateEnum.CollectReady;
+        }
+        /// <summary>Where a picture was opened from (LockManager.find_PartIndex): the find page's grid.</summary>
+        public enum SceneType
+        {
+            Find = 1
+        }
+        public enum FindPartIndex
+        {
+            Find_Pair = SceneType.Find
         }
         /// <summary>
         /// 状态机
@@ -545,7 +558,7 @@ namespace ColorMyWorld
             {
                 launch.Close();
             }
-            Loading.Loading loading = Loading.Loading.GetInstance();
+            Loading loading = Loading.GetInstance();
             if (loading)
             {
                 loading.Close();
@@ -603,7 +616,7 @@ namespace ColorMyWorld
                 }
                 return;
             }
-            if (isShow && Utils.GetScreenType() != ScreenType.Unknow)
+            if (isShow && Utils.GetScreenType() != Utils.eScreenType.Unknow)
             {
                 if (displayArea.offsetMin.y < 100f)
                 {

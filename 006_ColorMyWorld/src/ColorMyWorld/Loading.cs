@@ -17,6 +17,8 @@ namespace ColorMyWorld
         public string targetKey;
         public string targetName;
         public int levelType;
+        /// <summary>Set when the complete page sends the player home.</summary>
+        public bool isFromComplete;
 
         private static Loading s_instance;
 

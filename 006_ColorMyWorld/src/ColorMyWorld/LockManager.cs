@@ -17,6 +17,7 @@ namespace ColorMyWorld
             Purchase,
             Daily,//每日解锁
             frag,
+            Card,//卡片
         }
 
         public enum OpenType

@@ -1,10 +1,7 @@
 using AssetBundleBrowser.AssetBundlePacker;
 using DownloadModule;
-using Entitys;
 using Game.ColoringMyWorld.CSScripts;
 using Game.ColoringMyWorld.CSScripts.Common;
-using Game.ColoringMyWorld.CSScripts.MainGame;
-using Loading;
 using MoreGame;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Spine.Unity;
 using System.IO;
 using ColorMyWorld;
 using UnityEngine.Events;
-using Game.ColoringMyWorld.CSScripts.ScriptableObjects.PresenceSO;
 using AssetBundleBrowser.AssetBundlePacker;
 
 namespace ColorMyWorld

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using DG.Tweening;
-using ColoringCommon;
 using Spine.Unity;
 using TORVILOR;
 using Game.ColoringMyWorld.CSScripts.Common;

@@ -53,7 +53,7 @@ namespace ColorMyWorld
 
 
 
-        public void InitButton(Action<GameObject, bool> onPointClick, Action<GameObject> onTouchAnimDone, EffectTypes effectType = EffectTypes.SCALE, string voiceKey = "Common:button", ParticleSystem clickParticle = null, ToggleGroup toggleGroup = null)
+        public void InitButton(Action<GameObject, bool> onPointClick, Action<GameObject> onTouchAnimDone = null, EffectTypes effectType = EffectTypes.SCALE, string voiceKey = "Common:button", ParticleSystem clickParticle = null, ToggleGroup toggleGroup = null)
         {
             this.onPointClickSelf = onPointClick;
             this.InitParam(onTouchAnimDone, effectType, voiceKey, clickParticle);

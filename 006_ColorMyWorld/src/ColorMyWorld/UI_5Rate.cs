@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DownloadModule;
 using TMPro;
-using I18N;
-using Game.ColoringMyWorld.CSScripts.ScriptableObjects.CommonTemplate;
 
 namespace ColorMyWorld
 {

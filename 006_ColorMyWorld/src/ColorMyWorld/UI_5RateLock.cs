@@ -37,7 +37,7 @@ namespace ColorMyWorld
                     {
                         imageListSceneManager.allMask.gameObject.SetActive(true);
                     }
-                    var sequence = BELNEROUtil.PlayBounceAction(transform.parent);
+                    var sequence = CJQUtil.PlayBounceAction(transform.parent);
                     sequence.AppendCallback(() =>
                     {
                         UIBase<UI_5Rate>.Create(PageRequire.PageDic["UI_5Rate"], imageListSceneManager.uiCanvas.transform, ui5Rate =>

@@ -1,7 +1,5 @@
 using Game.ColoringMyWorld.CSScripts.Common;
 using TORVILOR;
-using LBLibraryUnityUGUI.PageTools;
-using LB.LRU;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -9,7 +7,6 @@ using DOTween = DG.Tweening.DOTween;
 using Sequence = DG.Tweening.Sequence;
 using System;
 using DownloadModule;
-using CommonUI.Loading;
 
 namespace ColorMyWorld
 {

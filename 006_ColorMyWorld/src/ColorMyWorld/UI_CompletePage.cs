@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BinaryImage;
-using DOTween.Extension.RuntimeSVG.Core;
 using DownloadModule;
 using DG.Tweening;
-using LBI18N;
 using TORVILOR;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,4 @@
-using BinaryImage;
 using DG.Tweening;
-using DOTween.Extension.RuntimeSVG.Core;
-using LBPromote;
-using LBSDK.Ads;
 using TORVILOR;
 using UnityEngine;
 using UnityEngine.UI;

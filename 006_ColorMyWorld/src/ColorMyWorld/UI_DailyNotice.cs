@@ -1,4 +1,3 @@
-using RenveVanX;
 using Spine.Unity;
 using UnityEngine;
 

@@ -4,8 +4,6 @@ using TMPro;
 using DownloadModule;
 using DG.Tweening;
 using Game.ColoringMyWorld.CSScripts.Common;
-using TORVILOR.UI;
-using DownloadModule.Model;
 
 namespace ColorMyWorld
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Tangzx.ABSystem;
 using AssetBundleBrowser.AssetBundlePacker;
 using DownloadModule;
 

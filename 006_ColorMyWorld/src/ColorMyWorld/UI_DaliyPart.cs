@@ -1,7 +1,4 @@
-using CatLib.Architecture;
 using DownloadModule;
-using LBI18N;
-using Services;
 using Spine;
 using Spine.Unity;
 using System;
@@ -11,7 +8,6 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 
 
 namespace ColorMyWorld
@@ -221,7 +217,7 @@ namespace ColorMyWorld
 
             dailyItems.Clear();
             //初始化stage动态列数
-            float oldWidth = BELNEROUtil.HandleSelfFittingAlongAxis(grid, gridFitter, (int)RectTransform.Axis.Horizontal);
+            float oldWidth = CJQUtil.HandleSelfFittingAlongAxis(grid, gridFitter, (int)RectTransform.Axis.Horizontal);
             //每次都要获取最新的
             todayGet = PlayerPrefs.GetInt("TodayGet", 2);
 			if (PlayerPrefs.GetInt("GetTime", 0) != 0)
@@ -248,7 +244,7 @@ namespace ColorMyWorld
                 {
                     bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string artistThemeData);
                     originSize = dailyGet.rectTransform.sizeDelta;
-                    savePath = BELNEROUtil.GetRuntimeSVGIconPath(todayArtistData.key);
+                    savePath = CJQUtil.GetRuntimeSVGIconPath(todayArtistData.key);
                     fullPath = todayArtistData.iconPath + "|" +
                DownloadAssetBundleManager.Instance.GetAssetName(AssetType.PatternIcon, todayArtistData.iconName);
                     if (dailyGet != null && dailyGet.texture == null)
@@ -373,7 +369,7 @@ namespace ColorMyWorld
           {
               //获取和刷新动态列数
               LayoutRebuilder.ForceRebuildLayoutImmediate(grid);
-              float nowWidth = BELNEROUtil.HandleSelfFittingAlongAxis(grid, gridFitter, (int)RectTransform.Axis.Horizontal);
+              float nowWidth = CJQUtil.HandleSelfFittingAlongAxis(grid, gridFitter, (int)RectTransform.Axis.Horizontal);
               float addWidth = specialGridLayout.cellSize.x;
               Vector2 sizeDelta = dailyScrollContentRT.sizeDelta;
               dailyScrollContentRT.sizeDelta = new Vector2(nowWidth + addWidth + 60 - oldWidth, sizeDelta.y);
@@ -439,7 +435,7 @@ namespace ColorMyWorld
                     {
                         //延期加载
                         saveTex = Texture2DIO.LoadTexture2DByIO(savePath);
-                        BELNEROUtil.SetItemSize(dailyGet.rectTransform, saveTex);
+                        CJQUtil.SetItemSize(dailyGet.rectTransform, saveTex);
                         dailyGet.texture = saveTex;
                     }
 

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using LB.I18N;
 using UnityEngine;
 using TMPro;
 using DG.Tweening;
 using UnityEngine.UI;
 using AssetBundleBrowser.AssetBundlePacker;
-using ColorMyWorld.UtilityModule;
 using DownloadModule;
 using Spine;
 using Spine.Unity;
@@ -142,7 +140,7 @@ namespace ColorMyWorld
                     if (!saveTex || dailyGet.texture != saveTex)
                     {
                         saveTex = Texture2DIO.LoadTexture2DByIO(savePath);
-                        BELNEROUtil.SetItemSize(dailyGet.rectTransform, saveTex);
+                        CJQUtil.SetItemSize(dailyGet.rectTransform, saveTex);
                         dailyGet.texture = saveTex;
                     }
 
@@ -249,7 +247,7 @@ namespace ColorMyWorld
 
             ContentSizeFitter contentSizeFitter = subGrid.GetComponent<ContentSizeFitter>();
             // 自适应宽度
-            oldWidth = BELNEROUtil.HandleSelfFittingAlongAxis(subGridRT, contentSizeFitter);
+            oldWidth = CJQUtil.HandleSelfFittingAlongAxis(subGridRT, contentSizeFitter);
 
             if (todayGet < dailyPicture.Count && (dailyPicture[todayGet] != null))
             {
@@ -259,7 +257,7 @@ namespace ColorMyWorld
                     bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet],
                         out string artistThemeData);
                     originSize = dailyGet.rectTransform.sizeDelta;
-                    savePath = BELNEROUtil.GetRuntimeSVGIconPath(todayArtistData.key.ToString());
+                    savePath = CJQUtil.GetRuntimeSVGIconPath(todayArtistData.key.ToString());
                     fullPath = todayArtistData.iconPath + "|" + MonoSingleton<DownloadAssetBundleManager>.Instance.GetAssetName(AssetType.PatternIcon, todayArtistData.iconName);
 
                     if (dailyGet != null && (dailyGet.texture == null))
@@ -395,7 +393,7 @@ namespace ColorMyWorld
             // 副标题的 Grid
             ContentSizeFitter subGridTran = subGrid.transform.GetComponent<ContentSizeFitter>();
             float dailyGridHeight =
-                BELNEROUtil.HandleSelfFittingAlongAxis(subGrid.GetComponent<RectTransform>(), subGridTran);
+                CJQUtil.HandleSelfFittingAlongAxis(subGrid.GetComponent<RectTransform>(), subGridTran);
 
             // 计时器
             float countDownHeight = 0;

@@ -6,13 +6,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Game.ColoringMyWorld.CSScripts.Common;
-using LBLibrary.Unity.UGUI;
-using Promise;
 using UniRx;
-using LBI18NUnity;
 using DG.Tweening.Core;
 
-using EventPromotion = LBPromote.LBEventPartPromotionRelated.EventPromotion;
 
 namespace ColorMyWorld
 {
@@ -132,7 +128,7 @@ public class UI_FindPage : MonoBehaviour
                 
                 var goTemp = GameObject.Instantiate(themePartItem as GameObject, this.themePartScroll.content);
                 goTemp.name = item.key;
-                goTemp.GetComponent<UI_ThemePartItem>().SetParam(index:i, classData:item, imageListSceneManager:this.imageListSceneManager);
+                goTemp.GetComponent<UI_ThemePartItem>().SetParam(index:i, themeData:item, imageListSceneManager:this.imageListSceneManager);
             }
         })
         .Then(() => 
@@ -145,13 +141,13 @@ public class UI_FindPage : MonoBehaviour
                     GameObject go = GameObject.Instantiate(gridItem as GameObject,  this.grid);
                     go.name = artistClass.key;
                     UI_PageItem pageItem = go.GetComponent<UI_PageItem>();
-                    pageItem.SetParam(classObj:artistClass, taskType :(int)PageItemCreater.PageTaskType.Normal, 
+                    pageItem.SetParam(artistDataParam:artistClass, levelType :(int)PageItemCreater.PageTaskType.Normal, 
                                     cellSize:this.gridLayoutGroup.cellSize, imageListSceneManager:this.imageListSceneManager, 
-                                    indexSelf:i, sceneType:(int)ImageListSceneManager.SceneType.Find, hasCoverCover:true);
+                                    index:i, posIndex:(int)ImageListSceneManager.SceneType.Find, isPopupPurchase:true);
                     this.RegisterPageItem(pageItem);
 
                     //分配一个 cardItems
-                    if(artistClass.lockType == (int)ArtistClass.ArtistLockType.Card && !ParseJsonData.cardClass.cardDic.ContainsValue(artistClass.key))
+                    if(artistClass.lockType == (int)LockManager.LockType.Card && !ParseJsonData.cardClass.cardDic.ContainsValue(artistClass.key))
                     {
                         go.gameObject.SetActive(false);
                         this.cardItems.Add(go);

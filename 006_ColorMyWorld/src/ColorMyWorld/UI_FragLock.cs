@@ -6,7 +6,6 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using Game.ColoringMyWorld.CSScripts.Common;
 using TORVILOR;
-using Promise;
 using AssetBundleBrowser.AssetBundlePacker;
 using ColorMyWorld;
 

@@ -3,7 +3,6 @@ using System;
 using DG.Tweening;
 using DG.Tweening.Core;
 using Game.ColoringMyWorld.CSScripts.Common;
-using Promise;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,6 +19,12 @@ public class UI_GalleryPage : MonoBehaviour
         Ready = 1,
         ThemeReady = 2,
         ThemePageReady = 3
+    }
+    /// <summary>The theme scroll's names: its icons are made (ThemeReady), its pages are made (ThemePageReady).</summary>
+    public enum State
+    {
+        Create_Theme_Icon = StateEnum.ThemeReady,
+        Create_Theme_Part = StateEnum.ThemePageReady
     }
 
     public ReactiveProperty<int> stateValue;

@@ -6,7 +6,6 @@ using System.IO;
 using DG.Tweening.Core;
 using Game.ColoringMyWorld.CSScripts.Common;
 using TORVILOR;
-using Promise;
 using AssetBundleBrowser.AssetBundlePacker;
 using ColorMyWorld;
 
@@ -81,11 +80,11 @@ public class UI_Lock : UIBase<UI_Lock>
                 Sequence tween = CJQUtil.PlayBounceAction(transform.parent, null);
                 tween.AppendCallback(delegate () 
                 {
-                    if(lockType == (int)PartClass.UnlockType.GetFree)
+                    if(lockType == (int)LockManager.LockType.Video)
                     {
                         if(LBNative.Instance.IsNetworkAvailable())
                         {
-                            LockManager.SetMTAdsSource((int)LockManager.AdsType.GetFree, "MTGetFreeAdsAdsSource");
+                            LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.UnlockArtist, "MTGetFreeAdsAdsSource");
                             LockManager.AddGetFreeEvent((getFreeLockKey, rewarded)=>
                             {
                                 //回调
@@ -140,7 +139,7 @@ public class UI_Lock : UIBase<UI_Lock>
         if (this != null && this.mImage && !this.mImage.canvasRenderer.cull) //已经完全显示 
         {
             //去广告
-            if( this.lockType == (int)PartClass.UnlockType.GetFree && 
+            if( this.lockType == (int)LockManager.LockType.Video && 
                 AdUtil.IsAdsRemoved() == true )
             {
                 this.gameObject.SetActive(false);

@@ -2,14 +2,9 @@ using AssetBundleBrowser.AssetBundlePacker;
 using TORVILOR;
 using DG.Tweening;
 using DownloadModule;
-using DownloadModule.DownloadMono;
 using Game.ColoringMyWorld.CSScripts.Common;
 using System.Collections.Generic;
 using UnityEngine;
-using TORVILOR.DrawView;
-using TORVILOR.MovingGrid;
-using TORVILOR.DynamicAbsorb;
-using TORVILOR.UI;
 using UnityEngine.UI;
 using System;
 
@@ -61,12 +56,12 @@ namespace ColorMyWorld {
 
             foreach (KeyValuePair<string, long> kvp in ParseJsonData.completeArtClass.completeArtDic)
             {
-                sortTable_Done.Add(new PaintClass { key = kvp.Key, fileName = kvp.Key, filePath = BELNEROUtil.GetRuntimeSVGIconPath(kvp.Key), lastWriteTime = kvp.Value });
+                sortTable_Done.Add(new PaintClass { key = kvp.Key, fileName = kvp.Key, filePath = CJQUtil.GetRuntimeSVGIconPath(kvp.Key), lastWriteTime = kvp.Value });
             }
 
             foreach (KeyValuePair<string, long> kvp in ParseJsonData.incompleteArtClass.incompleteArtDic)
             {
-                sortTable_Drawing.Add(new PaintClass { key = kvp.Key, fileName = kvp.Key, filePath = BELNEROUtil.GetRuntimeSVGIconPath(kvp.Key), lastWriteTime = kvp.Value });
+                sortTable_Drawing.Add(new PaintClass { key = kvp.Key, fileName = kvp.Key, filePath = CJQUtil.GetRuntimeSVGIconPath(kvp.Key), lastWriteTime = kvp.Value });
             }
 
             sortTable_Drawing.Sort((PaintClass aValue, PaintClass bValue) => { return bValue.lastWriteTime.CompareTo(aValue.lastWriteTime); });
@@ -134,7 +129,7 @@ namespace ColorMyWorld {
                         if (paintSortTable_Done.Count > 0)
                         {
                             emptyNotice.gameObject.SetActive(false);
-                            donePageCS.Show(paintSortTable_Done, 7, (MonoBehaviour)this);
+                            donePageCS.Show(paintSortTable_Done, 7, this);
                         }
                         else
                         {
@@ -205,7 +200,7 @@ namespace ColorMyWorld {
                     gameSettingPanelScript.rateUsBtn.gameObject.SetActive(false);
                 }
 
-                BELNEROUtil.SetCanvas(script.gameObject, true, "GameUI", 20);
+                CJQUtil.SetCanvas(script.gameObject, true, "GameUI", 20);
             });
 
             noticeButton.InitButton(null, (GameObject obj) => {

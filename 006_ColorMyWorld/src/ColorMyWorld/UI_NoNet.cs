@@ -1,9 +1,6 @@
 using DownloadModule;
-using DownloadModule.DownloadMono;
 using Game.ColoringMyWorld.CSScripts.Common;
-using LBNative_UnityBase;
 using TORVILOR;
-using TORVILOR.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,7 +18,7 @@ namespace ColorMyWorld
 
         void Start()
         {
-            tid.SetText((object)"tips:noInternet");
+            tid.SetText("tips:noInternet");
 
             yesExBtn.InitButton(null, (o) => {
                 this.Close();

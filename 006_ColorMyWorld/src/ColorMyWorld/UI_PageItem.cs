@@ -1,9 +1,6 @@
 using DownloadModule;
-using DownloadModule.DownloadMono;
 using Game.ColoringMyWorld.CSScripts.Common;
-using LBNative_UnityBase;
 using TORVILOR;
-using TORVILOR.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -46,8 +43,8 @@ namespace ColorMyWorld
 
         private void Start()
         {
-            newText.SetText((object)"sign:new");
-            hotText.SetText((object)"sign:hot");
+            newText.SetText("sign:new");
+            hotText.SetText("sign:hot");
         }
 
         private void OnDestroy()
@@ -120,7 +117,7 @@ namespace ColorMyWorld
 
                         if (saveTex)
                         {
-                            BELNEROUtil.SetItemSize(iconRT, saveTex);
+                            CJQUtil.SetItemSize(iconRT, saveTex);
                             icon.texture = saveTex;
                         }
                         else
@@ -206,7 +203,7 @@ namespace ColorMyWorld
             newTag.gameObject.SetActive(false);
             hotTag.gameObject.SetActive(false);
 
-            savePath = BELNEROUtil.GetRuntimeSVGIconPath(artistData.key);
+            savePath = CJQUtil.GetRuntimeSVGIconPath(artistData.key);
             originPath = artistData.iconPath + "|" + DownloadAssetBundleManager.Instance.GetAssetName(AssetType.PatternIcon, artistData.iconName);
 
             icon.texture = defaultTex;

@@ -1,5 +1,4 @@
 using DownloadModule;
-using DownloadModule.DownloadMono;
 using Game.ColoringMyWorld.CSScripts.Common;
 using UnityEngine;
 using UnityEngine.UI;

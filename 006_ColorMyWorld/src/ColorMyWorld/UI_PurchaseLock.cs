@@ -69,7 +69,7 @@ namespace ColorMyWorld
 				if (this.canTouch) {
 					this.canTouch = false;
 					this.ShowOrHideMask(true);
-					Sequence sequence = BELNEROUtil.PlayBounceAction(base.transform.parent, null);
+					Sequence sequence = CJQUtil.PlayBounceAction(base.transform.parent, null);
 					sequence.AppendCallback(delegate {
 						if (this.isPopupPurchase) {
 							LockManager.SetMTAdsSource(3, "MTIAPSource");

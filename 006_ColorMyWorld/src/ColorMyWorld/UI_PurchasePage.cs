@@ -64,16 +64,16 @@ namespace ColorMyWorld
         {
             switch (LockManager.featureKey)
             {
-                case LockManager.FeatureKey.gallery:
+                case (int)ImageListSceneManager.Features.gallery:
                     imageListSceneManager.gallery.canvasGroup.alpha = alphaValue;
                     break;
-                case LockManager.FeatureKey.find:
+                case (int)ImageListSceneManager.Features.find:
                     imageListSceneManager.find.canvasGroup.alpha = alphaValue;
                     break;
-                case LockManager.FeatureKey.reward:
+                case (int)ImageListSceneManager.Features.reward:
                     imageListSceneManager.reward.canvasGroup.alpha = alphaValue;
                     break;
-                case LockManager.FeatureKey.custom:
+                case (int)ImageListSceneManager.Features.myArt:
                     imageListSceneManager.myArt.canvasGroup.alpha = alphaValue;
                     break;
             }
@@ -167,7 +167,7 @@ namespace ColorMyWorld
                     {
                         if (TORVILOR.LBNative.Instance.IsNetworkAvailable())
                         {
-                            LockManager.SetMTAdsSource(RenveVanHelper.MTAdsSource.GetFree);
+                            LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.Purchase, LockManager.MTGetFreeAdsAdsSource);
                             LockManager.AddGetFreeEvent((getFreeLockKey, rewarded) =>
                             {
                                 if (TORVILOR.LBNative.Instance.IsGetFreeUnlocked(getFreeLockKey))//看完广告
@@ -192,7 +192,7 @@ namespace ColorMyWorld
                                     getFreePriceText.SetText(times + "/" + purchaseTheme.videoNum);
                                 }
                             });
-                            LockManager.SetMTAdsSource(RenveVanHelper.MTAdsSource.GetFreeWatchAd);
+                            LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.Purchase, LockManager.MTGetFreeAdsAdsSource);
                             TORVILOR.LBNative.Instance.PlayGetFreeRewardVideo("GetFree", true);
                         }
                         else

@@ -1,6 +1,7 @@
 using System;
 using AssetBundleBrowser.AssetBundlePacker;
 using TORVILOR;
+using Game.ColoringMyWorld.CSScripts.Common;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

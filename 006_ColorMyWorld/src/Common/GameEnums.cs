@@ -27,3 +27,26 @@ namespace Game.ColoringMyWorld.CSScripts.Common
         UseFind
     }
 }
+
+namespace Game.ColoringMyWorld.CSScripts.Common
+{
+    /// <summary>Where a reward page's reward comes from.</summary>
+    public enum eRewardSource
+    {
+        Box,
+        Task
+    }
+
+    /// <summary>A fragment picture's state on the reward page.</summary>
+    public enum eIconType
+    {
+        /// <summary>Pieces still missing.</summary>
+        NoPaint,
+        /// <summary>All pieces, not begun.</summary>
+        Paint,
+        /// <summary>Begun.</summary>
+        Painting,
+        /// <summary>Finished.</summary>
+        Painted
+    }
+}

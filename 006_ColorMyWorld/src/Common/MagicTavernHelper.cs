@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's wrapper over its event analytics service: Init names the app, events tracked before
-/// Init wait in a queue and go out in order once it runs. ColorPageTimeCount is the whole seconds
+/// Init wait in a queue and go out in order once it runs. ColorPageTimeCount is the seconds
 /// since the last "colorStart" event.
 /// </summary>
 public static class MagicTavernHelper
@@ -13,9 +13,10 @@ public static class MagicTavernHelper
     private static readonly List<KeyValuePair<string, object[]>> s_pending = new List<KeyValuePair<string, object[]>>();
     private static float s_colorStartTime;
 
-    public static int ColorPageTimeCount
+    public static float ColorPageTimeCount
     {
-        get { return Mathf.FloorToInt(Time.realtimeSinceStartup - s_colorStartTime); }
+        get { return Time.realtimeSinceStartup - s_colorStartTime; }
+        set { s_colorStartTime = Time.realtimeSinceStartup - value; }
     }
 
     public static void Init(string appId, string appKey)

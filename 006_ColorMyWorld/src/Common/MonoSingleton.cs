@@ -26,6 +26,50 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
         }
     }
 
+    private UserMethodDispatcher mUserMethodDispatcher;
+
+    /// <summary>The commands this singleton answers.</summary>
+    public UserMethodDispatcher UserMethodDispatcher
+    {
+        get { return mUserMethodDispatcher ?? (mUserMethodDispatcher = new UserMethodDispatcher()); }
+    }
+
+    /// <summary>
+    /// Starts the hidden gesture: five taps in the screen's top-left corner within two seconds
+    /// dispatch ColorMyWorld.Command.Init to this singleton's listeners.
+    /// </summary>
+    public void GetKing()
+    {
+        if (!mWatching)
+        {
+            mWatching = true;
+            StartCoroutine(WatchKingGesture());
+        }
+    }
+
+    private bool mWatching;
+
+    private System.Collections.IEnumerator WatchKingGesture()
+    {
+        var taps = new System.Collections.Generic.List<float>();
+        while (true)
+        {
+            yield return null;
+            if (!Input.GetMouseButtonDown(0))
+                continue;
+            Vector3 p = Input.mousePosition;
+            if (p.x > Screen.width * 0.1f || p.y < Screen.height * 0.9f)
+                continue;
+            taps.Add(Time.realtimeSinceStartup);
+            taps.RemoveAll(t => Time.realtimeSinceStartup - t > 2f);
+            if (taps.Count >= 5)
+            {
+                taps.Clear();
+                UserMethodDispatcher.Dispatch(ColorMyWorld.Command.Init, null);
+            }
+        }
+    }
+
     protected virtual void Awake()
     {
         if (s_instance == null)
@@ -64,5 +108,36 @@ public abstract class Singleton<T> where T : Singleton<T>, new()
     {
         if (s_instance == this)
             s_instance = null;
+    }
+}
+
+/// <summary>Listeners by command; Dispatch calls each listener of a command with its value.</summary>
+public class UserMethodDispatcher
+{
+    private readonly System.Collections.Generic.Dictionary<ColorMyWorld.Command, System.Action<object>> mListeners =
+        new System.Collections.Generic.Dictionary<ColorMyWorld.Command, System.Action<object>>();
+
+    public void AddListener(ColorMyWorld.Command command, System.Action<object> listener)
+    {
+        System.Action<object> existing;
+        mListeners.TryGetValue(command, out existing);
+        mListeners[command] = existing + listener;
+    }
+
+    public void Dispatch(ColorMyWorld.Command command, object value)
+    {
+        System.Action<object> listener;
+        if (mListeners.TryGetValue(command, out listener))
+            listener(value);
+    }
+}
+
+namespace ColorMyWorld
+{
+    /// <summary>The debug commands.</summary>
+    public enum Command
+    {
+        /// <summary>Opens the debug command page.</summary>
+        Init
     }
 }
