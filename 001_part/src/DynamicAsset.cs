@@ -318,7 +318,7 @@ public class DynamicAsset : MonoBehaviour
             }
             if (Application.isPlaying && currentPath != assetData.path)
             {
-                DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, "", true);
+                DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, gameObject.GetHierarchyPath(), true);
             }
             currentPath = assetData.path;
         }
@@ -326,7 +326,7 @@ public class DynamicAsset : MonoBehaviour
         {
             if (Application.isPlaying && currentPath != targetPath)
             {
-                DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, "", true);
+                DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, gameObject.GetHierarchyPath(), true);
             }
             currentPath = targetPath;
         }
@@ -576,7 +576,7 @@ public class DynamicAsset : MonoBehaviour
     {
         if (Application.isPlaying)
         {
-            DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, "", true);
+            DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable, gameObject.GetHierarchyPath(), true);
         }
     }
 

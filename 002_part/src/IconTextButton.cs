@@ -2,7 +2,6 @@ using TORVILOR;
 using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
-using Module;
 using System;
 using ContainerCoreMain;
 

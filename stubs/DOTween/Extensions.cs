@@ -30,8 +30,8 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static T Play<T>(this T t) where T : Tween { if (t.active && !t.isComplete) t.isPlaying = true; return t; }
-        public static T Pause<T>(this T t) where T : Tween { t.isPlaying = false; return t; }
+        public static T Play<T>(this T t) where T : Tween { if (t != null && t.active && !t.isComplete) t.isPlaying = true; return t; }
+        public static T Pause<T>(this T t) where T : Tween { if (t != null) t.isPlaying = false; return t; }   // null-safe, as DOTween
         public static void Kill(this Tween t, bool complete = false) { t.Kill(complete); }
 
         /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
