@@ -1,19 +1,17 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace TORVILOR
+namespace TORVILOR.MODULE
 {
     /// <summary>
-    /// Pointer events of one object as C# events and a UnityEvent: Get adds the listener to the
-    /// object once and returns it; Remove takes it off.
+    /// Relays the pointer events of a UI object: a click to OnUnityClick, a release to OnUp.
+    /// Get reuses the listener already on the object; Remove takes it off, with its handlers.
     /// </summary>
     public class EventTriggerListener : MonoBehaviour, IPointerClickHandler, IPointerUpHandler
     {
-        public Action<GameObject, PointerEventData> OnClick;
-        public Action<GameObject, PointerEventData> OnPointerUp;
         public UnityEvent OnUnityClick = new UnityEvent();
+        public System.Action<GameObject, PointerEventData> OnUp;
 
         public static EventTriggerListener Get(GameObject go)
         {
@@ -26,21 +24,22 @@ namespace TORVILOR
         public static void Remove(Component component)
         {
             var listener = component.GetComponent<EventTriggerListener>();
-            if (listener != null)
-                Destroy(listener);
+            if (listener == null)
+                return;
+            listener.OnUnityClick.RemoveAllListeners();
+            listener.OnUp = null;
+            Destroy(listener);
         }
 
-        void IPointerClickHandler.OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
-            if (OnClick != null)
-                OnClick(gameObject, eventData);
             OnUnityClick.Invoke();
         }
 
-        void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
+        public void OnPointerUp(PointerEventData eventData)
         {
-            if (OnPointerUp != null)
-                OnPointerUp(gameObject, eventData);
+            if (OnUp != null)
+                OnUp(gameObject, eventData);
         }
     }
 }
