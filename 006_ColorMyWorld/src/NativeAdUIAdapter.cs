@@ -7,6 +7,7 @@ using DG.Tweening;
 using System.Linq;
 using ColorMyWorld;
 using TORVILOR;
+using TORVILOR.MODULE;
 using UnityEngine;
 using UnityEngine.UI;
 

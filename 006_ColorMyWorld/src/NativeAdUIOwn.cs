@@ -9,7 +9,6 @@ using System;
 using System.Collections;
 using ColorMyWorld;
 using TORVILOR;
-using QFNative;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

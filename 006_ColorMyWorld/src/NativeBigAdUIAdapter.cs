@@ -7,6 +7,7 @@
 using System.Collections;
 using System.Linq;
 using TORVILOR;
+using TORVILOR.MODULE;
 using UnityEngine;
 
 public class NativeBigAdUIAdapter : MonoBehaviour

@@ -29,6 +29,17 @@ namespace ColorMyWorld
             LBNative.Instance.ShowBanner("", '5', 0, y);
         }
 
+        /// <summary>
+        /// The interstitial shown when the player comes back to the game (the startup location),
+        /// when one is ready; never once ads are removed.
+        /// </summary>
+        public static void ShowChartBoostLoadingOutGame()
+        {
+            if (IsAdsRemoved() || !LBNative.Instance.IsInterstitialReady())
+                return;
+            LBNative.Instance.ShowInterstitial(ChartboostLocation.Startup);
+        }
+
         /// <summary>Asks the phone for the native feed ad, unless ads are removed.</summary>
         public static void ShowNativeAds()
         {

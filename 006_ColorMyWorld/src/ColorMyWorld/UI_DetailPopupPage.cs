@@ -1,7 +1,6 @@
 #region Using Directives
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using AssetBundleBrowser.AssetBundlePacker;
 using DownloadModule;

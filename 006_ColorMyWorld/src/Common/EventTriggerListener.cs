@@ -5,11 +5,12 @@ using UnityEngine.EventSystems;
 namespace TORVILOR.MODULE
 {
     /// <summary>
-    /// Relays the pointer events of a UI object: a click to OnUnityClick, a release to OnUp.
+    /// Relays the pointer events of a UI object: a click to OnClick and OnUnityClick, a release to OnUp.
     /// Get reuses the listener already on the object; Remove takes it off, with its handlers.
     /// </summary>
     public class EventTriggerListener : MonoBehaviour, IPointerClickHandler, IPointerUpHandler
     {
+        public System.Action<GameObject, PointerEventData> OnClick;
         public UnityEvent OnUnityClick = new UnityEvent();
         public System.Action<GameObject, PointerEventData> OnUp;
 
@@ -26,6 +27,7 @@ namespace TORVILOR.MODULE
             var listener = component.GetComponent<EventTriggerListener>();
             if (listener == null)
                 return;
+            listener.OnClick = null;
             listener.OnUnityClick.RemoveAllListeners();
             listener.OnUp = null;
             Destroy(listener);
@@ -33,6 +35,8 @@ namespace TORVILOR.MODULE
 
         public void OnPointerClick(PointerEventData eventData)
         {
+            if (OnClick != null)
+                OnClick(gameObject, eventData);
             OnUnityClick.Invoke();
         }
 
