@@ -28,9 +28,9 @@ namespace Host
 
                 var canvas = EngineLoop.Placeholder("LaunchCanvas");
                 canvas.AddComponent<Canvas>();
-                var launch = canvas.AddComponent<Launch>();
-                launch.sgZH.gameObject.SetActive(false);
-                launch.sgEN.gameObject.SetActive(false);
+                EngineLoop.Placeholder("sgZH", canvas.transform).SetActive(false);
+                EngineLoop.Placeholder("sgEN", canvas.transform).SetActive(false);
+                canvas.AddComponent<Launch>();
                 canvas.AddComponent<LaunchSceneScript>();
             });
 
@@ -41,7 +41,25 @@ namespace Host
 
             EngineLoop.RegisterScene(Home, () =>
             {
-                EngineLoop.Placeholder("Canvas").AddComponent<Canvas>();
+                var canvas = EngineLoop.Placeholder("Canvas");
+                canvas.AddComponent<Canvas>();
+                var home = EngineLoop.Placeholder("ImageListSceneManager", canvas.transform).AddComponent<ColorMyWorld.ImageListSceneManager>();
+
+                var gallery = Tab<ColorMyWorld.UI_GalleryPage>(home.gallery, home.transform, "GalleryPage");
+                gallery.uiThemeScroll = EngineLoop.Placeholder("ThemeScroll", gallery.transform).AddComponent<ColorMyWorld.UI_ThemeScroll>();
+                gallery.uiThemePageScroll = EngineLoop.Placeholder("ThemePageScroll", gallery.transform).AddComponent<ColorMyWorld.UI_ThemePageScroll>();
+                gallery.uiThemeScroll.themePageScroll = gallery.uiThemePageScroll;
+                gallery.uiThemePageScroll.themeScroll = gallery.uiThemeScroll;
+                gallery.uiThemeScroll.pageScrollRect = gallery.uiThemePageScroll.pageScrollRect = gallery.uiThemePageScroll.gameObject.AddComponent<PageScrollRect>();
+
+                home.findPageCS = Tab<ColorMyWorld.UI_FindPage>(home.find, home.transform, "FindPage");
+
+                var reward = Tab<ColorMyWorld.UI_CollectPage>(home.reward, home.transform, "CollectPage");
+                EngineLoop.Placeholder("taskPartRT", reward.transform).AddComponent<ColorMyWorld.UI_DailyTaskPart>();
+                home.reward.OnPageShow.AddListener(reward.OnPageShow);
+                home.reward.OnPageHide.AddListener(reward.OnPageHide);
+
+                Tab<ColorMyWorld.UI_MyArtPage>(home.myArt, home.transform, "MyArtPage");
             });
 
             EngineLoop.RegisterScene(MainAppLoading, () =>
@@ -50,6 +68,16 @@ namespace Host
             });
 
             Prefabs();
+        }
+
+        /// <summary>A home tab: its page with the page's script, shown and hidden through the page's CanvasGroup.</summary>
+        static T Tab<T>(ColorMyWorld.ImageListSceneManager.FeatureComponent tab, Transform home, string name) where T : Component
+        {
+            tab.page = EngineLoop.Placeholder(name, home);
+            tab.canvasGroup = tab.page.AddComponent<CanvasGroup>();
+            tab.OnPageShow = new UnityEngine.Events.UnityEvent();
+            tab.OnPageHide = new UnityEngine.Events.UnityEvent();
+            return tab.page.AddComponent<T>();
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly List<SceneLoad> loads = new List<SceneLoad>();
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
         static List<MonoBehaviour> deferredAwake;   // while a scene is built or a copy made: Awake waits for the whole set
+        internal static List<Component> deferredFill;   // and placeholder fields are filled once every object of the set is there
         static int nextSceneHandle = 1;
         static bool quitHandled, initializersRun;
         internal static int activeSceneHandle;
@@ -90,6 +91,7 @@ namespace UnityEngine
             deferredAwake = null;
             Time.Reset();
             QuitRequested = false; quitHandled = false;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Resources.ClearCache();
             Input.Reset();
             PlayerPrefs.Reload();
@@ -198,10 +200,16 @@ namespace UnityEngine
             var outer = deferredAwake;
             deferredAwake = new List<MonoBehaviour>();
             var list = deferredAwake;
+            var fills = deferredFill == null ? deferredFill = new List<Component>() : null;
             try { action(); }
             finally
             {
                 deferredAwake = outer;
+                if (fills != null)
+                {
+                    deferredFill = null;
+                    foreach (var c in fills) if (Object.Alive(c)) Placeholders.Fill(c);
+                }
                 foreach (var mb in list) { if (outer != null) outer.Add(mb); else Wake(mb); }
             }
         }

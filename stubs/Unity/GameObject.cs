@@ -66,7 +66,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObjectRef = this;
             components.Add(c);
-            if (isPlaceholder) Placeholders.Fill(c);
+            if (isPlaceholder) { if (EngineLoop.deferredFill != null) EngineLoop.deferredFill.Add(c); else Placeholders.Fill(c); }
             EngineLoop.Added(c);
             return c;
         }

@@ -1,5 +1,6 @@
 // Stand-in for what scenes and prefabs would have set up: a component added to a placeholder object gets its null
-// serialized reference fields filled with placeholder children named after the field, and blank art assets.
+// serialized reference fields filled with placeholder children named after the field, and blank art assets;
+// a field of one of the game's own component types is the nearest such component up the hierarchy, as a designer would link it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,6 +63,9 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name);
+            if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(Component).Assembly)
+                for (var up = owner; up != null; up = up.parent)
+                    foreach (var c in up.gameObject.GetComponents(type)) return c;
             if (typeof(Component).IsAssignableFrom(type))
                 return type.IsAbstract ? (type.IsAssignableFrom(typeof(RectTransform)) ? Child(owner, name) : null) : Child(owner, name).gameObject.GetComponent(type);
             return Asset(type, name);

@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using ColorMyWorld;
+using DownloadModule;
+using Game.ColoringMyWorld.CSScripts.Common;
+using MoreGame;
+using TORVILOR;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Step 3: the home scene p000_Start and its four tabs, from the data start.</summary>
+    public class HomeTests : GameTest
+    {
+        ImageListSceneManager StartHome()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            EngineLoop.Run(120);
+            return ImageListSceneManager.Instance;
+        }
+
+        static T[] Below<T>(GameObject page) where T : Component => page.GetComponentsInChildren<T>(true);
+
+        static bool Loaded(RawImage icon, string picture) => icon.texture != null && icon.texture.name.Contains(picture) && icon.texture.width > 4;
+
+        static void Tap(Component target)
+        {
+            EventSystem.Click(target.gameObject);
+            EngineLoop.Run(30);
+        }
+
+        [Fact]
+        public void GalleryShowsAButtonAndAPagePerThemeWithTheServedPictures()
+        {
+            var home = StartHome();
+            Assert.Null(Loading.GetInstance());
+            Assert.Equal(1f, home.gallery.canvasGroup.alpha);
+
+            var themes = Below<UI_ThemeItem>(home.gallery.page);
+            Assert.Equal(new[] { "1", "2", "11" }, themes.Select(t => t.name));
+            Assert.Equal("Animals", themes[0].GetComponentsInChildren<Text>().First(t => t.gameObject.activeSelf && t.text != "").text);
+            var pages = Below<UI_ThemePageItem>(home.gallery.page);
+            Assert.Equal(new[] { "1", "2", "11" }, pages.Select(p => p.name));
+            var animals = Below<UI_PageItem>(pages[0].gameObject);
+            Assert.Equal(new[] { "201", "202", "205" }, animals.Select(p => p.name));
+            Assert.All(animals, item => Assert.True(Loaded(item.icon, "p" + item.name + "_icon")));
+            Assert.Equal(new[] { "1101", "1102" }, Below<UI_PageItem_Theme>(pages[2].gameObject).Select(p => p.name));
+
+            Tap(themes[2].GetComponentInChildren<ToggleBase>());
+            Assert.Equal(2, LockManager.gallery_ThemeIndex);
+        }
+
+        [Fact]
+        public void FindShowsTheServerDaysPictureTheThemeCardsAndEveryPicture()
+        {
+            var home = StartHome();
+            Tap(home.find.toggleBase);
+            Assert.Equal(1f, home.find.canvasGroup.alpha);
+            Assert.Equal(0f, home.gallery.canvasGroup.alpha);
+            Assert.Equal(2, LockManager.featureKey);
+
+            long midnight = ServerManager.Instance.ServerTime.NowStamp / 86400 * 86400;
+            var today = ParseJsonData.dailyData.artistKeyList.Single(k => ParseJsonData.artistDataDic[k].autoTime == midnight);
+            var find = home.findPageCS;
+            Assert.True(Loaded(find.uiDaliyPart.dailyGet, "p" + today + "_icon"));
+            var card = Below<UI_ThemePartItem>(find.gameObject).Single();
+            Assert.Equal("3", card.gameObject.name);
+            Assert.Contains(card.GetComponentsInChildren<Text>(), text => text.text == "Discover");
+            var grid = Below<UI_PageItem>(find.grid.gameObject);
+            Assert.Equal(ParseJsonData.artistDataList.Count, grid.Length);
+            Assert.All(grid, item => Assert.True(Loaded(item.icon, "p" + item.name + "_icon")));
+
+            Tap(home.myArt.toggleBase);
+            Assert.Equal(0f, home.find.canvasGroup.alpha);
+            Assert.Equal(1f, home.myArt.canvasGroup.alpha);
+        }
+
+        [Fact]
+        public void ADoneTasksRewardAddsToItsProp()
+        {
+            var home = StartHome();
+            Assert.Equal(ParseJsonData.fragData.artistKeyList, Below<UI_CollectItem>(home.reward.page).Select(c => c.name));
+            Assert.DoesNotContain(Below<UI_DailyTaskItem>(home.reward.page), t => t.btnGet.gameObject.activeSelf);
+
+            // Two colour bombs used in a picture; back home the task can be claimed.
+            DailyTaskManager.Instance.DoOnceTask(eTaskType.UseColorBomb);
+            DailyTaskManager.Instance.DoOnceTask(eTaskType.UseColorBomb);
+            SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(60);
+            home = ImageListSceneManager.Instance;
+            Tap(home.reward.toggleBase);
+            Assert.Equal(1f, home.reward.canvasGroup.alpha);
+
+            int bombs = LocalStorage.GetToolNum(ePropsType.ColorBomb);
+            var task = Below<UI_DailyTaskItem>(home.reward.page).Single(t => t.btnGet.gameObject.activeSelf);
+            Tap(task.btnGet);
+            var reward = Object.FindObjectOfType<UI_RewardPage>();
+            Tap(reward.transform.Find("btnClose"));
+            Assert.Equal(bombs + 1, LocalStorage.GetToolNum(ePropsType.ColorBomb));
+            Assert.True(task.btnComplete.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void MyArtListsTheSavedWorksWithTheMoreGameSlotAndOpensTheSettings()
+        {
+            var drawing = string.Join(",", new[] { 201, 202, 204, 205, 206 }.Select(k => "\"" + k + "\":" + (1700000000 + k)));
+            Directory.CreateDirectory(DataFolder + "/PatternConfigData");
+            File.WriteAllText(DataFolder + "/PatternConfigData/Incomplete.json", "{\"incompleteArtDic\":{" + drawing + "}}");
+            File.WriteAllText(DataFolder + "/PatternConfigData/Complete.json", "{\"completeArtDic\":{\"203\":1700000300}}");
+            var home = StartHome();
+            Assert.True(EngineLoop.RunUntil(() => PromoteUIManager.isMoreGameCanShow, 900));
+
+            Tap(home.myArt.toggleBase);
+            var myArt = home.myArt.page.GetComponent<UI_MyArtPage>();
+            // MoreGameGap 3|7: a more-game slot after the fourth work.
+            var items = myArt.drawingPageCS.paintItems;
+            Assert.Equal(6, items.Count);
+            Assert.StartsWith("MoreGameItem", items[4].name);
+
+            Tap(myArt.doneButton);
+            Assert.Single(myArt.donePageCS.paintItems);
+
+            Tap(myArt.setting);
+            Assert.NotNull(Object.FindObjectOfType<GameSettingPanelScript>());
+        }
+
+        [Fact]
+        public void TappingAPictureLoadsTheColouringSceneWithItsKey()
+        {
+            var home = StartHome();
+            var item = Below<UI_PageItem>(home.gallery.page).First(i => i.name == "201");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Tap(item.buttonBase);
+            Assert.NotNull(Object.FindObjectOfType<UI_NoNet>());
+            Assert.Null(Loading.GetInstance());
+
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            ParseJsonData.completeArtClass.completeArtDic["201"] = 1700000000;
+            Tap(item.buttonBase);
+            Assert.Equal("201", Object.FindObjectOfType<UI_CompletePage>().iconKey);
+            Assert.Null(Loading.GetInstance());
+
+            ParseJsonData.completeArtClass.completeArtDic.Remove("201");
+            Tap(item.buttonBase);
+            var loading = Loading.GetInstance();
+            Assert.Equal("p001_Coloring", loading.sceneName);
+            Assert.Equal("201", loading.targetKey);
+            Assert.Equal(1, loading.levelType);
+        }
+    }
+}
