@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         /// <summary>The launch scene, the first the game loads.</summary>
         public const string Launch = "p008_0_Launch";
@@ -68,7 +68,15 @@ namespace Host
             });
 
             Prefabs();
+            StorePrefabs();
+            AdPrefabs();
+            DebugPrefabs();
         }
+
+        // The prefabs of the store and locks, of the ads and of the debug page, laid out in their own files.
+        static partial void StorePrefabs();
+        static partial void AdPrefabs();
+        static partial void DebugPrefabs();
 
         /// <summary>A home tab: its page with the page's script, shown and hidden through the page's CanvasGroup.</summary>
         static T Tab<T>(ColorMyWorld.ImageListSceneManager.FeatureComponent tab, Transform home, string name) where T : Component
