@@ -15,6 +15,8 @@ namespace Host
         public const string Loading = "p008_1_Loading";
         /// <summary>The home scene.</summary>
         public const string Home = "p000_Start";
+        /// <summary>The colouring scene a picture opens in, through the Loading page.</summary>
+        public const string Coloring = "p001_Coloring";
         /// <summary>The additive scene LoadingSceneScript.Load shows between two scenes.</summary>
         public const string MainAppLoading = "MainApp_LoadingScene";
 
@@ -60,6 +62,14 @@ namespace Host
                 home.reward.OnPageHide.AddListener(reward.OnPageHide);
 
                 Tab<ColorMyWorld.UI_MyArtPage>(home.myArt, home.transform, "MyArtPage");
+            });
+
+            EngineLoop.RegisterScene(Coloring, () =>
+            {
+                new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
+                var canvas = EngineLoop.Placeholder("Canvas");
+                canvas.AddComponent<Canvas>();
+                canvas.AddComponent<ColorMyWorld.DoodleSceneManager>();
             });
 
             EngineLoop.RegisterScene(MainAppLoading, () =>

@@ -37,9 +37,21 @@ namespace ColorMyWorld
 
         IEnumerator Start()
         {
-            // The opener's callback sets the target after Create returns.
+            // The opener's callback sets the target after Create returns. A picture's bundle is
+            // fetched before the colouring scene opens it; a failed fetch leaves the page it came from.
             yield return null;
-            SceneResourcesManager.LoadSceneAsync(sceneName);
+            if (sceneName != "p001_Coloring")
+            {
+                SceneResourcesManager.LoadSceneAsync(sceneName);
+                yield break;
+            }
+            DownloadModule.DownloadManager.Instance.StartDownLoadP001(int.Parse(targetKey), null, ok =>
+            {
+                if (ok)
+                    SceneResourcesManager.LoadSceneAsync(sceneName);
+                else
+                    Close();
+            });
         }
     }
 }

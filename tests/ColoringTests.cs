@@ -1,0 +1,132 @@
+using System.IO;
+using System.Linq;
+using ColorMyWorld;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Step 4: the colouring scene p001_Coloring, opened from the home scene with a sample picture.</summary>
+    public class ColoringTests : GameTest
+    {
+        protected DoodleSceneManager OpenPicture(string key, bool startGame = true)
+        {
+            if (startGame)
+            {
+                StartServer();
+                StartGameBehindLicenceCheck();
+            }
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            EngineLoop.Run(120);
+            var item = ImageListSceneManager.Instance.gallery.page.GetComponentsInChildren<UI_PageItem>(true).First(i => i.name == key);
+            EventSystem.Click(item.buttonBase.gameObject);
+            Assert.True(RunUntilScene(Host.Scenes.Coloring));
+            var scene = Object.FindObjectOfType<DoodleSceneManager>();
+            Assert.True(EngineLoop.RunUntil(() => scene.isColorBarReady, 600));
+            return scene;
+        }
+
+        protected static ColorIcon[] Icons(DoodleSceneManager scene) => scene.Bar.GetComponentsInChildren<ColorIcon>();
+
+        protected static PartController Part(DoodleSceneManager scene, string name) => scene.SvgTexture.listParts.Single(p => p.gameObject.name == name);
+
+        protected static bool Open(PartController part) => part.polygonCol.enabled && part.mosaic.gameObject.activeSelf;
+
+        /// <summary>A finger on the screen where the area is, lifted without moving.</summary>
+        protected static void TapArea(PartController part)
+        {
+            Vector2 at = Camera.main.WorldToScreenPoint(part.gameObject.transform.position);
+            Touch(TouchPhase.Began, at);
+            Touch(TouchPhase.Ended, at);
+            Input.SetTouches();
+            EngineLoop.Run(60);
+        }
+
+        static void Touch(TouchPhase phase, params Vector2[] fingers)
+        {
+            Input.SetTouches(fingers.Select((f, i) => new Touch { fingerId = i, position = f, phase = phase }).ToArray());
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void OpeningAPictureShowsItsColoursAndOpensOnlyTheChosenOnesAreas()
+        {
+            var scene = OpenPicture("201");
+            Assert.True(EngineLoop.RunUntil(() => Loading.GetInstance() == null, 120));
+            var icons = Icons(scene);
+            Assert.Equal(new[] { 1, 2, 3 }, icons.Select(i => i.ShowId));
+            Assert.All(scene.SvgTexture.listParts, p => Assert.Equal(p.subTextureMsg.ShowNum == 1, Open(p)));
+
+            EventSystem.Click(icons[1].btn.gameObject);
+            EngineLoop.Run(30);
+            Assert.All(scene.SvgTexture.listParts, p => Assert.Equal(p.subTextureMsg.ShowNum == 2, Open(p)));
+        }
+
+        [Fact]
+        public void ATapColoursAnOpenAreaAndPanAndPinchMoveThePicture()
+        {
+            var scene = OpenPicture("201");
+            var open = scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 1);
+            var closed = scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 2);
+            TapArea(closed);
+            Assert.Equal(-1, closed.subTextureMsg.FinishIndex);
+
+            TapArea(open);
+            Assert.False(open.gameObject.activeSelf);
+            Assert.Equal(0, open.subTextureMsg.FinishIndex);
+            Assert.True(scene.DidColor);
+            Assert.True(Icons(scene)[0].GetCompress() > 0);
+
+            var picture = scene.SvgTexture.transform;
+            var before = picture.position;
+            Touch(TouchPhase.Began, new Vector2(500, 900));
+            Touch(TouchPhase.Moved, new Vector2(560, 900));
+            Touch(TouchPhase.Ended, new Vector2(560, 900));
+            Assert.True(picture.position.x > before.x);
+
+            float scale = picture.localScale.x;
+            Touch(TouchPhase.Began, new Vector2(400, 900), new Vector2(600, 900));
+            Touch(TouchPhase.Moved, new Vector2(400, 900), new Vector2(600, 900));
+            Touch(TouchPhase.Moved, new Vector2(300, 900), new Vector2(700, 900));
+            Touch(TouchPhase.Ended, new Vector2(300, 900), new Vector2(700, 900));
+            Input.SetTouches();
+            EngineLoop.Run(60);
+            Assert.InRange(picture.localScale.x, scale * 1.5f, scene.TexRoot.canvasMaxScale);
+        }
+
+        [Fact]
+        public void HomeSavesTheWorkAndReopeningRestoresIt()
+        {
+            var scene = OpenPicture("201");
+            TapArea(scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 1));
+            EventSystem.Click(scene.transform.Find("btnHome").gameObject);
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+
+            Assert.Contains("\"FinishIndex\":0", File.ReadAllText(CanvasController.GetRuntimeJsonPath("201")));
+            Assert.True(File.Exists(CJQUtil.GetRuntimeSVGIconPath("201")));
+            Assert.Contains("201", File.ReadAllText(ParseJsonData.incompletePath));
+            Assert.True(EngineLoop.RunUntil(() => Server.Uploads.Count > 0, 300));
+
+            scene = OpenPicture("201", false);
+            Assert.Single(scene.SvgTexture.listParts, p => !p.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ColouringTheLastAreaFinishesThePicture()
+        {
+            var scene = OpenPicture("201");
+            while (Icons(scene).Length > 0)
+            {
+                foreach (var part in scene.SvgTexture.listParts.Where(Open).ToList())
+                    TapArea(part);
+                EngineLoop.Run(60);
+            }
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<UI_CompletePage>() != null, 600));
+            Assert.Contains("201", File.ReadAllText(ParseJsonData.completePath));
+            Assert.DoesNotContain("201", File.ReadAllText(ParseJsonData.incompletePath));
+            Assert.True(File.Exists(CJQUtil.GetRuntimeSVGIconPath("201")));
+        }
+    }
+}
