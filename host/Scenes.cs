@@ -104,6 +104,14 @@ namespace Host
         /// </summary>
         static void Prefabs()
         {
+            // My Art's detail pager: each page is a work's frame with its picture, the replay's place and the replay button.
+            var detail = ((GameObject)AssetBundleBrowser.AssetBundlePacker.ResourcesManager.LoadByRelativePath(ColorMyWorld.PageRequire.PageDic["DetailPaintShow"])).GetComponent<ColorMyWorld.DetailPaintShow>();
+            var work = detail.pageScrollRect.itemPrefab = detail.paintItem;
+            detail.scrollRect = detail.pageScrollRect.GetComponent<UnityEngine.UI.ScrollRect>();
+            EngineLoop.Placeholder("Picture", EngineLoop.Placeholder("Frame", work.transform).transform).AddComponent<UnityEngine.UI.RawImage>();
+            EngineLoop.Placeholder("Replay", work.transform);
+            EngineLoop.Placeholder("Play", work.transform).AddComponent<ColorMyWorld.ButtonBase>();
+
             foreach (var path in new[] { "ClaimCoinL", "ClaimCoinP" })
             {
                 var claim = Resources.Load<GameObject>(path).GetComponent<ClaimCoinScript>();

@@ -127,6 +127,60 @@ namespace Tests
             Assert.Contains("201", File.ReadAllText(ParseJsonData.completePath));
             Assert.DoesNotContain("201", File.ReadAllText(ParseJsonData.incompletePath));
             Assert.True(File.Exists(CJQUtil.GetRuntimeSVGIconPath("201")));
+
+            var page = Object.FindObjectOfType<UI_CompletePage>();
+            EngineLoop.Run(30);
+            Tap(page.btn_Save);
+            Assert.Single(Directory.GetFiles(StandIn.Phone.AlbumFolder));
+            Tap(page.btn_Share);
+            Assert.Contains(StandIn.Phone.Requests, r => r.Action == 8 && r.Param.Contains("/Temp/SharePhoto.png"));
+            Tap(page.btn_Play);
+            Assert.All(scene.SvgTexture.listParts, p => Assert.False(p.gameObject.activeSelf));
+            Assert.True(page.AnimPoint.GetComponentsInChildren<CanvasController>(true).Single().listParts.Any(p => p.gameObject.activeSelf));
+            Tap(page.btn_Go);
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+        }
+
+        protected static void Tap(Component button)
+        {
+            EventSystem.Click(button.gameObject);
+            EngineLoop.Run(30);
+        }
+
+        [Fact]
+        public void MyArtsDetailPagerReplaysSavesSharesDeletesAndRedrawsAWork()
+        {
+            ColouringTheLastAreaFinishesThePicture();
+            // An older finished work beside it.
+            File.Copy(CJQUtil.GetRuntimeSVGIconPath("201"), CJQUtil.GetRuntimeSVGIconPath("202"));
+            ParseJsonData.completeArtClass.completeArtDic["202"] = 1700000000;
+            SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(120);
+            var home = ImageListSceneManager.Instance;
+            Tap(home.myArt.toggleBase);
+            var myArt = home.myArt.page.GetComponent<UI_MyArtPage>();
+            Tap(myArt.doneButton);
+            Tap(myArt.donePageCS.paintItems[0].GetComponent<PaintItem>().buttonBase);
+            var detail = Object.FindObjectOfType<DetailPaintShow>();
+            EngineLoop.Run(60);
+
+            var work = detail.pageScrollRect.rect.content.GetChild(0);
+            Tap(work.GetChild(2));
+            Assert.True(work.GetChild(1).GetComponentsInChildren<CanvasController>(true).Single().listParts.Any(p => p.gameObject.activeSelf));
+            Tap(detail.btn_Save);
+            Assert.Equal(2, Directory.GetFiles(StandIn.Phone.AlbumFolder).Length);
+            Tap(detail.btn_Share);
+            Assert.Equal(2, StandIn.Phone.Requests.Count(r => r.Action == 8));
+
+            Tap(detail.btn_Delete);
+            EngineLoop.Run(60);
+            Assert.False(File.Exists(CJQUtil.GetRuntimeSVGIconPath("201")));
+            Assert.DoesNotContain("201", File.ReadAllText(ParseJsonData.completePath));
+
+            Tap(detail.btn_Redraw);
+            Assert.Equal("202", Loading.GetInstance().targetKey);
+            Assert.DoesNotContain("202", File.ReadAllText(ParseJsonData.completePath));
+            Assert.True(RunUntilScene(Host.Scenes.Coloring));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for what scenes and prefabs would have set up: a component added to a placeholder object gets its null
 // serialized reference fields filled with placeholder children named after the field, and blank art assets;
-// a field of one of the game's own component types is the nearest such component up the hierarchy, as a designer would link it.
+// a field of one of the game's own component types is the nearest such component up the hierarchy, as a designer would link it,
+// and a scene manager's is the live one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace UnityEngine
 
         internal static void Fill(Component c)
         {
-            if (depth > 4) return;
+            if (depth > 8) return;
             depth++;
             try { FillObject(c, c.GetType(), c.gameObject.transform); }
             finally { depth--; }
@@ -64,8 +65,13 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name);
             if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(Component).Assembly)
+            {
                 for (var up = owner; up != null; up = up.parent)
                     foreach (var c in up.gameObject.GetComponents(type)) return c;
+                // A scene's one manager (a class holding its own static Instance) is not made again: the live one, if any.
+                const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+                if (type.GetProperty("Instance", statics)?.PropertyType == type) return Object.FindObjectOfType(type);
+            }
             if (typeof(Component).IsAssignableFrom(type))
                 return type.IsAbstract ? (type.IsAssignableFrom(typeof(RectTransform)) ? Child(owner, name) : null) : Child(owner, name).gameObject.GetComponent(type);
             return Asset(type, name);

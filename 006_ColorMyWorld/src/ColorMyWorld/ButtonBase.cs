@@ -30,6 +30,7 @@ namespace ColorMyWorld
 
         private bool isEnabled = true;
         private bool isButton;
+        private bool pressEnabled;
         private Action<GameObject> onPointDownSelf;
         private Action<GameObject> onTouchAnimDoneSelf;
         private EffectTypes effectTypeSelf = EffectTypes.SCALE;
@@ -65,13 +66,15 @@ namespace ColorMyWorld
 
         public void OnPointerDown(PointerEventData eventData)
         {
+            // A press that began enabled ends in a click, even when its own press callback turns the button off.
+            pressEnabled = isEnabled;
             if (isEnabled && canTouch && onPointDownSelf != null)
                 onPointDownSelf(gameObject);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isButton && isEnabled)
+            if (isButton && pressEnabled)
                 Clicked();
         }
 
