@@ -264,7 +264,7 @@ public static class Texture2DIO
                     int count = 0;
                     int r = 0, g = 0, b = 0;
 
-                    if (j > 1 && opaque[j - 1])
+                    if (j > 0 && opaque[j - 1])
                     {
                         Color32 c = colors[j - 1];
                         r += c.r;
@@ -282,7 +282,7 @@ public static class Texture2DIO
                         count++;
                     }
 
-                    if (j > width && opaque[j - width])
+                    if (j >= width && opaque[j - width])
                     {
                         Color32 c = colors[j - width];
                         r += c.r;
@@ -291,7 +291,7 @@ public static class Texture2DIO
                         count++;
                     }
 
-                    if (j < size - width - 1 && opaque[j + width])
+                    if (j < size - width && opaque[j + width])
                     {
                         Color32 c = colors[j + width];
                         r += c.r;

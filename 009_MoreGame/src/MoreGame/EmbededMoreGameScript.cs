@@ -1,6 +1,7 @@
 using TORVILOR;
 using TORVILOR.MODULE;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace MoreGame
@@ -12,6 +13,7 @@ namespace MoreGame
     public class EmbededMoreGameScript : MonoBehaviour
     {
         private DisplayModel mGame;
+        private int mOpenedFrame = -1;
 
         void Start()
         {
@@ -19,11 +21,16 @@ namespace MoreGame
             var icon = GetComponentInChildren<RawImage>();
             if (mGame != null && icon != null)
                 icon.texture = mGame.icon;
-            EventTriggerListener.Get(gameObject).OnUp += (go, data) => Open();
+            EventTriggerListener.Get(gameObject).OnUp += (go, data) => Open(data);
         }
 
-        private void Open()
+        // The release reaches the listener itself and, when not dragged, again through DragScrollRect:
+        // a drag's release opens nothing and a tap opens once.
+        private void Open(PointerEventData data)
         {
+            if (data.dragging || mOpenedFrame == Time.frameCount)
+                return;
+            mOpenedFrame = Time.frameCount;
             if (mGame != null && !string.IsNullOrEmpty(mGame.link))
                 LBNative.Instance.OpenURL(mGame.link);
         }
