@@ -203,3 +203,43 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class SceneFlingTests : GameTest
+    {
+        [Fact]
+        public void AFlingCarriesTheScenePastItsEdgeAndItSpringsBackInside()
+        {
+            // A 3000-wide scene on the 1080-wide screen: the front layer's left edge is at 960, its springback target at 920.
+            var front = new GameObject("front");
+            front.AddComponent<BoxCollider2D>().size = new Vector2(3000, 100);
+            var root = new GameObject("scene");
+            root.SetActive(false);
+            var scroll = root.AddComponent<SceneScroll>();
+            scroll.SceneLayerList.Add(front);
+            root.SetActive(true);
+            scroll.ShowMapLeftPos();
+            EngineLoop.Run(1);
+
+            // The finger moves 100 left, then flicks 50 right as it lifts, as the input module reports it.
+            var touch = front.GetComponent<DeerUIEventListener>();
+            var data = new PointerEventData(null) { position = new Vector2(500, 300) };
+            touch.OnPointerDown(data);
+            data.delta = new Vector2(-100, 0);
+            data.position = new Vector2(400, 300);
+            touch.OnBeginDrag(data);
+            touch.OnDrag(data);
+            Assert.Equal(860f, front.transform.localPosition.x, 1);
+            data.delta = new Vector2(50, 0);
+            data.position = new Vector2(450, 300);
+            touch.OnPointerUp(data);
+            touch.OnEndDrag(data);
+
+            EngineLoop.Run(6);
+            Assert.True(front.transform.localPosition.x > 900);
+            EngineLoop.Run(120);
+            Assert.Equal(920f, front.transform.localPosition.x, 1);
+        }
+    }
+}
