@@ -46,7 +46,9 @@ namespace Tests
             StartGameBehindLicenceCheck();
             Assert.True(RunUntilScene(Host.Scenes.Home));
 
-            var downloads = requests.Where(r => r.Contains("/colormyworld/")).ToList();
+            // What the start fetched, before the home scene asks for its thumbnails.
+            List<string> downloads;
+            lock (requests) downloads = requests.Where(r => r.Contains("/colormyworld/")).ToList();
             Assert.Single(downloads);
             Assert.Contains("img_webp/201/", downloads[0]);
         }

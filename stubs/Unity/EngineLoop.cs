@@ -84,7 +84,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            // An OnDestroy may make a new object (a singleton asked for again): that goes too.
+            for (int pass = 0; pass < 5 && objects.Any(go => Object.Alive(go)); pass++)
+                foreach (var go in objects.ToArray()) if (Object.Alive(go) && go.transform.parent == null) DestroyNow(go);
             objects.Clear(); behaviours.Clear(); running.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear(); operations.Clear();
             while (posted.TryDequeue(out _)) { }
             scenes.Clear();
