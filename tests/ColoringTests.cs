@@ -168,7 +168,7 @@ namespace Tests
             Tap(work.GetChild(2));
             Assert.True(work.GetChild(1).GetComponentsInChildren<CanvasController>(true).Single().listParts.Any(p => p.gameObject.activeSelf));
             Tap(detail.btn_Save);
-            Assert.Equal(2, Directory.GetFiles(StandIn.Phone.AlbumFolder).Length);
+            Assert.Equal(2, StandIn.Phone.Requests.Count(r => r.Action == 17 && File.Exists(r.Param)));
             Tap(detail.btn_Share);
             Assert.Equal(2, StandIn.Phone.Requests.Count(r => r.Action == 8));
 
