@@ -45,6 +45,7 @@ namespace CommonUI
                 }
             }
             var go = UnityHelper.InstantiatePrefab(prefabPath);
+            go.transform.SetParent(parent.transform, false);
             var a = go.AddComponent<NativeAdUI>();
             return a;
         }

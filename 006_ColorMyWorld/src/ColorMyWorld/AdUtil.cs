@@ -1,9 +1,13 @@
+using CommonUI;
 using TORVILOR;
 using UnityEngine;
 
 namespace ColorMyWorld
 {
-    /// <summary>The game's ad calls, kept off once ads are removed (the same PlayerPrefs flag LBNative writes).</summary>
+    /// <summary>
+    /// The game's ad calls, kept off once ads are removed: by a purchase (the flag LBNative writes) or
+    /// by a redeem code or the debug page (the game's own "IsAdsRemoved").
+    /// </summary>
     public static class AdUtil
     {
         /// <summary>Set while a popup shows the small native ad in place of the big one.</summary>
@@ -11,7 +15,7 @@ namespace ColorMyWorld
 
         public static bool IsAdsRemoved()
         {
-            return LBNative.Instance.IsAdsRemoved();
+            return LBNative.Instance.IsAdsRemoved() || PlayerPrefs.GetInt("IsAdsRemoved", 0) == 1;
         }
 
         public enum AdsPosition
@@ -40,12 +44,24 @@ namespace ColorMyWorld
             LBNative.Instance.ShowInterstitial(ChartboostLocation.Startup);
         }
 
-        /// <summary>Asks the phone for the native feed ad, unless ads are removed.</summary>
+        /// <summary>
+        /// Shows the native ad the phone has pulled in the panel under the canvas (the small one while
+        /// s_isSmall is set), unless ads are removed; with none pulled yet, asks the phone for one.
+        /// </summary>
         public static void ShowNativeAds()
         {
             if (IsAdsRemoved())
                 return;
-            LBNative.Instance.ShowFeedList();
+            string info = LBNative.Instance.GetNativeAdInfo();
+            if (string.IsNullOrEmpty(info))
+            {
+                LBNative.Instance.TryGetNativeAdInfo();
+                return;
+            }
+            NativeAdUI panel = NativeAdUI.Instance ? NativeAdUI.Instance : NativeAdUI.Create(null, s_isSmall);
+            s_isSmall = false;
+            if (panel)
+                panel.ShowNativeAd(info, true);
         }
     }
 }

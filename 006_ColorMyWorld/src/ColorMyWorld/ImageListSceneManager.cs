@@ -627,7 +627,7 @@ namespace ColorMyWorld
         }
         private void NativeAd()
         {
-
+            AdUtil.ShowNativeAds();
         }
         void OnDestroy()
         {

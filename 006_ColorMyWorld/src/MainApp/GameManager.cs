@@ -8,7 +8,8 @@ namespace MainApp.Scripts.Common
     /// Starts the game behind the launch screen: the server's clock, the resource config and its
     /// tables, the daily tasks, the products, then the home scene's resources, reporting the
     /// download's progress through OnAssetBundleDownloadUpdate (done, total, what) before it calls
-    /// OnStartGameCallback.
+    /// OnStartGameCallback. The start sets the tables' language from the phone and tells the launch
+    /// objects (OnStartGame) that the game has started.
     /// </summary>
     public class GameManager : MonoSingleton<GameManager>
     {
@@ -22,6 +23,8 @@ namespace MainApp.Scripts.Common
         public void StartGame(string gameName)
         {
             GameName = gameName;
+            QuavaNor.WELVEVIA.LocalizeUtil.SetLanuage();
+            TORVILOR.LBNative.Instance.Broadcast("OnStartGame");
             MoreGame.PromoteManager.Instance.DoInit();
             var server = ServerManager.Instance;
             server.InitServer();
