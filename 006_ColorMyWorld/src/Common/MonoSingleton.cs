@@ -35,39 +35,14 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     }
 
     /// <summary>
-    /// Starts the hidden gesture: five taps in the screen's top-left corner within two seconds
+    /// Starts the hidden gesture (a RuntimeDebug command): five taps in the screen's top-left corner
     /// dispatch ColorMyWorld.Command.Init to this singleton's listeners.
     /// </summary>
     public void GetKing()
     {
-        if (!mWatching)
-        {
-            mWatching = true;
-            StartCoroutine(WatchKingGesture());
-        }
-    }
-
-    private bool mWatching;
-
-    private System.Collections.IEnumerator WatchKingGesture()
-    {
-        var taps = new System.Collections.Generic.List<float>();
-        while (true)
-        {
-            yield return null;
-            if (!Input.GetMouseButtonDown(0))
-                continue;
-            Vector3 p = Input.mousePosition;
-            if (p.x > Screen.width * 0.1f || p.y < Screen.height * 0.9f)
-                continue;
-            taps.Add(Time.realtimeSinceStartup);
-            taps.RemoveAll(t => Time.realtimeSinceStartup - t > 2f);
-            if (taps.Count >= 5)
-            {
-                taps.Clear();
-                UserMethodDispatcher.Dispatch(ColorMyWorld.Command.Init, null);
-            }
-        }
+        var topLeft = TORVILOR.RuntimeDebug.CommandPosEnum.TopLeft;
+        TORVILOR.RuntimeDebug.CreateRuntimeCommand(typeof(T).Name, new[] { topLeft, topLeft, topLeft, topLeft, topLeft },
+            isEnabled => UserMethodDispatcher.Dispatch(ColorMyWorld.Command.Init, isEnabled));
     }
 
     protected virtual void Awake()
