@@ -47,8 +47,10 @@ namespace Tests
             Assert.False(LockManager.IsItemLock("202"));
             Tap(page.unlockDaily);
             Assert.All(ParseJsonData.dailyData.artistKeyList, key => Assert.False(LockManager.IsItemLock(key)));
+            Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Lock"));
             Tap(page.removeAds);
             Assert.True(AdUtil.IsAdsRemoved());
+            Assert.Empty(GameObject.FindGameObjectsWithTag("Lock"));
             Tap(page.clear);
             Assert.False(AdUtil.IsAdsRemoved());
             Assert.True(LockManager.IsItemLock("202"));
@@ -60,6 +62,45 @@ namespace Tests
 
             Tap(page.closeBtn);
             Assert.Null(Object.FindObjectOfType<CommandPage>());
+        }
+    }
+
+    /// <summary>Step 10: the phone's back key, through the persistent key handler Launch creates.</summary>
+    public class BackKeyTests : GameTest
+    {
+        static void Back()
+        {
+            Input.PressKey(KeyCode.Escape);
+            EngineLoop.Run(90);
+        }
+
+        [Fact]
+        public void TheBackKeyClosesTheTopPageThenTheNextThenLeavesTheGame()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            EngineLoop.Run(120);
+            new GameObject("keyBoard").AddComponent<KeyBoardEventsHandler>(); // as Launch.Start makes it
+
+            var item = ImageListSceneManager.Instance.gallery.page.GetComponentsInChildren<UI_PageItem>(true).First(i => i.name == "201");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            EventSystem.Click(item.buttonBase.gameObject);
+            EngineLoop.Run(30);
+            var first = UI_NoNet.m_Instance;
+            EventSystem.Click(item.buttonBase.gameObject);
+            EngineLoop.Run(30);
+            var second = UI_NoNet.m_Instance;
+            Assert.NotSame(first, second);
+
+            Back();
+            Assert.True(second == null);
+            Assert.True(first != null);
+            Back();
+            Assert.True(first == null);
+            Assert.False(EngineLoop.QuitRequested);
+            Back();
+            Assert.True(EngineLoop.QuitRequested);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace UnityEngine
             scenes.Clear();
             deferredAwake = null;
             Time.Reset();
-            QuitRequested = false; quitHandled = false;
+            QuitRequested = false; quitHandled = false; initializersRun = afterRun = false;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Resources.ClearCache();
             Input.Reset();
