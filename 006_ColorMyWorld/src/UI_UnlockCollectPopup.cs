@@ -72,7 +72,7 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         {
             string tempC = string.Empty;
             var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            RenveVanHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
             Close();
         });
         goPaintBtn.InitButton(delegate (GameObject obj)
@@ -82,7 +82,7 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         {
             string tempC = string.Empty;
             var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            RenveVanHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
             if (LBNative.Instance.IsNetworkAvailable())
             {
                 LockManager.featureKey = 3;
@@ -137,13 +137,13 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
             icon.gameObject.SetActive(true);
             string tempC = string.Empty;
             var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            RenveVanHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
         }
         else
         {
             string tempC = string.Empty;
             var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            RenveVanHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
             BornItem(itemRow, itemCol, itemWidth, itemHeight);
 
             var mask = transform.Find("Mask").gameObject;

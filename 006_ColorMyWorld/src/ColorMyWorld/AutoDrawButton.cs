@@ -80,7 +80,7 @@ namespace ColorMyWorld
                     this.manager.TexRoot.UseAutoDraw();
                     UseNum();
                     ParseJsonData.artistCorrespondThemeDic.TryGetValue(manager.RKey,out string theme);
-                    RenveVanHelper.Track("useHint", manager.RKey,theme,manager.SvgTexture.MTextureMsg.GetProcess() , 2);
+                    MagicTavernHelper.Track("useHint", manager.RKey,theme,manager.SvgTexture.MTextureMsg.GetProcess() , 2);
 
 
                 }

@@ -75,7 +75,7 @@ namespace ColorMyWorld
 
                     UseNum();
                     ParseJsonData.artistCorrespondThemeDic.TryGetValue(manager.RKey,out string theme);
-                    RenveVanHelper.Track("useHint", manager.RKey,theme, manager.SvgTexture.MTextureMsg.GetProcess(), 3);
+                    MagicTavernHelper.Track("useHint", manager.RKey,theme, manager.SvgTexture.MTextureMsg.GetProcess(), 3);
                 }
                 else
                 {

@@ -160,7 +160,7 @@ namespace ColorMyWorld
                 info.DoTask();
                 if (info.IsComplete())
                 {
-                    RenveVanHelper.Track("dailyTask", 1, info.id);
+                    MagicTavernHelper.Track("dailyTask", 1, info.id);
                     Debug.Log(string.Format("[TaskManager]  完成任务   {0}", type));
                 }
             }

@@ -47,7 +47,7 @@ namespace ColorMyWorld
                     {
                         UseNum();
                         ParseJsonData.artistCorrespondThemeDic.TryGetValue(manager.RKey, out string theme);
-                        RenveVanHelper.Track("useHint", manager.RKey,theme,manager.SvgTexture.MTextureMsg.GetProcess(), 1);
+                        MagicTavernHelper.Track("useHint", manager.RKey,theme,manager.SvgTexture.MTextureMsg.GetProcess(), 1);
                     }
                 }
                 else

@@ -187,25 +187,25 @@ namespace ColorMyWorld
             purchaseBtnText.SetText("TipStore:discount");
             gallery.toggleBase.InitButton(null, (obj) =>
             {
-                RenveVanHelper.Track("clickButton", 1);
+                MagicTavernHelper.Track("clickButton", 1);
                 PageChange(Features.gallery);
             }, ButtonBase.EffectTypes.NONE, "Common:button");
             find.toggleBase.InitButton(null, (obj) =>
             {
-                RenveVanHelper.Track("clickButton", 2);
+                MagicTavernHelper.Track("clickButton", 2);
                 PageChange(Features.find);
                 findPageCS.FreshCardItems();
             }, ButtonBase.EffectTypes.NONE, "Common:button");
             reward.toggleBase.InitButton(null, (obj) =>
             {
-                RenveVanHelper.Track("bonusPage", 0, 2, "", "");
-                RenveVanHelper.Track("clickButton", 7);
+                MagicTavernHelper.Track("bonusPage", 0, 2, "", "");
+                MagicTavernHelper.Track("clickButton", 7);
                 LocalStorage.GoCollectType = 2;
                 PageChange(Features.reward);
             }, ButtonBase.EffectTypes.NONE, "Common:button");
             myArt.toggleBase.InitButton(null, (obj) =>
             {
-                RenveVanHelper.Track("clickButton", 3);
+                MagicTavernHelper.Track("clickButton", 3);
                 PageChange(Features.myArt);
             }, ButtonBase.EffectTypes.NONE, "Common:button");
 
@@ -251,8 +251,8 @@ namespace ColorMyWorld
             }, ButtonBase.EffectTypes.SCALE, "Common:button");
             collectBtn.InitButton(null, (btn) =>
             {
-                RenveVanHelper.Track("bonusPage", 0, 1, "", "");
-                RenveVanHelper.Track("clickButton", 8);
+                MagicTavernHelper.Track("bonusPage", 0, 1, "", "");
+                MagicTavernHelper.Track("clickButton", 8);
                 LocalStorage.GoCollectType = 1;
                 PageChange(Features.reward);
             }, ButtonBase.EffectTypes.SCALE, "Common:button");
@@ -602,7 +602,7 @@ namespace ColorMyWorld
         }
         private void Update()
         {
-            RenveVanHelper.MainPageTimeCount += Time.deltaTime;
+            MagicTavernHelper.MainPageTimeCount += Time.deltaTime;
             BannerAd();
         }
 

@@ -251,7 +251,7 @@ namespace ColorMyWorld
         {
             if (adsStyle == 1) //<--banner
             {
-                RenveVanHelper.Track("banner",
+                MagicTavernHelper.Track("banner",
                     4,
                     "1",
                     "",
@@ -259,7 +259,7 @@ namespace ColorMyWorld
             }
             else if (adsStyle == 2) //<--AD_STYLE_INTERSTITIAL
             {
-                RenveVanHelper.Track("interstitial",
+                MagicTavernHelper.Track("interstitial",
                     4,
                     GetMTAdsSource(MTInterstitialSource),
                     "",
@@ -267,7 +267,7 @@ namespace ColorMyWorld
             }
             else if (adsStyle == 3) //<--AD_STYLE_REWARDED_VIDEO
             {
-                RenveVanHelper.Track("rewardedVideo",
+                MagicTavernHelper.Track("rewardedVideo",
                     4,
                     GetMTAdsSource(MTGetFreeAdsAdsSource),
                     "",
@@ -277,7 +277,7 @@ namespace ColorMyWorld
 
         private static void m_MT_OnInterstitialStartCallback()
         {
-            RenveVanHelper.Track("interstitial",
+            MagicTavernHelper.Track("interstitial",
                 1,
                 GetMTAdsSource(MTInterstitialSource),
                 "",
@@ -286,7 +286,7 @@ namespace ColorMyWorld
 
         private static void m_MT_OnInterstitialStopCallback()
         {
-            RenveVanHelper.Track("interstitial",
+            MagicTavernHelper.Track("interstitial",
                 2,
                 GetMTAdsSource(MTInterstitialSource),
                 "",
@@ -297,7 +297,7 @@ namespace ColorMyWorld
         {
             if (GetMTAdsNetState() == "NotReachable")
             {
-                RenveVanHelper.Track("interstitial",
+                MagicTavernHelper.Track("interstitial",
                 3,
                 GetMTAdsSource(MTInterstitialSource),
                 "NetworkNotReachable",
@@ -307,7 +307,7 @@ namespace ColorMyWorld
             {
                 if (LBNative.Instance.IsInterstitialReady())
                 {
-                    RenveVanHelper.Track("interstitial",
+                    MagicTavernHelper.Track("interstitial",
                 3,
                 GetMTAdsSource(MTInterstitialSource),
                 "NotReady",
@@ -315,7 +315,7 @@ namespace ColorMyWorld
                 }
                 else
                 {
-                    RenveVanHelper.Track("interstitial",
+                    MagicTavernHelper.Track("interstitial",
                 3,
                 GetMTAdsSource(MTInterstitialSource),
                 "Cooldown",
@@ -326,7 +326,7 @@ namespace ColorMyWorld
 
         private static void m_MT_OnGetFreeRewardVideoStartCallback( string getFreeLockKey, int rewarded)
         {
-            RenveVanHelper.Track("rewardedVideo",
+            MagicTavernHelper.Track("rewardedVideo",
                         1,
                         GetMTAdsSource(MTGetFreeAdsAdsSource),
                         "",
@@ -335,7 +335,7 @@ namespace ColorMyWorld
 
         private static void m_MT_OnGetFreeRewardVideoCallback(string getFreeLockKey, int rewarded)
         {
-            RenveVanHelper.Track("rewardedVideo",
+            MagicTavernHelper.Track("rewardedVideo",
                         2,
                         GetMTAdsSource(MTGetFreeAdsAdsSource),
                         "",
@@ -346,7 +346,7 @@ namespace ColorMyWorld
         {
             if (!LBNative.Instance.IsGetFreeUnlocked(getFreeLockKey))
             {
-                RenveVanHelper.Track("rewardedVideo",
+                MagicTavernHelper.Track("rewardedVideo",
                         3,
                         GetMTAdsSource(MTGetFreeAdsAdsSource),
                         "UserCancel",

@@ -47,7 +47,7 @@ namespace ColorMyWorld
                 }
                 else if (levelType == 7)
                 {
-                    RenveVanHelper.Track("clickButton", 5);
+                    MagicTavernHelper.Track("clickButton", 5);
                     UIBase<DetailPaintShow>.Create(PageRequire.PageDic["DetailPaintShow"], paintAreaShow.imageListSceneManager.screenCenter, page =>
                     {
                         page.paintAreaShow = paintAreaShow;

@@ -38,7 +38,7 @@ namespace ColorMyWorld
                     LBNative.Instance.SetInAppPurchased(callbackValue, true);
                     
                     ProductInfo iap = ServerManager.Instance.GetProductInfoByCode(iapId);
-                    RenveVanHelper.Track("iap",
+                    MagicTavernHelper.Track("iap",
                                 2,
                                 "",
                                 LockManager.GetMTAdsSource(LockManager.MTIAPSource),

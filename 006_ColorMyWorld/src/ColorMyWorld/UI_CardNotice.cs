@@ -12,18 +12,18 @@ namespace ColorMyWorld
         public ImageListSceneManager imageListSceneManager;
         void Start()
         {
-            RenveVanHelper.Track("flipCard", 0, "", "");
+            MagicTavernHelper.Track("flipCard", 0, "", "");
             goText.SetText("Card:goView");
             closeText.SetText("Piece:later");
             closeBtn.InitButton(null, (obj) => 
             {
-                RenveVanHelper.Track("flipCard", 2, "", "");
+                MagicTavernHelper.Track("flipCard", 2, "", "");
                 Close(); 
             }, 
                 ButtonBase.EffectTypes.SCALE);
             goBtn.InitButton(null, (obj) => 
             { 
-                RenveVanHelper.Track("flipCard", 1, "", "");
+                MagicTavernHelper.Track("flipCard", 1, "", "");
                 gameObject.SetActive(false);
                 Close();
                 UIBase<UI_CardPage>.Create(PageRequire.PageDic["UI_CardPage"], imageListSceneManager.screenCenter.transform, uiCardPage =>

@@ -165,7 +165,7 @@ namespace ColorMyWorld
             }, (obj) =>
                 {
                     bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistData.key, out string themeName);
-                    RenveVanHelper.Track("bonusPage", 6,LocalStorage.GoCollectType, _artistData.key, hasTheme ? themeName : "");
+                    MagicTavernHelper.Track("bonusPage", 6,LocalStorage.GoCollectType, _artistData.key, hasTheme ? themeName : "");
                     _levelType = 8;
                     OnClickAnimDown();
                 }, ButtonBase.EffectTypes.SCALE);
@@ -176,7 +176,7 @@ namespace ColorMyWorld
                 }, (o) =>
                 {
                     bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistData.key, out string themeName);
-                    RenveVanHelper.Track("bonusPage", 5,LocalStorage.GoCollectType, _artistData.key, hasTheme ? themeName : "");
+                    MagicTavernHelper.Track("bonusPage", 5,LocalStorage.GoCollectType, _artistData.key, hasTheme ? themeName : "");
                     _levelType = 9;
                     OnClickAnimDown();
                 },ButtonBase.EffectTypes.SCALE);

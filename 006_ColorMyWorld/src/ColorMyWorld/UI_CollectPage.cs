@@ -64,7 +64,7 @@ namespace ColorMyWorld
 			}
 			this.dailyCardBtn.InitButton(null, delegate(GameObject obj)
 			{
-				RenveVanHelper.Track("flipCard", new object[]
+				MagicTavernHelper.Track("flipCard", new object[]
 				{
 					3,
 					"",

@@ -31,7 +31,7 @@ namespace ColorMyWorld
 			this.SetItem(unlockNum, num, num2, num3, num4);
 			string text = string.Empty;
 			bool flag = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this._artistClass.key, out text);
-			RenveVanHelper.Track("bonusPage", new object[]
+			MagicTavernHelper.Track("bonusPage", new object[]
 			{
 				1,
 				(LockManager.featureKey == 3) ? "2" : "",

@@ -82,7 +82,7 @@ namespace ColorMyWorld
 
             purchaseButton.InitButton(null, go =>
             {
-                RenveVanHelper.Track("iap", 1, "", LockManager.GetMTAdsSource("MTIAPSource"), (productInfo == null ? "" : productInfo.product_name));
+                MagicTavernHelper.Track("iap", 1, "", LockManager.GetMTAdsSource("MTIAPSource"), (productInfo == null ? "" : productInfo.product_name));
                 if (TORVILOR.LBNative.Instance.IsNetworkAvailable())
                 {
                     PlayerPrefs.SetInt("BulbReward",storeData.tipsNum);
@@ -93,8 +93,8 @@ namespace ColorMyWorld
                             ServerManager.Instance.GetProducts(() =>
                             {
                                 ProductInfo product = ServerManager.Instance.GetProductInfoByCode(callbackValue);
-                                RenveVanHelper.Track("iap", 2, "", LockManager.GetMTAdsSource("MTIAPSource"), (product == null ? "" : product.product_name));
-                                RenveVanHelper.TrackPayEvent(Convert.ToSingle(product.price / 100f).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, product.product_name);
+                                MagicTavernHelper.Track("iap", 2, "", LockManager.GetMTAdsSource("MTIAPSource"), (product == null ? "" : product.product_name));
+                                MagicTavernHelper.TrackPayEvent(Convert.ToSingle(product.price / 100f).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, product.product_name);
                             });
                             LocalStorage.ChangeToolNum(ePropsType.Find, PlayerPrefs.GetInt("BulbReward",0));
                             PlayerPrefs.SetInt("BulbReward",0);

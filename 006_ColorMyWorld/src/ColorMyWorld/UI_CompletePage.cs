@@ -52,7 +52,7 @@ namespace ColorMyWorld
 			{
 				string artistThemeData = "";
 				bool flag = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this.iconKey, out artistThemeData);
-				RenveVanHelper.Track("resultPage", new object[]
+				MagicTavernHelper.Track("resultPage", new object[]
 				{
 					0,
 					this.iconKey,
@@ -112,7 +112,7 @@ namespace ColorMyWorld
 				yield return null;
 				this.btn_Save.InitButton(null, delegate(GameObject obj)
 				{
-					RenveVanHelper.Track("resultPage", new object[]
+					MagicTavernHelper.Track("resultPage", new object[]
 					{
 						2,
 						this.iconKey,
@@ -122,7 +122,7 @@ namespace ColorMyWorld
 				}, ButtonBase.EffectTypes.SCALE);
 				this.btn_Share.InitButton(null, delegate(GameObject obj)
 				{
-					RenveVanHelper.Track("resultPage", new object[]
+					MagicTavernHelper.Track("resultPage", new object[]
 					{
 						3,
 						this.iconKey,
@@ -137,7 +137,7 @@ namespace ColorMyWorld
 				}, ButtonBase.EffectTypes.SCALE);
 				this.btn_Redraw.InitButton(null, delegate(GameObject obj)
 				{
-					RenveVanHelper.Track("resultPage", new object[]
+					MagicTavernHelper.Track("resultPage", new object[]
 					{
 						1,
 						this.iconKey,
@@ -163,7 +163,7 @@ namespace ColorMyWorld
 					this.btn_Go.ButtonState(false);
 				}, delegate(GameObject obj)
 				{
-					RenveVanHelper.Track("resultPage", new object[]
+					MagicTavernHelper.Track("resultPage", new object[]
 					{
 						4,
 						this.iconKey,

@@ -146,7 +146,7 @@ namespace ColorMyWorld
 
         void GetReward()
         {
-            RenveVanHelper.Track("dailyTask", 2, taskInfo.id);
+            MagicTavernHelper.Track("dailyTask", 2, taskInfo.id);
             ImageListSceneManager manager = ImageListSceneManager.Instance;
 
             UIBase<UI_RewardPage>.Create(PageRequire.PageDic["UI_RewardPage"], manager.displayArea,

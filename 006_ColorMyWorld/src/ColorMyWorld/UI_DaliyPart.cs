@@ -306,7 +306,7 @@ namespace ColorMyWorld
                     },
                     (obj) =>
                     {
-                        RenveVanHelper.Track("dailyPicture", 1, dailyPicture[todayGet], isGet ? artistThemeData : "");
+                        MagicTavernHelper.Track("dailyPicture", 1, dailyPicture[todayGet], isGet ? artistThemeData : "");
                         LockManager.SetItemGetted(dailyPicture[todayGet], "dailygetted");
                         lockAnim.AnimationState.Start +=
                              (TrackEntry entry) =>
@@ -390,7 +390,7 @@ namespace ColorMyWorld
                   if (todayGet < dailyPicture.Count && dailyPicture[todayGet] != null)
                   {
                       bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string artistThemeData);
-                      RenveVanHelper.Track("dailyPicture", 2, dailyPicture[todayGet], isGet ? artistThemeData : "");
+                      MagicTavernHelper.Track("dailyPicture", 2, dailyPicture[todayGet], isGet ? artistThemeData : "");
                   }
                   uiDetailDailyPage = UI_DetailDailyPage.Create(PageRequire.PageDic["UI_DetailDailyPage"], imageListSceneManager.screenCenter,
                       (page) =>

@@ -317,7 +317,7 @@ namespace ColorMyWorld
                         lockBtnBase.ButtonState(false);
                     }, (obj) =>
                     {
-                        RenveVanHelper.Track("dailyPicture", new object[]
+                        MagicTavernHelper.Track("dailyPicture", new object[]
                         {
                             1,
                             dailyPicture[todayGet],

@@ -68,7 +68,7 @@ public class UI_FragLock : UIBase<UI_FragLock>
                 {
                     string themeKey = string.Empty;
                     bool isTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(artistClass.key, out themeKey);
-                    RenveVanHelper.Track("bonusPage", 0, 3, artistClass.key, isTheme ? themeKey : "");
+                    MagicTavernHelper.Track("bonusPage", 0, 3, artistClass.key, isTheme ? themeKey : "");
 
                     LocalStorage.GoCollectType = 3;
                     if(lockCallBack != null)

@@ -179,7 +179,7 @@ namespace ColorMyWorld {
             string contactUrl = _cGameSetting.EMAIL_FEEDBACK + LBNative.Instance.GetThisAppVerName();
 
             setting.InitButton(null, (GameObject obj) => {
-                RenveVanHelper.Track("clickButton", 4);
+                MagicTavernHelper.Track("clickButton", 4);
                 GameSettingPanelScript script = GameSettingManager.Show(
                 isLandscape,
                 privacyUrl,
@@ -204,7 +204,7 @@ namespace ColorMyWorld {
             });
 
             noticeButton.InitButton(null, (GameObject obj) => {
-                RenveVanHelper.Track("clickButton", 6);
+                MagicTavernHelper.Track("clickButton", 6);
                 imageListSceneManager.PageChange(ImageListSceneManager.Features.gallery);
             });
         }

@@ -81,7 +81,7 @@ namespace ColorMyWorld
 						else {
 							MonoSingleton<ServerManager>.Instance.GetProducts(delegate () {
 								ProductInfo productInfoByCode = MonoSingleton<ServerManager>.Instance.GetProductInfoByCode(this.subThemeProductID);
-								RenveVanHelper.Track("iap", new object[]
+								MagicTavernHelper.Track("iap", new object[]
 								{
 									1,
 									"",
@@ -96,14 +96,14 @@ namespace ColorMyWorld
 											LBNative.Instance.SetInAppPurchased(callbackValue, true);
 											MonoSingleton<ServerManager>.Instance.GetProducts(delegate () {
 												ProductInfo productInfoByCode2 = MonoSingleton<ServerManager>.Instance.GetProductInfoByCode(callbackValue);
-												RenveVanHelper.Track("iap", new object[]
+												MagicTavernHelper.Track("iap", new object[]
 												{
 													2,
 													"",
 													LockManager.GetMTAdsSource("MTIAPSource"),
 													(productInfoByCode2 != null) ? productInfoByCode2.product_name : ""
 												});
-												RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfoByCode2.price / 100).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, productInfoByCode2.product_name);
+												MagicTavernHelper.TrackPayEvent(Convert.ToSingle(productInfoByCode2.price / 100).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, productInfoByCode2.product_name);
 											});
 											UI_PurchasePage componentInChild = UnityEngine.Object.FindObjectOfType<UI_PurchasePage>();
 											if (componentInChild != null) {

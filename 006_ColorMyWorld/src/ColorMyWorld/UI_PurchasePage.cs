@@ -108,7 +108,7 @@ namespace ColorMyWorld
                         purchasePriceText.SetText("￥" + System.Convert.ToSingle(productInfo.price / 100f).ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
                         if (!PurchaseManager.IsPurchased(purchaseProductID))
                         {
-                            RenveVanHelper.Track("iap", new object[] { 0, "", LockManager.GetMTAdsSource("MTIAPSource"), productInfo.product_name == null ? "" : productInfo.product_name });
+                            MagicTavernHelper.Track("iap", new object[] { 0, "", LockManager.GetMTAdsSource("MTIAPSource"), productInfo.product_name == null ? "" : productInfo.product_name });
                         }
                     });
                     purchaseBtnText.SetText("PicBag:buy");
@@ -124,7 +124,7 @@ namespace ColorMyWorld
                     }
                     purchaseBtn.InitButton(null, (btn) =>
                     {
-                        RenveVanHelper.Track("iap", new object[] { 1, "", LockManager.GetMTAdsSource("MTIAPSource"), productInfo.product_name == null ? "" : productInfo.product_name });
+                        MagicTavernHelper.Track("iap", new object[] { 1, "", LockManager.GetMTAdsSource("MTIAPSource"), productInfo.product_name == null ? "" : productInfo.product_name });
                         if (TORVILOR.LBNative.Instance.IsNetworkAvailable())
                         {
                             PlayerPrefs.SetInt("BulbReward", purchaseTheme.bulbNum);//获得灵感
@@ -137,11 +137,11 @@ namespace ColorMyWorld
                                     MonoSingleton<DownloadModule.ServerManager>.Instance.GetProducts(() =>
                                     {
                                         DownloadModule.ProductInfo boughtInfo = MonoSingleton<DownloadModule.ServerManager>.Instance.GetProductInfoByCode(callbackValue);
-                                        RenveVanHelper.Track("iap", new object[] { 2, "", LockManager.GetMTAdsSource("MTIAPSource"), boughtInfo == null ? "" : boughtInfo.product_name });
-                                        RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfo.price / 100).ToString("F2", System.Globalization.CultureInfo.InvariantCulture), "CNY", callbackValue, productInfo.product_name);
+                                        MagicTavernHelper.Track("iap", new object[] { 2, "", LockManager.GetMTAdsSource("MTIAPSource"), boughtInfo == null ? "" : boughtInfo.product_name });
+                                        MagicTavernHelper.TrackPayEvent(Convert.ToSingle(productInfo.price / 100).ToString("F2", System.Globalization.CultureInfo.InvariantCulture), "CNY", callbackValue, productInfo.product_name);
                                     });
 
-                                    RenveVanHelper.Track("unlockPackage", new object[] { 0, ParseJsonData.purchaseKey });
+                                    MagicTavernHelper.Track("unlockPackage", new object[] { 0, ParseJsonData.purchaseKey });
                                     if (this == null) //不在当前页面
                                     {
                                         LocalStorage.ChangeToolNum(ePropsType.Find, PlayerPrefs.GetInt("BulbReward", 0));
@@ -175,14 +175,14 @@ namespace ColorMyWorld
                                     int times = PlayerPrefs.GetInt(purchaseProductID + "GetFree", 0);
                                     times += 1;
                                     PlayerPrefs.SetInt(purchaseProductID + "GetFree", times);
-                                    RenveVanHelper.Track("unlockPackage", new object[] { 1, purchaseThemeKey, PlayerPrefs.GetInt(purchaseProductID + "GetFree", 0) });
+                                    MagicTavernHelper.Track("unlockPackage", new object[] { 1, purchaseThemeKey, PlayerPrefs.GetInt(purchaseProductID + "GetFree", 0) });
                                     if (times >= purchaseTheme.videoNum)//次数达到
                                     {
                                         getFreePanel.SetActive(false);
                                         getFreeGettedText.gameObject.SetActive(true);
                                         getFreeBtn.InitButton(null, btn1 =>
                                         {
-                                            RenveVanHelper.Track("unlockPackage", new object[] { 2, purchaseThemeKey });
+                                            MagicTavernHelper.Track("unlockPackage", new object[] { 2, purchaseThemeKey });
                                             PlayerPrefs.SetInt(purchaseProductID, 1);
                                             TORVILOR.LBNative.Instance.SetInAppPurchased(purchaseProductID, true);
                                             RefreshLockState();
@@ -410,7 +410,7 @@ namespace ColorMyWorld
                         getFreeGettedText.gameObject.SetActive(true);
                         getFreeBtn.InitButton(null, btn2 =>
                         {
-                            RenveVanHelper.Track("unlockPackage", new object[] { 2, purchaseThemeKey });
+                            MagicTavernHelper.Track("unlockPackage", new object[] { 2, purchaseThemeKey });
                             PlayerPrefs.SetInt(purchaseProductID, 1);
                             TORVILOR.LBNative.Instance.SetInAppPurchased(purchaseProductID, true);
                             RefreshLockState();

@@ -46,7 +46,7 @@ namespace ColorMyWorld
             float sizeY = 0;
             ServerManager.Instance.GetProducts(() =>
             {
-                RenveVanHelper.Track("iap",0, "", LockManager.GetMTAdsSource("MTIAPSource"));
+                MagicTavernHelper.Track("iap",0, "", LockManager.GetMTAdsSource("MTIAPSource"));
                 for (int i = 0; i < storeList.Count; i++)
                 {
                     var pos = Vector2.zero;

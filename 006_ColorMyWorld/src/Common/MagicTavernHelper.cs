@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The game's wrapper over its event analytics service: Init names the app, events tracked before
 /// Init wait in a queue and go out in order once it runs. ColorPageTimeCount is the seconds
-/// since the last "colorStart" event.
+/// since the last "colorStart" event, MainPageTimeCount the seconds spent on the home page.
 /// </summary>
 public static class MagicTavernHelper
 {
@@ -19,6 +19,8 @@ public static class MagicTavernHelper
         set { s_colorStartTime = Time.realtimeSinceStartup - value; }
     }
 
+    public static float MainPageTimeCount { get; set; }
+
     public static void Init(string appId, string appKey)
     {
         s_appId = appId;
@@ -31,6 +33,12 @@ public static class MagicTavernHelper
     public static void TriggerAppStartEvent()
     {
         Track("appStart");
+    }
+
+    /// <summary>Reports a payment: amount in currency for the product.</summary>
+    public static void TrackPayEvent(string amount, string currency, string productId, string productName)
+    {
+        Track("pay", amount, currency, productId, productName);
     }
 
     public static void Track(string eventName, params object[] values)

@@ -315,7 +315,7 @@ namespace DownloadModule
             string themeId = string.Empty;
             ParseJsonData.artistCorrespondThemeDic.TryGetValue(id.ToString(), out themeId);
 
-            RenveVanHelper.Track("downloadPicture", 0, id, themeId, 0);
+            MagicTavernHelper.Track("downloadPicture", 0, id, themeId, 0);
             print("StartDownLoadP001：" + id);
             List<DownloadInfo> downloadInfo = new List<DownloadInfo>();
             downloadInfo.Add(new DownloadInfo(eDownloadType.ImgType, id));
@@ -532,7 +532,7 @@ namespace DownloadModule
                             string themeId = string.Empty;
                             ParseJsonData.artistCorrespondThemeDic.TryGetValue(_downLoadInfo.id.ToString(), out themeId);
 
-                            RenveVanHelper.Track("downloadPicture", 2, _downLoadInfo.id, themeId, downloadTimer);
+                            MagicTavernHelper.Track("downloadPicture", 2, _downLoadInfo.id, themeId, downloadTimer);
                             Debug.Log("[DownloadManager] 网络 错误 下载失败");
                         }
                         downloadTimer = 0f;
@@ -655,7 +655,7 @@ namespace DownloadModule
                     string themeId = string.Empty;
                     ParseJsonData.artistCorrespondThemeDic.TryGetValue(downLoadInfo.id.ToString(), out themeId);
 
-                    RenveVanHelper.Track("downloadPicture", 1, downLoadInfo.id, themeId, downloadTimer);
+                    MagicTavernHelper.Track("downloadPicture", 1, downLoadInfo.id, themeId, downloadTimer);
                     downloadTimer = 0f;
                     isStartDaownload = false;
                     _resNode.imgInfo.Find(n => { return downLoadInfo.id.Equals(n.imgId); }).updateType_unity = (int)eUpdateMode.None;
