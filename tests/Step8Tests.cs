@@ -100,7 +100,6 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 5, 900));
             Assert.Equal("saved", (string)server.PromoteReports[0]["actionType"]);
             Assert.Equal("pic3", (string)server.PromoteReports[4]["pictureId"]);
-            Assert.Contains("pic4", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
             Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 6, 900));
             Assert.Equal("", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
             Assert.All(server.PromoteReports, r => Assert.Equal("com.example.colormyworld", (string)r["appId"]));

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static TORVILOR.BackKey.BackKeyController;
 
 namespace ColorMyWorld
 {
