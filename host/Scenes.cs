@@ -70,6 +70,9 @@ namespace Host
                 var canvas = EngineLoop.Placeholder("Canvas");
                 canvas.AddComponent<Canvas>();
                 canvas.AddComponent<ColorMyWorld.DoodleSceneManager>();
+                // The treasure box takes taps only once full.
+                var box = EngineLoop.Placeholder("btnReward", EngineLoop.Placeholder("drawReward", canvas.transform).transform);
+                box.AddComponent<UnityEngine.UI.Image>().raycastTarget = false;
             });
 
             EngineLoop.RegisterScene(MainAppLoading, () =>

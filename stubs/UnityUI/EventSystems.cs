@@ -1,3 +1,4 @@
+using System.Linq;
 /*
  * Stand-in for UnityEngine.EventSystems (Unity's UI event system): the handler interfaces, event data,
  * UIBehaviour and EventSystem. There is no raycasting: the host and tests feed pointer events straight
@@ -99,6 +100,9 @@ namespace UnityEngine.EventSystems
         static bool Reachable(GameObject target)
         {
             if (!target || !target.activeInHierarchy) return false;
+            // A finger passes through graphics that are no raycast target.
+            var graphics = target.GetComponents<UnityEngine.UI.Graphic>();
+            if (graphics.Length > 0 && graphics.All(g => !g.raycastTarget)) return false;
             for (var t = target.transform; t != null; t = t.parent)
             {
                 foreach (var group in t.GetComponents<CanvasGroup>())
