@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 4: the colouring scene p001_Coloring, opened from the home scene with a sample picture.</summary>
-    public class ColoringTests : GameTest
+    /// <summary>The colouring scene p001_Coloring, opened from the home scene with a sample picture.</summary>
+    public abstract class ColoringTest : GameTest
     {
         protected DoodleSceneManager OpenPicture(string key, bool startGame = true)
         {
@@ -44,12 +44,22 @@ namespace Tests
             EngineLoop.Run(60);
         }
 
-        static void Touch(TouchPhase phase, params Vector2[] fingers)
+        protected static void Tap(Component button)
+        {
+            EventSystem.Click(button.gameObject);
+            EngineLoop.Run(30);
+        }
+
+        protected static void Touch(TouchPhase phase, params Vector2[] fingers)
         {
             Input.SetTouches(fingers.Select((f, i) => new Touch { fingerId = i, position = f, phase = phase }).ToArray());
             EngineLoop.Step();
         }
+    }
 
+    /// <summary>Step 4: the colouring scene: open, colour, pan and pinch, save, finish.</summary>
+    public class ColoringTests : ColoringTest
+    {
         [Fact]
         public void OpeningAPictureShowsItsColoursAndOpensOnlyTheChosenOnesAreas()
         {
@@ -139,12 +149,6 @@ namespace Tests
             Assert.True(page.AnimPoint.GetComponentsInChildren<CanvasController>(true).Single().listParts.Any(p => p.gameObject.activeSelf));
             Tap(page.btn_Go);
             Assert.True(RunUntilScene(Host.Scenes.Home));
-        }
-
-        protected static void Tap(Component button)
-        {
-            EventSystem.Click(button.gameObject);
-            EngineLoop.Run(30);
         }
 
         [Fact]

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using ColorMyWorld;
+using Game.ColoringMyWorld.CSScripts.Common;
+using TORVILOR;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Steps 7 and 10 in the colouring scene: its banner, the debug page's colouring commands, the session's analytics.</summary>
+    public class ColoringSessionTests : ColoringTest
+    {
+        static bool BannerShownAgain()
+        {
+            LBNative.Instance.HideBanner();
+            EngineLoop.Run(2);
+            return LBNative.Instance.IsBannerReallyVisible();
+        }
+
+        static IDictionary<string, object> Event(string name) =>
+            StandIn.Analytics.Events.Last(e => e.Service == "MagicTavern" && e.EventName == name).Parameters;
+
+        [Fact]
+        public void TheColouringSceneShowsTheBannerOnAPhoneAboveThePictureAndNoneOnAPadOrOnceAdsAreRemoved()
+        {
+            var scene = OpenPicture("201");
+            Assert.True(BannerShownAgain());
+            Assert.Equal(120f, scene.DisplayArea.offsetMin.y);
+
+            Screen.height = 1440;
+            try { Assert.False(BannerShownAgain()); }
+            finally { Screen.height = 1920; }
+
+            PlayerPrefs.SetInt("IsAdsRemoved", 1);
+            Assert.False(BannerShownAgain());
+        }
+
+        [Fact]
+        public void TheDebugPagesColouringCommandsAutoplayAddFindsAndTuneThePicture()
+        {
+            var scene = OpenPicture("201");
+            for (int i = 0; i < 5; i++)
+            {
+                Input.SetMouse(new Vector3(10, Screen.height - 10), true);
+                EngineLoop.Run(1);
+                Input.SetMouse(new Vector3(10, Screen.height - 10), false);
+                EngineLoop.Run(1);
+            }
+            var page = Object.FindObjectOfType<CommandPage>();
+            Assert.Equal("Canvas", page.transform.parent.name);
+            Assert.False(page.p000.activeSelf);
+            Assert.True(page.p001.activeSelf);
+            Assert.Equal("1.5", page.canvasMaxScale.text);
+
+            int finds = LocalStorage.GetToolNum(ePropsType.Find);
+            EventSystem.Click(page.addFind.gameObject);
+            Assert.Equal(finds + 99, LocalStorage.GetToolNum(ePropsType.Find));
+            page.canvasMaxScale.onEndEdit.Invoke("3");
+            page.clickRadius.onEndEdit.Invoke("0.4");
+            Assert.Equal(3f, scene.TexRoot.canvasMaxScale);
+            Assert.Equal(0.4f, scene.TexRoot.clickRadius);
+
+            EventSystem.Click(page.autoPlay.gameObject);
+            Assert.Equal(100, scene.BtnAutoDraw.drawCount);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<UI_CompletePage>() != null, 60 * 60));
+            Assert.All(scene.SvgTexture.listParts, p => Assert.False(p.gameObject.activeSelf));
+            Assert.Equal(1, Event("colorEnd")["p4"]); // finished, not left
+        }
+
+        [Fact]
+        public void AColouringSessionsEventsReachTheAnalyticsLogWithTheirParameters()
+        {
+            float before = Time.realtimeSinceStartup;
+            var scene = OpenPicture("201");
+            float opened = Time.realtimeSinceStartup;
+            var downloads = StandIn.Analytics.Events.Where(e => e.EventName == "downloadPicture").Select(e => e.Parameters).ToList();
+            Assert.Equal(new object[] { 0, 1 }, downloads.Select(d => d["p0"]));
+            Assert.All(downloads, d => Assert.Equal(201, d["p1"]));
+            Assert.Equal(new object[] { "1", "201", "1041,3," }, Event("colorStart").Values);
+
+            TapArea(scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 1));
+            float left = Time.realtimeSinceStartup;
+            EventSystem.Click(scene.transform.Find("btnHome").gameObject);
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            var end = Event("colorEnd");
+            Assert.Equal(new object[] { "1", "201", "1041,3," }, end.Values.Take(3));
+            Assert.InRange((float)end["p3"], left - opened, Time.realtimeSinceStartup - before);
+            Assert.Equal(0, end["p4"]); // left, not finished
+            Assert.Equal(scene.SvgTexture.MTextureMsg.GetProcess(), end["p5"]);
+            Assert.True(Logged("[MagicTavern] colorEnd p0=1, p1=201"));
+        }
+    }
+}
