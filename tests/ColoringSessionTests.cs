@@ -91,5 +91,21 @@ namespace Tests
             Assert.Equal(scene.SvgTexture.MTextureMsg.GetProcess(), end["p5"]);
             Assert.True(Logged("[MagicTavern] colorEnd p0=1, p1=201"));
         }
+
+        [Fact]
+        public void APictureThatFailsToDownloadIsReportedAndLeavesTheHomeOpen()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            EngineLoop.Run(120);
+            Server.Stop();
+            var item = ImageListSceneManager.Instance.gallery.page.GetComponentsInChildren<UI_PageItem>(true).First(i => i.name == "201");
+            EventSystem.Click(item.buttonBase.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => StandIn.Analytics.Events.Any(e => e.EventName == "downloadPicture" && 2.Equals(e.Parameters["p0"])), 600));
+            EngineLoop.Run(60);
+            Assert.Null(Loading.GetInstance());
+            Assert.Equal(Host.Scenes.Home, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
     }
 }
