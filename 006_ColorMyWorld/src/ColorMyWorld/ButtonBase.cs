@@ -9,7 +9,8 @@ namespace ColorMyWorld
     /// <summary>
     /// The game's button: a press calls onPointDown at once; a click plays the button's sound,
     /// its click effect (a scale bounce, or none) and particle, and calls onTouchAnimDone when the
-    /// effect is done. A button that is off (ButtonState(false)) or in its effect takes no touch.
+    /// effect is done. A button that is off (ButtonState(false)) or in its effect takes no new touch;
+    /// a touch it took before it was turned off still clicks.
     /// A derived toggle sets itself up through InitParam and takes its clicks through its Toggle.
     /// </summary>
     public class ButtonBase : MonoBehaviour, IPointerDownHandler, IPointerClickHandler
@@ -30,6 +31,7 @@ namespace ColorMyWorld
 
         private bool isEnabled = true;
         private bool isButton;
+        private bool isPressed;
         private Action<GameObject> onPointDownSelf;
         private Action<GameObject> onTouchAnimDoneSelf;
         private EffectTypes effectTypeSelf = EffectTypes.SCALE;
@@ -65,14 +67,16 @@ namespace ColorMyWorld
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            if (isEnabled && canTouch && onPointDownSelf != null)
+            isPressed = isEnabled && canTouch;
+            if (isPressed && onPointDownSelf != null)
                 onPointDownSelf(gameObject);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isButton && isEnabled)
+            if (isButton && (isEnabled || isPressed))
                 Clicked();
+            isPressed = false;
         }
 
         private void Clicked()

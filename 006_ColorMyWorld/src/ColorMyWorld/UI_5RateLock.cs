@@ -43,6 +43,7 @@ namespace ColorMyWorld
                         UIBase<UI_5Rate>.Create(PageRequire.PageDic["UI_5Rate"], imageListSceneManager.uiCanvas.transform, ui5Rate =>
                         {
                             ui5Rate.picKey = picKey;
+                            ui5Rate.imageListSceneManager = imageListSceneManager;
                         });
                     });
                     sequence.AppendInterval(0.1f);
