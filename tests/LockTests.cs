@@ -104,6 +104,7 @@ namespace Tests
             PhoneAnswersPaid("cmw_theme_1101");
             EngineLoop.Run(90);
             Assert.True(PurchaseManager.IsPurchased("cmw_theme_1101"));
+            Assert.Contains(StandIn.Analytics.Events, e => e.EventName == "pay" && (string)e.Parameters["p0"] == "4.99");
             Assert.False(purchaseLock.gameObject.activeSelf);
             Assert.Equal(5, LocalStorage.GetToolNum(ePropsType.Find));
         }

@@ -103,7 +103,7 @@ namespace ColorMyWorld
 													LockManager.GetMTAdsSource("MTIAPSource"),
 													(productInfoByCode2 != null) ? productInfoByCode2.product_name : ""
 												});
-												RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfoByCode2.price / 100).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, productInfoByCode2.product_name);
+												RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfoByCode2.price / 100f).ToString("F2", CultureInfo.InvariantCulture), "CNY", callbackValue, productInfoByCode2.product_name);
 											});
 											UI_PurchasePage componentInChild = UnityEngine.Object.FindObjectOfType<UI_PurchasePage>();
 											if (componentInChild != null) {

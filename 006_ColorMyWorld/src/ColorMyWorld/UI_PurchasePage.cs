@@ -138,7 +138,7 @@ namespace ColorMyWorld
                                     {
                                         DownloadModule.ProductInfo boughtInfo = MonoSingleton<DownloadModule.ServerManager>.Instance.GetProductInfoByCode(callbackValue);
                                         RenveVanHelper.Track("iap", new object[] { 2, "", LockManager.GetMTAdsSource("MTIAPSource"), boughtInfo == null ? "" : boughtInfo.product_name });
-                                        RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfo.price / 100).ToString("F2", System.Globalization.CultureInfo.InvariantCulture), "CNY", callbackValue, productInfo.product_name);
+                                        RenveVanHelper.TrackPayEvent(Convert.ToSingle(productInfo.price / 100f).ToString("F2", System.Globalization.CultureInfo.InvariantCulture), "CNY", callbackValue, productInfo.product_name);
                                     });
 
                                     RenveVanHelper.Track("unlockPackage", new object[] { 0, ParseJsonData.purchaseKey });
