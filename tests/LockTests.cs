@@ -77,7 +77,9 @@ namespace Tests
             Assert.Equal("0/3", page.getFreePriceText.text.text);
 
             Tap(page.purchaseBtn);
+            Tap(LockOn<UI_PurchaseLock>(page.gameObject, "203").button); // the page's own picture buys at once
             EngineLoop.Run(60);
+            Assert.Equal(2, StandIn.Phone.Requests.Count(r => r.Action == 11 && r.Param == "cmw_theme_1101"));
             Assert.False(PurchaseManager.IsPurchased("cmw_theme_1101"));
             Assert.True(purchaseLock.gameObject.activeSelf);
 
