@@ -112,6 +112,17 @@ namespace Tests
         }
 
         [Fact]
+        public void APurchaseThePhoneRestoresAtStartLeavesThePackOpen()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            PhoneAnswersPaid("cmw_theme_1101"); // a purchase made before, that the phone hands in again with no one waiting
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            EngineLoop.Run(120);
+            Assert.Empty(ImageListSceneManager.Instance.gallery.page.GetComponentsInChildren<UI_PurchaseLock>(true));
+        }
+
+        [Fact]
         public void TheDailyStripsUnlockButtonOpensTodaysDailyLockOnly()
         {
             PlayerPrefs.SetInt("TodayGet", 0); // today's daily picture is the Boat (206)
