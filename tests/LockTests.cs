@@ -196,6 +196,7 @@ namespace Tests
             try
             {
                 var home = StartHome();
+                Assert.NotEmpty(home.gallery.page.GetComponentsInChildren<UI_Lock>(true));
                 Assert.Empty(home.GetComponentsInChildren<UI_5RateLock>(true));
                 Assert.Null(home.ratePoint.GetComponentInChildren<FiveStarRateScript>());
             }
