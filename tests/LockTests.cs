@@ -242,5 +242,18 @@ namespace Tests
             PhoneAnswersPaid("cmw_bulb_5");
             Assert.Equal(5, LocalStorage.GetToolNum(ePropsType.Find));
         }
+
+        [Fact]
+        public void AStoreItemWithNoProductGivesItsBulbsForAVideo()
+        {
+            PlayerPrefs.SetInt("LocalStorage_Piece_205", 3);
+            PlayerPrefs.SetInt("cmw_theme_1101", 1);
+            var home = StartHome();
+            ParseJsonData.tipStoreList[0].productID = ""; // the five hints are sold for a video only
+            Tap(home.tipStoreBtn);
+            var small = Object.FindObjectOfType<UI_StorePage>().GetComponentInChildren<UI_CommoditySmall>();
+            Tap(small.getFreeButton);
+            Assert.Equal(5, LocalStorage.GetToolNum(ePropsType.Find));
+        }
     }
 }
