@@ -189,6 +189,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHomesRateButtonHidesOnceRatedAndShowsTheReward()
+        {
+            GlobeSetupByte.Instance.Tem("FiveStarReward").value = "1|201";
+            try
+            {
+                var home = StartHome();
+                var rateButton = home.ratePoint.GetComponentInChildren<FiveStarRateScript>();
+                Tap(rateButton.rateButton);
+                Assert.Equal(1, PlayerPrefs.GetInt("IsFiveRate"));
+                Assert.False(rateButton.gameObject.activeSelf);
+                Assert.Equal("201", Object.FindObjectOfType<UI_5RateAnim>().picKey);
+            }
+            finally
+            {
+                GlobeSetupByte.Reload("Config/GlobeSetupByte");
+            }
+        }
+
+        [Fact]
         public void ThereIsNoRatingOnTheStoreChannels()
         {
             GlobeSetupByte.Instance.Tem("FiveStarReward").value = "1|201";
