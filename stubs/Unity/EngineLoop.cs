@@ -84,7 +84,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            // An OnDestroy may make a new object (a singleton read again): destroy those too, or they outlive the run.
+            for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
+                foreach (var go in objects.ToArray()) if (Object.Alive(go) && go.transform.parent == null) DestroyNow(go);
             objects.Clear(); behaviours.Clear(); running.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear(); operations.Clear();
             while (posted.TryDequeue(out _)) { }
             scenes.Clear();
