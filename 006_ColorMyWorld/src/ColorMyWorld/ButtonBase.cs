@@ -9,7 +9,8 @@ namespace ColorMyWorld
     /// <summary>
     /// The game's button: a press calls onPointDown at once; a click plays the button's sound,
     /// its click effect (a scale bounce, or none) and particle, and calls onTouchAnimDone when the
-    /// effect is done. A button that is off (ButtonState(false)) or in its effect takes no touch.
+    /// effect is done. A button that is off (ButtonState(false)) or in its effect takes no new touch;
+    /// a touch it took before it was turned off still clicks.
     /// A derived toggle sets itself up through InitParam and takes its clicks through its Toggle.
     /// </summary>
     public class ButtonBase : MonoBehaviour, IPointerDownHandler, IPointerClickHandler
