@@ -44,9 +44,9 @@ namespace Tests
             var requests = new List<string>();
             Server.Log = line => { lock (requests) requests.Add(line); };
             StartGameBehindLicenceCheck();
-            Assert.True(RunUntilScene(Host.Scenes.Home));
+            Assert.True(RunUntilScene(Host.Scenes.Loading));
 
-            // What the start fetched, before the home scene asks for its thumbnails.
+            // What the start fetched, before the home scene asks for its thumbnails and today's picture.
             List<string> downloads;
             lock (requests) downloads = requests.Where(r => r.Contains("/colormyworld/")).ToList();
             Assert.Single(downloads);

@@ -18,7 +18,8 @@ namespace Tests
         {
             StartServer();
             StartGameBehindLicenceCheck();
-            Assert.True(EngineLoop.RunUntil(() => PromoteManager.Instance.GetRandomIcon().link != null, 3000));
+            // Every icon the item may pick at random has come with its link.
+            Assert.True(EngineLoop.RunUntil(() => System.Linq.Enumerable.Range(0, 20).All(_ => PromoteManager.Instance.GetRandomIcon().link != null), 3000));
 
             var list = new GameObject("list");
             ((RectTransform)list.transform).sizeDelta = new Vector2(300, 200);
