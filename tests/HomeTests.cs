@@ -106,18 +106,29 @@ namespace Tests
             Assert.True(task.btnComplete.gameObject.activeSelf);
         }
 
-        [Fact]
-        public void MyArtListsTheSavedWorksWithTheMoreGameSlotAndOpensTheSettings()
+        /// <summary>My Art with five works in progress and one done, after the promotion server's answer.</summary>
+        UI_MyArtPage OpenMyArt(bool moreGames)
         {
             var drawing = string.Join(",", new[] { 201, 202, 204, 205, 206 }.Select(k => "\"" + k + "\":" + (1700000000 + k)));
             Directory.CreateDirectory(DataFolder + "/PatternConfigData");
             File.WriteAllText(DataFolder + "/PatternConfigData/Incomplete.json", "{\"incompleteArtDic\":{" + drawing + "}}");
             File.WriteAllText(DataFolder + "/PatternConfigData/Complete.json", "{\"completeArtDic\":{\"203\":1700000300}}");
-            var home = StartHome();
-            Assert.True(EngineLoop.RunUntil(() => PromoteUIManager.isMoreGameCanShow, 900));
-
+            StartServer().MoreGameEnabled = moreGames;
+            StartGameBehindLicenceCheck();
+            bool answered = false;
+            PromoteManager.Instance.OnMoreGameEntryDataFinished += _ => answered = true;
+            Assert.True(RunUntilScene(Host.Scenes.Home));
+            Assert.True(EngineLoop.RunUntil(() => answered, 900));
+            EngineLoop.Run(120);
+            var home = ImageListSceneManager.Instance;
             Tap(home.myArt.toggleBase);
-            var myArt = home.myArt.page.GetComponent<UI_MyArtPage>();
+            return home.myArt.page.GetComponent<UI_MyArtPage>();
+        }
+
+        [Fact]
+        public void MyArtListsTheSavedWorksWithTheMoreGameSlotAndOpensTheSettings()
+        {
+            var myArt = OpenMyArt(true);
             // MoreGameGap 3|7: a more-game slot after the fourth work.
             var items = myArt.drawingPageCS.paintItems;
             Assert.Equal(6, items.Count);
@@ -128,6 +139,14 @@ namespace Tests
 
             Tap(myArt.setting);
             Assert.NotNull(Object.FindObjectOfType<GameSettingPanelScript>());
+        }
+
+        [Fact]
+        public void MyArtHasNoMoreGameSlotWhenThePromotionServerTurnsItOff()
+        {
+            var items = OpenMyArt(false).drawingPageCS.paintItems;
+            Assert.Equal(5, items.Count);
+            Assert.DoesNotContain(items, i => i.name.StartsWith("MoreGameItem"));
         }
 
         [Fact]
