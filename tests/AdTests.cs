@@ -21,14 +21,6 @@ namespace Tests
 
         static int Sent(int action) => StandIn.Phone.Requests.Count(r => r.Action == action);
 
-        void StartHome()
-        {
-            StartServer();
-            StartGameBehindLicenceCheck();
-            Assert.True(RunUntilScene(Host.Scenes.Home));
-            EngineLoop.Run(120);
-        }
-
         void ReturnHome()
         {
             SceneManager.LoadScene(Host.Scenes.Home);

@@ -16,15 +16,6 @@ namespace Tests
     /// <summary>Step 3: the home scene p000_Start and its four tabs, from the data start.</summary>
     public class HomeTests : GameTest
     {
-        ImageListSceneManager StartHome()
-        {
-            StartServer();
-            StartGameBehindLicenceCheck();
-            Assert.True(RunUntilScene(Host.Scenes.Home));
-            EngineLoop.Run(120);
-            return ImageListSceneManager.Instance;
-        }
-
         static T[] Below<T>(GameObject page) where T : Component => page.GetComponentsInChildren<T>(true);
 
         static bool Loaded(RawImage icon, string picture) => icon.texture != null && icon.texture.name.Contains(picture) && icon.texture.width > 4;

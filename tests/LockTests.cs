@@ -11,15 +11,6 @@ namespace Tests
     /// <summary>Step 6: the picture locks on the home scene, the picture-pack page, the hint store and the rating.</summary>
     public class LockTests : GameTest
     {
-        ImageListSceneManager StartHome()
-        {
-            StartServer();
-            StartGameBehindLicenceCheck();
-            Assert.True(RunUntilScene(Host.Scenes.Home));
-            EngineLoop.Run(120);
-            return ImageListSceneManager.Instance;
-        }
-
         static T LockOn<T>(GameObject page, string picture) where T : Component =>
             page.GetComponentsInChildren<T>(true).First(l => l.transform.parent.name == picture);
 
