@@ -34,6 +34,9 @@ namespace Host
                 EngineLoop.Placeholder("sgEN", canvas.transform).SetActive(false);
                 canvas.AddComponent<Launch>();
                 canvas.AddComponent<LaunchSceneScript>();
+
+                // Kept across scenes: the interstitial when the player comes back to the game.
+                new GameObject("SubApplicationScene").AddComponent<ColorMyWorld.SubApplicationScene>();
             });
 
             EngineLoop.RegisterScene(Loading, () =>
@@ -91,9 +94,14 @@ namespace Host
         static partial void AdPrefabs();
         static partial void DebugPrefabs();
 
-        /// <summary>A home tab: its page with the page's script, shown and hidden through the page's CanvasGroup.</summary>
+        /// <summary>
+        /// A home tab: its toggle in the home's one toggle group, and its page with the page's script,
+        /// shown and hidden through the page's CanvasGroup.
+        /// </summary>
         static T Tab<T>(ColorMyWorld.ImageListSceneManager.FeatureComponent tab, Transform home, string name) where T : Component
         {
+            tab.toggleBase = EngineLoop.Placeholder(name + "Tab", home).AddComponent<ColorMyWorld.ToggleBase>();
+            tab.toggleBase.gameObject.AddComponent<UnityEngine.UI.Toggle>().group = home.GetComponent<UnityEngine.UI.ToggleGroup>(); // added on first use
             tab.page = EngineLoop.Placeholder(name, home);
             tab.canvasGroup = tab.page.AddComponent<CanvasGroup>();
             tab.OnPageShow = new UnityEngine.Events.UnityEvent();
@@ -114,6 +122,12 @@ namespace Host
             EngineLoop.Placeholder("Picture", EngineLoop.Placeholder("Frame", work.transform).transform).AddComponent<UnityEngine.UI.RawImage>();
             EngineLoop.Placeholder("Replay", work.transform);
             EngineLoop.Placeholder("Play", work.transform).AddComponent<ColorMyWorld.ButtonBase>();
+
+            // My Art's more-game slot: the promoted game's icon, its script, and the drag handed on to the list it is placed in.
+            var moreGame = (GameObject)AssetBundleBrowser.AssetBundlePacker.ResourcesManager.LoadByRelativePath(ColorMyWorld.PageRequire.PageDic["MoreGameItem"]);
+            EngineLoop.Placeholder("Icon", moreGame.transform).AddComponent<UnityEngine.UI.RawImage>();
+            moreGame.AddComponent<MoreGame.EmbededMoreGameScript>();
+            moreGame.AddComponent<DragScrollRect>().scrollRect = null;
 
             foreach (var path in new[] { "ClaimCoinL", "ClaimCoinP" })
             {

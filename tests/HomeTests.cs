@@ -67,9 +67,12 @@ namespace Tests
             Assert.Equal(ParseJsonData.artistDataList.Count, grid.Length);
             Assert.All(grid, item => Assert.True(Loaded(item.icon, "p" + item.name + "_icon")));
 
-            Tap(home.myArt.toggleBase);
-            Assert.Equal(0f, home.find.canvasGroup.alpha);
-            Assert.Equal(1f, home.myArt.canvasGroup.alpha);
+            // The tabs' toggles are in one group: one tap a tab.
+            Tap(home.gallery.toggleBase);
+            Assert.Equal(1f, home.gallery.canvasGroup.alpha);
+            Tap(home.find.toggleBase);
+            Assert.Equal(1f, home.find.canvasGroup.alpha);
+            Assert.Equal(0f, home.gallery.canvasGroup.alpha);
         }
 
         [Fact]
@@ -110,6 +113,9 @@ namespace Tests
             PromoteManager.Instance.OnMoreGameEntryDataFinished += _ => answered = true;
             Assert.True(RunUntilScene(Host.Scenes.Home));
             Assert.True(EngineLoop.RunUntil(() => answered, 900));
+            // Every icon the more-game slot may pick at random has been fetched (until then it shows a default one).
+            if (moreGames)
+                Assert.True(EngineLoop.RunUntil(() => Enumerable.Range(0, 20).All(_ => PromoteManager.Instance.GetRandomIcon().icon.width == 128), 900));
             EngineLoop.Run(120);
             var home = ImageListSceneManager.Instance;
             Tap(home.myArt.toggleBase);
@@ -125,11 +131,33 @@ namespace Tests
             Assert.Equal(6, items.Count);
             Assert.StartsWith("MoreGameItem", items[4].name);
 
+            // The slot shows a promoted game's icon; a drag scrolls the list and opens nothing, a tap opens the game once.
+            var slot = items[4];
+            Assert.Equal(128, slot.GetComponentInChildren<RawImage>().texture.width); // a served low icon, not blank art
+            var content = myArt.drawingPageCS.scrollRect_Paint.content;
+            content.sizeDelta = new Vector2(600, 1500); // as the list's content size fitter, not run by the stand-in, sizes it
+            var before = content.anchoredPosition;
+            EventSystem.Drag(slot, Vector2.zero, new Vector2(0, 200), 4);
+            Assert.NotEqual(before, content.anchoredPosition);
+            Assert.DoesNotContain(StandIn.Phone.Requests, r => r.Action == 1);
+            Tap(slot.transform);
+            Assert.StartsWith("market://details?id=com.example.", StandIn.Phone.Requests.Single(r => r.Action == 1).Param);
+
             Tap(myArt.doneButton);
             Assert.Single(myArt.donePageCS.paintItems);
 
+            // Settings: a typed redeem code is refused by the service; one it accepted with 0 removes the ads.
             Tap(myArt.setting);
-            Assert.NotNull(Object.FindObjectOfType<GameSettingPanelScript>());
+            var settings = Object.FindObjectOfType<GameSettingPanelScript>();
+            settings.redeemInput.text = "FREE-ADS";
+            Tap(settings.redeemBtn);
+            Assert.False(AdUtil.IsAdsRemoved());
+            var locks = GameObject.FindGameObjectsWithTag("Lock");
+            settings.onRedeemUsed(0);
+            Assert.True(AdUtil.IsAdsRemoved());
+            Assert.False(LBNative.Instance.IsBannerReallyVisible());
+            Assert.NotEmpty(locks);
+            Assert.All(locks, l => Assert.False(l.activeSelf));
         }
 
         [Fact]

@@ -42,6 +42,10 @@ namespace Tests
             Assert.True(LockManager.IsItemGetted("202", LockManager.ARTISTGETTED));
             Assert.False(adsLock.gameObject.activeSelf);
             Assert.Equal("202", Loading.GetInstance().targetKey);
+            // The video's start and reward reach the analytics through LockManager's handlers, with the lock as source.
+            foreach (var step in new[] { 1, 2 })
+                Assert.Contains(StandIn.Analytics.Events, e => e.EventName == "rewardedVideo" && (int)e.Parameters["p0"] == step
+                    && (int)e.Parameters["p1"] == (int)LockManager.MTGetFreeAdsAdsSourceEnum.UnlockArtist);
         }
 
         [Fact]

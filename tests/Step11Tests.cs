@@ -11,38 +11,6 @@ using Xunit;
 
 namespace Tests
 {
-    public class ScrollItemTests : GameTest
-    {
-        [Fact]
-        public void AMoreGameItemScrollsItsListWhenDraggedAndOpensItsGameWhenTapped()
-        {
-            StartServer();
-            StartGameBehindLicenceCheck();
-            // Every icon the item may pick at random has come with its link.
-            Assert.True(EngineLoop.RunUntil(() => System.Linq.Enumerable.Range(0, 20).All(_ => PromoteManager.Instance.GetRandomIcon().link != null), 3000));
-
-            var list = new GameObject("list");
-            ((RectTransform)list.transform).sizeDelta = new Vector2(300, 200);
-            var scroll = list.AddComponent<ScrollRect>();
-            var content = new GameObject("content");
-            content.transform.SetParent(list.transform);
-            scroll.content = (RectTransform)content.transform;
-            scroll.content.sizeDelta = new Vector2(1000, 200);
-            var item = new GameObject("item");
-            item.transform.SetParent(content.transform);
-            item.AddComponent<EmbededMoreGameScript>();
-            item.AddComponent<DragScrollRect>();
-            EngineLoop.Run(1);
-
-            EventSystem.Drag(item, Vector2.zero, new Vector2(-200, 0), 4);
-            Assert.Equal(-200f, scroll.content.anchoredPosition.x, 1);
-            Assert.DoesNotContain(StandIn.Phone.Requests, r => r.Action == 1);
-
-            EventSystem.Click(item);
-            Assert.StartsWith("market://details?id=com.example.", StandIn.Phone.Requests.Single(r => r.Action == 1).Param);
-        }
-    }
-
     public class HttpHelperTests : GameTest
     {
         [Fact]

@@ -4,7 +4,10 @@ using UnityEngine.UI;
 
 namespace TORVILOR
 {
-    /// <summary>Opens the game-settings panel over a canvas, its links and buttons wired to the given pages and callbacks.</summary>
+    /// <summary>
+    /// Opens the game-settings panel over a canvas, its links and buttons wired to the given pages and callbacks;
+    /// a redeem code the service accepts hands what it gives to onRedeemUsed.
+    /// </summary>
     public static class GameSettingManager
     {
         public static GameSettingPanelScript Show(bool isLandscape, string privacyUrl, string userTermsUrl, string forParentsUrl,
@@ -22,6 +25,13 @@ namespace TORVILOR
             Wire(script.rateUsBtn, () => LBNative.Instance.OpenURL(rateUrl));
             Wire(script.followBtn, () => LBNative.Instance.OpenURL(followUrl));
             Wire(script.contactBtn, () => LBNative.Instance.OpenURL(contactUrl));
+            script.onRedeemUsed = onRedeemUsed;
+            Wire(script.redeemBtn, () =>
+            {
+                int value;
+                if (RedeemCodeService.Use(script.redeemInput.text, out value) && script.onRedeemUsed != null)
+                    script.onRedeemUsed(value);
+            });
             return script;
         }
 
@@ -44,6 +54,10 @@ namespace TORVILOR
         public Button rateUsBtn;
         public Button followBtn;
         public Button contactBtn;
+        public InputField redeemInput;
+        public Button redeemBtn;
+        /// <summary>Gets what a used redeem code gives (0: the ads removed).</summary>
+        public Action<int> onRedeemUsed;
 
         public void Close()
         {

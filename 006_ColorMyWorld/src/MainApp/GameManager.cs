@@ -9,7 +9,7 @@ namespace MainApp.Scripts.Common
     /// tables, the daily tasks, the products, then the home scene's resources, reporting the
     /// download's progress through OnAssetBundleDownloadUpdate (done, total, what) before it calls
     /// OnStartGameCallback. The start sets the tables' language from the phone and tells the launch
-    /// objects (OnStartGame) that the game has started.
+    /// objects (OnStartGame) that the game has started, and hands the ad events to LockManager's analytics.
     /// </summary>
     public class GameManager : MonoSingleton<GameManager>
     {
@@ -25,6 +25,7 @@ namespace MainApp.Scripts.Common
             GameName = gameName;
             QuavaNor.WELVEVIA.LocalizeUtil.SetLanuage();
             TORVILOR.LBNative.Instance.Broadcast("OnStartGame");
+            ColorMyWorld.LockManager.InitAll();
             MoreGame.PromoteManager.Instance.DoInit();
             var server = ServerManager.Instance;
             server.InitServer();
