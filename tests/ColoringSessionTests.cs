@@ -72,21 +72,21 @@ namespace Tests
         [Fact]
         public void AColouringSessionsEventsReachTheAnalyticsLogWithTheirParameters()
         {
-            float before = Time.realtimeSinceStartup;
             var scene = OpenPicture("201");
-            float opened = Time.realtimeSinceStartup;
+            float counted = MagicTavernHelper.ColorPageTimeCount, opened = Time.time;
             var downloads = StandIn.Analytics.Events.Where(e => e.EventName == "downloadPicture").Select(e => e.Parameters).ToList();
             Assert.Equal(new object[] { 0, 1 }, downloads.Select(d => d["p0"]));
             Assert.All(downloads, d => Assert.Equal(201, d["p1"]));
             Assert.Equal(new object[] { "1", "201", "1041,3," }, Event("colorStart").Values);
 
+            EngineLoop.Run(600); // ten seconds in the picture
             TapArea(scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 1));
-            float left = Time.realtimeSinceStartup;
+            float left = Time.time;
             EventSystem.Click(scene.transform.Find("btnHome").gameObject);
             Assert.True(RunUntilScene(Host.Scenes.Home));
             var end = Event("colorEnd");
             Assert.Equal(new object[] { "1", "201", "1041,3," }, end.Values.Take(3));
-            Assert.InRange((float)end["p3"], left - opened, Time.realtimeSinceStartup - before);
+            Assert.InRange((float)end["p3"] - counted, left - opened, left - opened + 0.5f); // and the home button's press
             Assert.Equal(0, end["p4"]); // left, not finished
             Assert.Equal(scene.SvgTexture.MTextureMsg.GetProcess(), end["p5"]);
             Assert.True(Logged("[MagicTavern] colorEnd p0=1, p1=201"));

@@ -27,6 +27,16 @@ namespace Tests
         }
 
         [Fact]
+        public void WithNoServerProductListThePricesComeFromThePhonesList()
+        {
+            var garden = DownloadModule.ServerManager.Instance.GetProductInfoByCode("cmw_theme_1101");
+            Assert.Equal(499, garden.price);
+            Assert.Equal("Garden", garden.product_name);
+            Assert.Equal("4.99", DeerCSUtils.GetProductNumericPriceByIapId("cmw_theme_1101", false));
+            Assert.Equal("CNY", DeerCSUtils.GetProductCurrencyCodeByIapId("cmw_theme_1101"));
+        }
+
+        [Fact]
         public void ANewInstallIsAnOldUserUntilItsVersionIsStored()
         {
             Assert.Equal(DeerCSUtils.ABConfVersionType.AType, DeerCSUtils.GetCurrentABType());

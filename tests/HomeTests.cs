@@ -32,6 +32,7 @@ namespace Tests
             var home = StartHome();
             Assert.Null(Loading.GetInstance());
             Assert.Equal(1f, home.gallery.canvasGroup.alpha);
+            Assert.Equal("Sale", home.purchaseBtnText.text.text);
 
             var themes = Below<UI_ThemeItem>(home.gallery.page);
             Assert.Equal(new[] { "1", "2", "11" }, themes.Select(t => t.name));

@@ -70,6 +70,7 @@ namespace Tests
             Assert.Equal("1101", page.purchaseThemeKey);
             Assert.Equal("￥4.99", page.purchasePriceText.text.text);
             Assert.Equal("0/3", page.getFreePriceText.text.text);
+            Assert.Contains(">5<", page.tipText.text.text); // the pack's bulbs
 
             Tap(page.purchaseBtn);
             Tap(LockOn<UI_PurchaseLock>(page.gameObject, "203").button); // the page's own picture buys at once
@@ -159,65 +160,45 @@ namespace Tests
         [Fact]
         public void RatingFiveStarsOpensTheRateLockAndShowsTheRewardAnimation()
         {
-            GlobeSetupByte.Instance.Tem("FiveStarReward").value = "1|201"; // the Sun is the rating's reward
-            try
-            {
-                var home = StartHome();
-                var rateButton = home.ratePoint.GetComponentInChildren<FiveStarRateScript>();
-                var rateLock = LockOn<UI_5RateLock>(home.gallery.page, "201");
-                Tap(rateLock.button);
-                var rate = Object.FindObjectOfType<UI_5Rate>();
-                Tap(rate.fiveStarRateScript.rateButton);
-                Assert.Equal(1, PlayerPrefs.GetInt("IsFiveRate"));
-                Assert.Equal("201", Object.FindObjectOfType<UI_5RateAnim>().picKey);
-                Assert.False(rateButton.gameObject.activeInHierarchy);
-                EngineLoop.Run(60);
-                Assert.False(rateLock.gameObject.activeSelf);
-                Assert.Null(Object.FindObjectOfType<UI_5Rate>());
-                EngineLoop.Run(8 * 60);
-                Assert.Null(Object.FindObjectOfType<UI_5RateAnim>());
-            }
-            finally
-            {
-                GlobeSetupByte.Reload("Config/GlobeSetupByte");
-            }
+            var home = StartHome();
+            var rateButton = home.ratePoint.GetComponentInChildren<FiveStarRateScript>();
+            var rateLock = LockOn<UI_5RateLock>(home.gallery.page, "207"); // the served rating reward, the Star
+            Assert.True(LockManager.IsItemLock("207"));
+            Tap(rateLock.button);
+            var rate = Object.FindObjectOfType<UI_5Rate>();
+            Tap(rate.fiveStarRateScript.rateButton);
+            var rateUrl = CommonTemplateByte.Instance.Tem("OPPO").RATE_URL;
+            Assert.Contains(StandIn.Phone.Requests, r => r.Action == 1 && rateUrl.Length > 0 && r.Param.StartsWith(rateUrl));
+            Assert.Equal(1, PlayerPrefs.GetInt("IsFiveRate"));
+            Assert.Equal("207", Object.FindObjectOfType<UI_5RateAnim>().picKey);
+            Assert.False(rateButton.gameObject.activeInHierarchy);
+            EngineLoop.Run(60);
+            Assert.False(rateLock.gameObject.activeSelf);
+            Assert.False(LockManager.IsItemLock("207"));
+            Assert.Null(Object.FindObjectOfType<UI_5Rate>());
+            EngineLoop.Run(8 * 60);
+            Assert.Null(Object.FindObjectOfType<UI_5RateAnim>());
         }
 
         [Fact]
         public void TheHomesRateButtonHidesOnceRatedAndShowsTheReward()
         {
-            GlobeSetupByte.Instance.Tem("FiveStarReward").value = "1|201";
-            try
-            {
-                var home = StartHome();
-                var rateButton = home.ratePoint.GetComponentInChildren<FiveStarRateScript>();
-                Tap(rateButton.rateButton);
-                Assert.Equal(1, PlayerPrefs.GetInt("IsFiveRate"));
-                Assert.False(rateButton.gameObject.activeSelf);
-                Assert.Equal("201", Object.FindObjectOfType<UI_5RateAnim>().picKey);
-            }
-            finally
-            {
-                GlobeSetupByte.Reload("Config/GlobeSetupByte");
-            }
+            var home = StartHome();
+            var rateButton = home.ratePoint.GetComponentInChildren<FiveStarRateScript>();
+            Tap(rateButton.rateButton);
+            Assert.Equal(1, PlayerPrefs.GetInt("IsFiveRate"));
+            Assert.False(rateButton.gameObject.activeSelf);
+            Assert.Equal("207", Object.FindObjectOfType<UI_5RateAnim>().picKey);
         }
 
         [Fact]
         public void ThereIsNoRatingOnTheStoreChannels()
         {
-            GlobeSetupByte.Instance.Tem("FiveStarReward").value = "1|201";
             StandIn.Settings.Channel = "GOOGLE_PLAY";
-            try
-            {
-                var home = StartHome();
-                Assert.NotEmpty(home.gallery.page.GetComponentsInChildren<UI_Lock>(true));
-                Assert.Empty(home.GetComponentsInChildren<UI_5RateLock>(true));
-                Assert.Null(home.ratePoint.GetComponentInChildren<FiveStarRateScript>());
-            }
-            finally
-            {
-                GlobeSetupByte.Reload("Config/GlobeSetupByte");
-            }
+            var home = StartHome();
+            Assert.NotEmpty(home.gallery.page.GetComponentsInChildren<UI_Lock>(true));
+            Assert.Empty(home.GetComponentsInChildren<UI_5RateLock>(true));
+            Assert.Null(home.ratePoint.GetComponentInChildren<FiveStarRateScript>());
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace Tests
             Assert.True(RunUntilScene(Host.Scenes.Home));
             var server = ServerManager.Instance;
             Assert.InRange(server.ServerTime.NowStamp - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -5, 5);
-            Assert.Equal(6, ParseJsonData.artistDataList.Count);
+            Assert.Equal(7, ParseJsonData.artistDataList.Count);
             Assert.Contains(ParseJsonData.galleryDataList, t => t.key == "1");
             Assert.NotNull(ParseJsonData.dailyData);
             Assert.True(File.Exists(DownLoadResources.GetResourceRootPath() + "/ResNodeConfig.json"));

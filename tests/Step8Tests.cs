@@ -100,9 +100,8 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 5, 900));
             Assert.Equal("saved", (string)server.PromoteReports[0]["actionType"]);
             Assert.Equal("pic3", (string)server.PromoteReports[4]["pictureId"]);
-            Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 6, 900));
-            // What was sent left the queue (reports of the home scene may have joined it since).
-            Assert.DoesNotContain("pic", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
+            // What was sent leaves the queue once answered (reports of the home scene may have joined it since).
+            Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count == 6 && !PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT").Contains("pic"), 900));
             Assert.DoesNotContain("saved", PlayerPrefs.GetString("MORE_GAME_REPORT_EVENT"));
             Assert.All(server.PromoteReports, r => Assert.Equal("com.example.colormyworld", (string)r["appId"]));
         }

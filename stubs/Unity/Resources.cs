@@ -23,13 +23,17 @@ namespace UnityEngine
         {
             get
             {
-                if (roots != null) return roots;
-                var dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) dir = dir.Parent;
-                roots = dir == null ? new List<string>()
-                    : dir.GetDirectories().Select(d => Path.Combine(d.FullName, "Resources")).Where(Directory.Exists).OrderBy(p => p).ToList();
-                return roots;
+                return roots ?? (roots = PartFolders("Resources"));
             }
+        }
+
+        /// <summary>The repo's part folders' subfolders of the given name (<repo>/<part folder>/name).</summary>
+        internal static List<string> PartFolders(string name)
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) dir = dir.Parent;
+            return dir == null ? new List<string>()
+                : dir.GetDirectories().Select(d => Path.Combine(d.FullName, name)).Where(Directory.Exists).OrderBy(p => p).ToList();
         }
 
         static IEnumerable<string> Files(string path)

@@ -1,23 +1,18 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The game's wrapper over its event analytics service: Init names the app, events tracked before
 /// Init wait in a queue and go out in order once it runs. ColorPageTimeCount is the seconds
-/// since the last "colorStart" event, MainPageTimeCount the seconds spent on the home page.
+/// the colouring scene counts from 0 at the last "colorStart" event, MainPageTimeCount the seconds
+/// spent on the home page.
 /// </summary>
 public static class MagicTavernHelper
 {
     private const string SERVICE = "MagicTavern";
     private static string s_appId;
     private static readonly List<KeyValuePair<string, object[]>> s_pending = new List<KeyValuePair<string, object[]>>();
-    private static float s_colorStartTime;
 
-    public static float ColorPageTimeCount
-    {
-        get { return Time.realtimeSinceStartup - s_colorStartTime; }
-        set { s_colorStartTime = Time.realtimeSinceStartup - value; }
-    }
+    public static float ColorPageTimeCount { get; set; }
 
     public static float MainPageTimeCount { get; set; }
 
@@ -44,7 +39,7 @@ public static class MagicTavernHelper
     public static void Track(string eventName, params object[] values)
     {
         if (eventName == "colorStart")
-            s_colorStartTime = Time.realtimeSinceStartup;
+            ColorPageTimeCount = 0;
         if (s_appId == null)
             s_pending.Add(new KeyValuePair<string, object[]>(eventName, values));
         else
