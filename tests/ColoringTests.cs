@@ -75,6 +75,20 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStoresVideoItemOfflineShowsTheNoNetworkNotice()
+        {
+            OpenPicture("201");
+            ParseJsonData.tipStoreList[0].productID = ""; // the five hints are sold for a video only
+            Tap(Object.FindObjectsOfType<ButtonBase>().First(b => b.name.StartsWith("BtnFindPurchase")));
+            var small = Object.FindObjectOfType<UI_StorePage>().GetComponentInChildren<UI_CommoditySmall>();
+            Application.internetReachability = NetworkReachability.NotReachable;
+            int logged = Log.Count;
+            Tap(small.getFreeButton);
+            Assert.NotNull(Object.FindObjectOfType<UI_NoNet>());
+            Assert.DoesNotContain(Log.Skip(logged), line => line.Contains("Exception"));
+        }
+
+        [Fact]
         public void ATapColoursAnOpenAreaAndPanAndPinchMoveThePicture()
         {
             var scene = OpenPicture("201");

@@ -1,5 +1,5 @@
 // Stand-in for what scenes and prefabs would have set up: a component added to a placeholder object gets its null
-// serialized reference fields filled with placeholder children named after the field, and blank art assets;
+// serialized reference fields that a designer sets (not [HideInInspector]) filled with placeholder children named after the field, and blank art assets;
 // a field of one of the game's own component types is the nearest such component up the hierarchy, as a designer would link it,
 // and a scene manager's is the live one.
 using System;
@@ -35,7 +35,7 @@ namespace UnityEngine
                     if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); continue; }
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (Object.Alive(value as Object)) continue;
+                        if (Object.Alive(value as Object) || f.IsDefined(typeof(HideInInspector), true)) continue; // the code sets those itself
                         var made = Make(ft, f.Name, owner);
                         if (made != null) f.SetValue(target, made);
                         continue;

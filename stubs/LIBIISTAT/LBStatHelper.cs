@@ -1,3 +1,8 @@
+/*
+ * Stand-in for the maker's statistics library (LIBIISTAT), which is not here: LBStatHelper and its
+ * data classes as the game's senders (ColorLBStatHelper, ALBEZAStatHelper) call them, handing each
+ * event to the analytics stand-in (StandIn.Analytics, service "LBStat") instead of the statistics service.
+ */
 using System;
 using System.Collections.Generic;
 using UnityEngine;
