@@ -114,9 +114,13 @@ namespace Tests
             PromoteManager.Instance.OnMoreGameEntryDataFinished += _ => answered = true;
             Assert.True(RunUntilScene(Host.Scenes.Home));
             Assert.True(EngineLoop.RunUntil(() => answered, 900));
-            // Every icon the more-game slot may pick at random has been fetched (until then it shows a default one).
+            // The more-game slot picks its icon when the home scene builds My Art, a default one until the served
+            // icons are fetched: once every icon it may pick is there, the home scene is opened again.
             if (moreGames)
+            {
                 Assert.True(EngineLoop.RunUntil(() => Enumerable.Range(0, 20).All(_ => PromoteManager.Instance.GetRandomIcon().icon.width == 128), 900));
+                SceneManager.LoadScene(Host.Scenes.Home);
+            }
             EngineLoop.Run(120);
             var home = ImageListSceneManager.Instance;
             Tap(home.myArt.toggleBase);
