@@ -121,6 +121,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ColouringTheLastColourOfTheBarLeavesTheBarReady()
+        {
+            var scene = OpenPicture("201");
+            EventSystem.Click(Icons(scene)[2].btn.gameObject);
+            EngineLoop.Run(30);
+            foreach (var part in scene.SvgTexture.listParts.Where(Open).ToList())
+                TapArea(part);
+            EngineLoop.Run(120);
+            Assert.Equal(new[] { 1, 2 }, Icons(scene).Select(i => i.ShowId));
+            Assert.True(scene.isColorBarReady);
+        }
+
+        [Fact]
         public void HomeSavesTheWorkAndReopeningRestoresIt()
         {
             var scene = OpenPicture("201");

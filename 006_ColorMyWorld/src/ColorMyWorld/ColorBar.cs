@@ -195,7 +195,7 @@ namespace ColorMyWorld
 
         void PopItem(ColorIcon icon, int index, Action callback)
         {
-            if (qFinish.Count > 0)
+            if (qFinish.Count > 0 && qFinish.Peek().Icon != icon)
             {
                 qFinish.Enqueue(new IconCache
                 {
@@ -205,6 +205,9 @@ namespace ColorMyWorld
                 });
                 return;
             }
+            if (qFinish.Count == 0)
+                qFinish.Enqueue(new IconCache { Icon = icon, Index = index, Callback = callback });
+            index = tbItems.IndexOf(icon);
             manager.isColorBarReady = false;
             icon.btn.toggleSelf.group = null;
             icon.btn.toggleSelf.enabled = false;
@@ -257,6 +260,9 @@ namespace ColorMyWorld
                             }
                         }
 
+                        if (!isLastIndex)
+                            callback?.Invoke();
+
 
                     }
                     else
@@ -288,6 +294,7 @@ namespace ColorMyWorld
             rectTransform.DOKill(true);
             content.sizeDelta -= new Vector2(rectTransform.sizeDelta.x + CONTENT_OFFSET_X, 0);
             tbItems.Remove(icon);
+            ReturnParticle(icon.btn.toggleSelf.graphic.transform);
             Destroy(icon.gameObject);
 
             if (tbItems.Count > 0)
@@ -318,6 +325,8 @@ namespace ColorMyWorld
 
                     tbItems[0].SetToggle(true, true);
                 }
+                if (!isLastIndex)
+                    callback?.Invoke();
 
 
             }
