@@ -155,6 +155,15 @@ namespace Tests
             LocalStorage.CompleteUnLock("203");
             EngineLoop.Run(90);
             Assert.False(fragLock.gameObject.activeSelf);
+
+            // Back home, the popup shows the whole picture; closed, the collect button takes taps again.
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(300);
+            home = ImageListSceneManager.Instance;
+            var popup = Object.FindObjectOfType<UI_UnlockCollectPopup>();
+            Assert.True(popup.titleAll.gameObject.activeSelf);
+            Tap(popup.pageCloseBtn);
+            Assert.True(home.collectBtn.enabled);
         }
 
         [Fact]

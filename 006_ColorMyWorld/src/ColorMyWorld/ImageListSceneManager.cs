@@ -363,6 +363,8 @@ namespace ColorMyWorld
                                 page.fireAnim.gameObject.SetActive(false);
                                 StartCoroutine(PieceAnim(page.pieceUnlock));
                             }
+                            else
+                                collectBtn.enabled = true;
                         };
                     });
                 }

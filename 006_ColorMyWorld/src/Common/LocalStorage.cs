@@ -12,6 +12,7 @@ namespace Game.ColoringMyWorld.CSScripts.Common
     {
         private const string TOOL_KEY = "LocalStorage_Tool_";
         private const string PIECE_KEY = "LocalStorage_Piece_";
+        private const string CURRENT_KEY = "LocalStorage_CurrentPiece";
 
         /// <summary>The fragments to collect in this config version: the sum of its pictures' fragNum.</summary>
         public static int CollectCountByVersion;
@@ -61,11 +62,15 @@ namespace Game.ColoringMyWorld.CSScripts.Common
             return PieceNum(artKey) >= art.fragNum;
         }
 
-        /// <summary>The fragment picture now collecting pieces, or null when all are complete.</summary>
+        /// <summary>
+        /// The fragment picture now collecting pieces: the one the last piece went to, complete or
+        /// not, until the next piece goes to the next; null when all are complete and none was unlocked.
+        /// </summary>
         public static ArtistClass GetCurrentUnlockArt()
         {
+            string last = PlayerPrefs.GetString(CURRENT_KEY, "");
             foreach (var art in FragmentArts())
-                if (PieceNum(art.key) < art.fragNum)
+                if (art.key == last || PieceNum(art.key) < art.fragNum)
                     return art;
             return null;
         }
@@ -78,15 +83,16 @@ namespace Game.ColoringMyWorld.CSScripts.Common
         }
 
         /// <summary>
-        /// Called when picture key is finished: one piece of the current fragment picture is
-        /// unlocked, unless key is a fragment picture itself or all are complete.
+        /// Called when picture key is finished: one piece of the first fragment picture that still
+        /// misses one is unlocked, unless key is a fragment picture itself or all are complete.
         /// </summary>
         public static void CompleteUnLock(string key)
         {
-            var art = GetCurrentUnlockArt();
+            var art = FragmentArts().Find(a => PieceNum(a.key) < a.fragNum);
             if (art == null || FragmentArts().Exists(a => a.key == key))
                 return;
             PlayerPrefs.SetInt(PIECE_KEY + art.key, PieceNum(art.key) + 1);
+            PlayerPrefs.SetString(CURRENT_KEY, art.key);
             PlayerPrefs.Save();
             IsCompleteUnlock = true;
         }
