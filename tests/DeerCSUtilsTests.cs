@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,26 @@ namespace Tests
             Assert.Equal("0", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "unknown", false));
             Assert.Equal("EUR", DeerCSUtils.GetProductCurrencyCodeByIapId(Products(), "cmw_bulb_5"));
             Assert.Equal("USD", DeerCSUtils.GetProductCurrencyCodeByIapId(Products(), "cmw_bulb_20"));
+
+            // A phone set to German, and a price text with the currency after the number.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("12.50", DeerCSUtils.GetProductNumericPriceByIapId(Products(), "cmw_bulb_20", false));
+                var trailing = new List<object> { new Dictionary<string, object> { { "productID", "cmw_bulb_50" }, { "productPrice", "9.99 US$" } } };
+                Assert.Equal("999", DeerCSUtils.GetProductNumericPriceByIapId(trailing, "cmw_bulb_50", true));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ATextFileIsReadFromItsFolderByName()
+        {
+            Assert.StartsWith("# key=english", DeerCSUtils.GetStringByTxtPath("", "words"));
         }
 
         [Fact]

@@ -219,7 +219,7 @@ public class DeerCSUtils
         Debug.Log("读取文件的路径：" + filePath);
         // The text comes from a TextAsset loaded through ResourcesManager, not from the file
         // system.
-        var tempString  = ResourcesManager.LoadByRelativePath(path) as TextAsset;
+        var tempString  = ResourcesManager.LoadByRelativePath(filePath) as TextAsset;
         return tempString.text;
     }
 
@@ -230,7 +230,11 @@ public class DeerCSUtils
         {
             var temp = colors[i];
             // Divides each colour channel by alpha to undo premultiplication; a channel of 0.25
-            // with alpha 0.5 becomes 0.5.
+            // with alpha 0.5 becomes 0.5. Fully transparent pixels are left as they are.
+            if (temp.a == 0)
+            {
+                continue;
+            }
             temp.r = temp.r / temp.a;
             temp.g = temp.g / temp.a;
             temp.b = temp.b / temp.a;
@@ -337,8 +341,9 @@ public class DeerCSUtils
                 var productPrice = dic["productPrice"];
                 var str = (string)productPrice;
                 // Without a numeric field, characters up to the first digit are skipped, so $4.99
-                // is read from 4.99 onward; everything from that digit on goes to
-                // Convert.ToSingle.
+                // is read from 4.99 onward. Of the digits and separators from there, the last '.'
+                // or ',' before one or two digits is the decimal point and the others group
+                // thousands, so 4.99 US$, 4,99 € and 1.234,56 read the same on any device locale.
                 var index = 0;
                 foreach (var c in str)
                 {
@@ -350,8 +355,16 @@ public class DeerCSUtils
                 }
                 if (index < str.Length)
                 {
-                    var n = str.Substring(index);
-                    var a = System.Convert.ToSingle(n);
+                    var end = index;
+                    while (end < str.Length && (str[end] >= '0' && str[end] <= '9' || str[end] == '.' || str[end] == ','))
+                    {
+                        end++;
+                    }
+                    var n = str.Substring(index, end - index);
+                    var point = n.LastIndexOfAny(new[] { '.', ',' });
+                    var fraction = point >= 0 && n.Length - point <= 3 ? "." + n.Substring(point + 1) : "";
+                    n = (fraction == "" ? n : n.Substring(0, point)).Replace(".", "").Replace(",", "") + fraction;
+                    var a = System.Convert.ToSingle(n, CultureInfo.InvariantCulture);
                     return isMagicTavern ? System.Convert.ToInt32(a * 100).ToString() : a.ToString("F2", CultureInfo.InvariantCulture);
                 }
             }
