@@ -77,7 +77,7 @@ namespace Tests
             var downloads = StandIn.Analytics.Events.Where(e => e.EventName == "downloadPicture").Select(e => e.Parameters).ToList();
             Assert.Equal(new object[] { 0, 1 }, downloads.Select(d => d["p0"]));
             Assert.All(downloads, d => Assert.Equal(201, d["p1"]));
-            Assert.Equal(new object[] { "1", "201", "1041,3," }, Event("colorStart").Values);
+            Assert.Equal(new object[] { "1", "201", "104,1,3," }, Event("colorStart").Values);
 
             EngineLoop.Run(600); // ten seconds in the picture
             TapArea(scene.SvgTexture.listParts.First(p => p.subTextureMsg.ShowNum == 1));
@@ -85,7 +85,7 @@ namespace Tests
             EventSystem.Click(scene.transform.Find("btnHome").gameObject);
             Assert.True(RunUntilScene(Host.Scenes.Home));
             var end = Event("colorEnd");
-            Assert.Equal(new object[] { "1", "201", "1041,3," }, end.Values.Take(3));
+            Assert.Equal(new object[] { "1", "201", "104,1,3," }, end.Values.Take(3));
             Assert.InRange((float)end["p3"] - counted, left - opened, left - opened + 0.5f); // and the home button's press
             Assert.Equal(0, end["p4"]); // left, not finished
             Assert.Equal(scene.SvgTexture.MTextureMsg.GetProcess(), end["p5"]);

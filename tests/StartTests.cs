@@ -23,6 +23,7 @@ namespace Tests
             Assert.Equal(7, ParseJsonData.artistDataList.Count);
             Assert.Contains(ParseJsonData.galleryDataList, t => t.key == "1");
             Assert.NotNull(ParseJsonData.dailyData);
+            Assert.Equal("104,1,3,", ParseJsonData.artistCorrespondThemeDic["201"]);
             Assert.True(File.Exists(DownLoadResources.GetResourceRootPath() + "/ResNodeConfig.json"));
             Assert.True(File.Exists(DownloadManager.Instance.GetDownloadFilePath(eDownloadType.CategoryInfoType, 1)));
             Assert.Equal(0f, progress.First());

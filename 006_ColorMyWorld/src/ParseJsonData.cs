@@ -410,7 +410,7 @@ public static class ParseJsonData
                 {
                     if (!artistCorrespondThemeDic.ContainsKey(artistIndex))
                     {
-                        artistCorrespondThemeDic.Add(artistIndex, "104");
+                        artistCorrespondThemeDic.Add(artistIndex, "104,");
                     }
                 }
             }
