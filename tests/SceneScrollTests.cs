@@ -46,6 +46,7 @@ namespace Tests
             EventSystem.Drag(front, Vector2.zero, new Vector2(-200, 0), 4);
             EngineLoop.Run(1);
             Assert.True(front.transform.localPosition.x < -100);
+            Assert.Equal(front.transform.localPosition.x * 0.9f, back.transform.localPosition.x, 1);
 
             front.transform.localPosition = new Vector3(5000, 0, 0);
             EngineLoop.Run(120);

@@ -218,9 +218,10 @@ public class SceneScroll : MonoBehaviour
         for (int i = 0; i < SceneLayerList.Count; i++)
         {
             GameObject go = SceneLayerList[i];
+            Vector3 layerPos = Vector3.zero;
             if (isAddCurrentPos)
             {
-                toPos = go.transform.localPosition + toPos;
+                layerPos = go.transform.localPosition;
             }
 
             // With a ratio of 0.1, layer 0 gets 1.0, layer 1 gets 0.9, and layer 5 onward is held
@@ -231,24 +232,23 @@ public class SceneScroll : MonoBehaviour
                 decRatio = 0.5f;
             }
 
-            // The running target is scaled in place, so each layer starts from the value left by
-            // the layer before it.
-            toPos *= decRatio;
+            // Each layer moves by its share of toPos, from its own position when adding to it.
+            layerPos += toPos * decRatio;
 
             if (moveTime > 0)
             {
                 if (!isLinerAni)
                 {
-                    go.transform.DOLocalMove(toPos, moveTime).SetEase(Ease.OutQuint);
+                    go.transform.DOLocalMove(layerPos, moveTime).SetEase(Ease.OutQuint);
                 }
                 else
                 {
-                    go.transform.DOLocalMove(toPos, moveTime).SetEase(Ease.Linear);
+                    go.transform.DOLocalMove(layerPos, moveTime).SetEase(Ease.Linear);
                 }
             }
             else
             {
-                go.transform.localPosition = toPos;
+                go.transform.localPosition = layerPos;
             }
         }
     }
