@@ -183,6 +183,11 @@ namespace Tests
             EngineLoop.Run(60);
 
             var work = detail.pageScrollRect.rect.content.GetChild(0);
+            // A swipe right on the first page keeps it in view.
+            float first = detail.scrollRect.content.localPosition.x;
+            EventSystem.Drag(detail.scrollRect.gameObject, new Vector2(300, 500), new Vector2(600, 500), 3);
+            EngineLoop.Run(60);
+            Assert.Equal(first, detail.scrollRect.content.localPosition.x, 1);
             Tap(work.GetChild(2));
             Assert.True(work.GetChild(1).GetComponentsInChildren<CanvasController>(true).Single().listParts.Any(p => p.gameObject.activeSelf));
             Tap(detail.btn_Save);

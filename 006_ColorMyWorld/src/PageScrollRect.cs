@@ -72,13 +72,15 @@ public class PageScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void OnEndDrag(PointerEventData eventData)
     {
         isDrag = false;
+        targetHorizontal = page[currentPageIndex];
         // A negative value means the content moved left and the next page is wanted; a move of
         // less than 100 either way keeps the index and snaps back to the current page.
         float moveDistance = rect.content.localPosition.x - startBeginDragX;
 
         if (moveDistance <= -100)
         {
-            // At either end the index is kept and TurnPageCallBack is not raised.
+            // At either end the index is kept, the content snaps back to the current page and
+            // TurnPageCallBack is not raised.
             if (currentPageIndex == page.Count - 1)
             {
                 return;
@@ -147,6 +149,7 @@ public class PageScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void NextPage()
     {
         isDrag = false;
+        targetHorizontal = page[currentPageIndex];
         if (currentPageIndex == page.Count - 1)
         {
             return;
@@ -162,6 +165,7 @@ public class PageScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void FrontPage()
     {
         isDrag = false;
+        targetHorizontal = page[currentPageIndex];
 
         if (currentPageIndex == 0)
         {
