@@ -39,6 +39,11 @@ namespace Tests
 
             saves.DeleteAllListData();
             Assert.Empty(saves.ReadListData());
+
+            // A damaged file is written anew.
+            System.IO.File.WriteAllText(saves.GetDataResourcePath(), "[\"a\",");
+            saves.SaveListData("d");
+            Assert.Equal(new List<string> { "d" }, saves.ReadListData());
         }
 
         [Fact]

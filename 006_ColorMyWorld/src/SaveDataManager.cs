@@ -96,14 +96,14 @@ public class SaveDataManager : MonoSingleton<SaveDataManager>
     }
 
     /// <summary>
-    /// The new string goes at the end; if the file does not exist yet, it is created holding just
-    /// this one entry.
+    /// The new string goes at the end; if the file does not exist yet, or cannot be read, it is
+    /// written holding just this one entry.
     /// </summary>
     public void SaveListData(string param)
     {
         List<string> _listData = new List<string>();
         if (File.Exists(GetDataResourcePath()))
-            _listData = ReadJson<List<string>>();
+            _listData = ReadJson<List<string>>() ?? _listData;
         _listData.Add(param);
         SaveJson(_listData);
     }
@@ -115,7 +115,7 @@ public class SaveDataManager : MonoSingleton<SaveDataManager>
     {
         List<string> _listData = new List<string>();
         if (File.Exists(GetDataResourcePath()))
-            _listData = ReadJson<List<string>>();
+            _listData = ReadJson<List<string>>() ?? _listData;
         // Nothing is written when the list is already empty, so a missing file stays missing.
         if (_listData.Count > 0)
         {
@@ -131,7 +131,7 @@ public class SaveDataManager : MonoSingleton<SaveDataManager>
     {
         List<string> _listData = new List<string>();
         if (File.Exists(GetDataResourcePath()))
-            _listData = ReadJson<List<string>>();
+            _listData = ReadJson<List<string>>() ?? _listData;
         if (_listData.Count > 0)
         {
             _listData.RemoveAt(_listData.Count-1);
@@ -145,7 +145,7 @@ public class SaveDataManager : MonoSingleton<SaveDataManager>
     {
         List<string> _listData = new List<string>();
         if (File.Exists(GetDataResourcePath()))
-            _listData = ReadJson<List<string>>();
+            _listData = ReadJson<List<string>>() ?? _listData;
         if (_listData.Count > 0)
         {
             _listData.RemoveAt(0);
@@ -160,7 +160,7 @@ public class SaveDataManager : MonoSingleton<SaveDataManager>
     {
         List<string> _listData = new List<string>();
         if (File.Exists(GetDataResourcePath()))
-            _listData = ReadJson<List<string>>();
+            _listData = ReadJson<List<string>>() ?? _listData;
         if (_listData.Count > 0)
         {
             // index must be within the stored list; otherwise RemoveAt throws
