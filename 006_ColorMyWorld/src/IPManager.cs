@@ -1,6 +1,6 @@
 /*
  * Finds this device's local address of the requested family by scanning every unicast address on
- * every network interface.
+ * every network interface that is up and not loopback.
  */
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
@@ -16,6 +16,9 @@ public class IPManager
 		}
 		string output = "";
 		foreach (NetworkInterface item in NetworkInterface.GetAllNetworkInterfaces()) {
+			if (item.NetworkInterfaceType == NetworkInterfaceType.Loopback || item.OperationalStatus != OperationalStatus.Up) {
+				continue;
+			}
 			IPInterfaceProperties adapterProperties = item.GetIPProperties ();
 			foreach (UnicastIPAddressInformation ip in adapterProperties.UnicastAddresses) {
 				if (Addfam == ADDRESSFAM.IPv4) {
@@ -30,8 +33,8 @@ public class IPManager
 				}    
 			}
 		}
-		// Each match overwrites the previous one, so the last matching address wins; the result is
-		// empty when none match.
+		// Loopback and interfaces that are not up are skipped. Each match overwrites the previous
+		// one, so the last matching address wins; the result is empty when none match.
 		return output;
 	}
 }
