@@ -218,6 +218,7 @@ public class CanvasController : MonoBehaviour
         // 已有压缩版
         string zoomIconPath = TORVILOR.LBNative.Instance.GetWritableFolderPath("") + "ZoomIcon/" + key + ".png";
         Texture2D saveTex = Texture2DIO.LoadTexture2DByIO(zoomIconPath);
+        m_zoomTexture = saveTex;
         yield return null;
 
         GetComponent<RawImage>().texture = saveTex;
@@ -329,9 +330,15 @@ public class CanvasController : MonoBehaviour
         if(string.IsNullOrEmpty(m_oringinPath) == false){
             DynamicAssetManager.Instance.RemoveTexture(m_oringinPath, false, null, true);
         }
+        // The preview InitZoomTexture loaded from disk belongs to this view alone.
+        if (m_zoomTexture != null)
+        {
+            Destroy(m_zoomTexture);
+        }
     }
 
     private string m_oringinPath;
+    private Texture2D m_zoomTexture;
 }
 
 /// <summary>

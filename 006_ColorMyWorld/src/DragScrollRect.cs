@@ -40,7 +40,7 @@ public class DragScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     {
         if (!m_DragEnabled)
             return;
-        if (!scrollRect.isActiveAndEnabled)
+        if (scrollRect && !scrollRect.isActiveAndEnabled)
         {
             m_DragEnabled = false;
             return;

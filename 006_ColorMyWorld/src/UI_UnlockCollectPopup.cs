@@ -236,7 +236,7 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
                             SetParam();
                         }
                     }
-                    else
+                    else if (this != null)
                     {
                         Close();
                     }
