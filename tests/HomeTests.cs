@@ -77,6 +77,47 @@ namespace Tests
         }
 
         [Fact]
+        public void TodaysWorkScrolledOutAndBackIsReadAgainInTheStripAndItsPage()
+        {
+            var home = StartHome();
+            string today = home.findPageCS.uiDaliyPart.dailyPicture[home.findPageCS.uiDaliyPart.todayGet];
+            string thumbnail = CJQUtil.GetRuntimeSVGIconPath(today);
+            Directory.CreateDirectory(Path.GetDirectoryName(thumbnail));
+            File.WriteAllBytes(thumbnail, new Texture2D(8, 8).EncodeToPNG());
+            ParseJsonData.incompleteArtClass.incompleteArtDic[today] = 1700000000;
+            SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(120);
+            home = ImageListSceneManager.Instance;
+            Tap(home.find.toggleBase);
+            var strip = home.findPageCS.uiDaliyPart;
+            Tap(strip.checkAllBtnBase);
+            var page = Object.FindObjectOfType<UI_DetailDailyPage>();
+            EngineLoop.Run(20);
+            foreach (var image in new[] { strip.dailyGet, page.dailyGet })
+            {
+                var first = image.texture;
+                Assert.Equal(8, first.width);
+                image.onCullStateChanged.Invoke(true);
+                EngineLoop.Run(20);
+                Assert.NotNull(image.texture);
+                Assert.True(first == null); // the copy read before is freed
+            }
+        }
+
+        [Fact]
+        public void WithEveryDailyPictureHandedOutTheDailyPageShowsMorePatterns()
+        {
+            PlayerPrefs.SetInt("TodayGet", 99);
+            var home = StartHome();
+            Tap(home.find.toggleBase);
+            Tap(home.findPageCS.uiDaliyPart.checkAllBtnBase);
+            int logged = Log.Count;
+            EngineLoop.Run(60);
+            Assert.True(Object.FindObjectOfType<UI_DetailDailyPage>().moreBG.gameObject.activeSelf);
+            Assert.DoesNotContain(Log.Skip(logged), line => line.Contains("Exception"));
+        }
+
+        [Fact]
         public void ADoneTasksRewardAddsToItsProp()
         {
             var home = StartHome();

@@ -263,6 +263,7 @@ namespace ColorMyWorld
                             ReloadSpecialItem();
                         }
                     }));
+                    dailyGet.onCullStateChanged.RemoveAllListeners();
                     dailyGet.onCullStateChanged.AddListener((value) =>
                     {
                         if (value)
@@ -434,6 +435,7 @@ namespace ColorMyWorld
                     if (saveTex == null || dailyGet.texture != saveTex)
                     {
                         //延期加载
+                        if (saveTex != null) Destroy(saveTex);
                         saveTex = Texture2DIO.LoadTexture2DByIO(savePath);
                         CJQUtil.SetItemSize(dailyGet.rectTransform, saveTex);
                         dailyGet.texture = saveTex;

@@ -131,7 +131,7 @@ namespace ColorMyWorld
 
         private void ReloadSpecialItem()
         {
-            if (dailyGet != null)
+            if (todayArtistData != null && dailyGet != null)
             {
                 if (ParseJsonData.completeArtClass.completeArtDic.ContainsKey(todayArtistData.key) ||
                     ParseJsonData.incompleteArtClass.incompleteArtDic.ContainsKey(todayArtistData.key))
@@ -139,6 +139,7 @@ namespace ColorMyWorld
                     dailyGet.rectTransform.sizeDelta = originSize;
                     if (!saveTex || dailyGet.texture != saveTex)
                     {
+                        if (saveTex) Destroy(saveTex);
                         saveTex = Texture2DIO.LoadTexture2DByIO(savePath);
                         CJQUtil.SetItemSize(dailyGet.rectTransform, saveTex);
                         dailyGet.texture = saveTex;
@@ -279,6 +280,7 @@ namespace ColorMyWorld
                             }
                         }));
 
+                    dailyGet.onCullStateChanged.RemoveAllListeners();
                     dailyGet.onCullStateChanged.AddListener((value) =>
                     {
                         if (value)
