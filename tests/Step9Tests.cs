@@ -227,6 +227,56 @@ namespace Tests
         }
 
         [Fact]
+        public void DynamicAssetShowsTheNamedSpriteOfItsAtlasAndLogsAnImageThatHasNone()
+        {
+            DynamicAssetManager.LoadTextureDelegate = (path, readOnly, alpha) => new Texture2D(64, 64);
+            var atlas = ScriptableObject.CreateInstance<DynamicAssetData>();
+            atlas.path = "Textures/icons";
+            atlas.sprites = new List<SpriteInfo> { new SpriteInfo { name = "star", rect = new Rect(0, 0, 32, 16) }, new SpriteInfo() };
+            var named = new GameObject("Named", typeof(Image)).AddComponent<DynamicAsset>();
+            named.assetData = atlas;
+            named.spriteName = "star";
+            var byPath = new GameObject("ByPath", typeof(Image)).AddComponent<DynamicAsset>();
+            byPath.targetPath = "Textures/cover";
+            EngineLoop.Run(2);
+
+            Assert.Equal(new Rect(0, 0, 32, 16), named.GetComponent<Image>().sprite.rect);
+            Assert.Null(byPath.GetComponent<Image>().sprite);
+            Assert.Contains("ERROR: Not sprite info set for this with name:", Log);
+            Assert.DoesNotContain(Log, line => line.Contains("NullReferenceException"));
+        }
+
+        [Fact]
+        public void DynamicAssetManagerGivesAFreshSpriteForAReloadedTextureAndNoneForBytesItCannotRead()
+        {
+            DynamicAssetManager.LoadTextureDelegate = (path, readOnly, alpha) => new Texture2D(64, 64);
+            var atlas = ScriptableObject.CreateInstance<DynamicAssetData>();
+            atlas.sprites = new List<SpriteInfo> { new SpriteInfo { name = "star", rect = new Rect(0, 0, 32, 16) } };
+            var manager = DynamicAssetManager.Instance;
+            var first = manager.GetTexture("Textures/icons", false, "Holder");
+            Assert.Same(first, atlas.GetSprite("star", first).texture);
+            manager.RemoveTexture("Textures/icons", false, "Holder");
+            Seconds(5);
+            Assert.True(first == null);
+            var second = manager.GetTexture("Textures/icons", false, "Holder");
+            Assert.Same(second, atlas.GetSprite("star", second).texture);
+
+            var loader = DynamicAssetManager.LoadTextureDelegate;
+            DynamicAssetManager.LoadTextureDelegate = null;
+            DynamicAssetManager.LoadTextureBytesDelegate = path => new byte[] { 1, 2, 3 };
+            try
+            {
+                Assert.Null(manager.GetTexture("Textures/broken"));
+                Assert.Contains("load failed: Textures/broken", Log);
+            }
+            finally
+            {
+                DynamicAssetManager.LoadTextureDelegate = loader;
+                DynamicAssetManager.LoadTextureBytesDelegate = null;
+            }
+        }
+
+        [Fact]
         public void LoadingSceneFadesInSwapsTheScenesAndFadesOut()
         {
             EngineLoop.RegisterScene("Step9Target", () => new GameObject("Target"));
@@ -247,6 +297,7 @@ namespace Tests
             Assert.NotNull(GameObject.Find("Target"));
             Seconds(0.5f);
             Assert.True(loading == null);
+            Assert.DoesNotContain("Scene to unload is invalid", Log);
         }
     }
 }

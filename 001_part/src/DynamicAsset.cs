@@ -543,7 +543,7 @@ public class DynamicAsset : MonoBehaviour
 
     Sprite CreateSprite(bool forceReload = false)
     {
-        var spriteInfo = assetData.GetSpriteInfo(_spriteName);
+        var spriteInfo = assetData ? assetData.GetSpriteInfo(_spriteName) : null;
         if (spriteInfo == null)
         {
             Debug.Log("ERROR: Not sprite info set for this with name:" + _spriteName, gameObject);

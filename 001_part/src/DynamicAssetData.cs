@@ -59,7 +59,7 @@ public class DynamicAssetData : ScriptableObject
         }
 
         //多图模式采用的动态创建的图集得到的默认Rect的值都是Nullstring
-        for (int i = 0; i < sprites.Count; ++i)
+        for (int i = 0; o == null && i < sprites.Count; ++i)
         {
             SpriteInfo s = sprites[i];
             if (string.IsNullOrEmpty(s.name))
@@ -112,7 +112,7 @@ public class DynamicAssetData : ScriptableObject
     public Sprite GetSprite(string spriteName, Texture2D texture)
     {
         if (mSpriteDict == null) mSpriteDict = new Dictionary<string, Sprite>();
-        if (mSpriteDict.ContainsKey(spriteName)) return mSpriteDict[spriteName];
+        if (mSpriteDict.ContainsKey(spriteName) && mSpriteDict[spriteName].texture) return mSpriteDict[spriteName];
 
         SpriteInfo si = sprites.FirstOrDefault(t => t.name == spriteName);
         if (si != null)
@@ -129,7 +129,7 @@ public class DynamicAssetData : ScriptableObject
     public Sprite GetSprite(SpriteInfo spriteInfo, Texture2D texture)
     {
         if (mSpriteDict == null) mSpriteDict = new Dictionary<string, Sprite>();
-        if (mSpriteDict.ContainsKey(spriteInfo.name)) return mSpriteDict[spriteInfo.name];
+        if (spriteInfo != null && mSpriteDict.ContainsKey(spriteInfo.name) && mSpriteDict[spriteInfo.name].texture) return mSpriteDict[spriteInfo.name];
 
         if (spriteInfo != null)
         {

@@ -230,7 +230,12 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
                 textureInfo.texture.hideFlags = HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
                 textureInfo.texture.name = path.Split('/').Last();
                 textureInfo.texture.wrapMode = TextureWrapMode.Clamp;
-                textureInfo.texture.LoadImage(bytes, !textureInfo.writeable);
+                if (!textureInfo.texture.LoadImage(bytes, !textureInfo.writeable))
+                {
+                    //load faild 
+                    Debug.LogError("load failed: " + path);
+                    return null;
+                }
                 mCached[key] = textureInfo;
 
                 return textureInfo.texture;
