@@ -62,7 +62,7 @@ public class BasePanel : MonoBehaviour
 
     private IEnumerator Close(Transform target = null)
     {
-        PlaySound("popup");
+        PlaySound("close");
         float time = 0.2f;
         if (time <= 0)
         {

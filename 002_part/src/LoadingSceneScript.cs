@@ -49,7 +49,7 @@ public class LoadingSceneScript : MonoBehaviour
 
 
         //卸载资源
-        if (!string.IsNullOrEmpty(CurrentSceneName))
+        if (SceneManager.GetSceneByName(LoadingSceneName).isLoaded)
             SceneManager.UnloadSceneAsync(LoadingSceneName);
 
         IsLoading = false;
