@@ -52,6 +52,7 @@ public class LaunchSceneScript : MonoBehaviour {
         }
         sourcePos = Loading.rectTransform.anchoredPosition;
 		progressBarWidth = ProgressBar.GetComponent<RectTransform> ().rect.width;
+		StartCoroutine(UpdateText());
 
 		yield return null;
 	}

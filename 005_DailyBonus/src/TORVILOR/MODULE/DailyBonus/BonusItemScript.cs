@@ -141,7 +141,7 @@ namespace TORVILOR.MODULE.DailyBonus
 
 					if (lightBg)
 					{
-						lightBg.DOKill();
+						lightBg.transform.DOKill();
 						lightBg.gameObject.SetActive(false);
 					}
 
@@ -179,6 +179,7 @@ namespace TORVILOR.MODULE.DailyBonus
 			item.rectTransform.DOSizeDelta(rect.size, itemAnimTime).SetEase(Ease.Linear);
 			yield return item.rectTransform.DOAnchorPos(Vector2.up * 35f, itemAnimTime).SetEase(Ease.OutExpo)
 				.WaitForCompletion();
+			item.transform.DOKill();
 			item.transform.localScale = Vector3.one;
 			item.transform.DOScale(0.93f, 1f).SetEase(Ease.InOutSine).SetLoops(int.MaxValue, LoopType.Yoyo);
 			giftFly.gameObject.SetActive(false);

@@ -75,7 +75,7 @@ namespace TORVILOR.MODULE.DailyBonus
 		{
 			if (inx >= 4) { return PinkText; }
 			if (inx == GotDayInx + 1) { return YellowText; }
-			return PinkText;
+			return BlueText;
 		}
 
 
@@ -96,7 +96,8 @@ namespace TORVILOR.MODULE.DailyBonus
 
 		static string GetDateString()
 		{
-			return string.Format("{0}-{1}-{2}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+			var now = DateTime.Now;
+			return string.Format("{0}-{1}-{2}", now.Year, now.Month, now.Day);
 		}
 
 		static string GetClaimedDateString() { return PlayerPrefs.GetString(BONUS_CLAIM_DATE, ""); }

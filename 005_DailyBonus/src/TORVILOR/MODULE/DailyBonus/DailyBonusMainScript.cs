@@ -569,6 +569,7 @@ namespace TORVILOR.MODULE.DailyBonus
 
         private void OnClickGiftBox()
         {
+            EventTriggerListener.Get(boxAnim.gameObject).OnUnityClick.RemoveAllListeners();
             if (OnSaveGiftClaimed != null)
                 OnSaveGiftClaimed(mToOpenIndex, 2);
 
@@ -587,10 +588,10 @@ namespace TORVILOR.MODULE.DailyBonus
             boxCloseBtn.color = color;
             boxGetMoreBtn.gameObject.SetActive(true);
 
-            UpdateState(true);
             boxGetMoreBtn.transform.localScale = Vector3.one;
             boxGetMoreBtn.transform.DOKill();
             boxGetBtnAnim = boxGetMoreBtn.rectTransform.DOScale(1.2f, 0.3f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false);
+            UpdateState(true);
             boxGiftRoot.transform.localScale = Vector3.zero;
             fingerHint.HideFinger();
 
