@@ -61,6 +61,53 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAdImageThatCannotBeFetchedIsTriedAgain()
+        {
+            StartHome();
+            Server.Stop();
+            ReturnHome();
+            Assert.NotNull(NativeAdUI.Instance);
+            Assert.True(EngineLoop.RunUntil(() => Logged("round:3"), 300));
+        }
+
+        [Fact]
+        public void TheOwnNativePanelShowsItsCloseButtonLateAndTriesAFailedImageAgain()
+        {
+            StandIn.Settings.ServerPort = 1; // nothing listens there
+            var panel = NativeAdUIOwn.Create();
+            panel.ShowNativeAd("own-ad|0|A native ad|http://status.example/native_ad/own-ad.png|Own ad", false);
+            Assert.True(EngineLoop.RunUntil(() => Logged("round:3"), 300));
+
+            var close = panel.transform.Find("Top/BtnClose").gameObject;
+            panel.DelayShow();
+            Assert.False(close.activeSelf);
+            EngineLoop.Run(60 * 2 + 5);
+            Assert.True(close.activeSelf);
+            EventSystem.Click(close);
+            EngineLoop.Step();
+            Assert.Null(NativeAdUIOwn.Instance);
+        }
+
+        [Fact]
+        public void NumbersReachThePhoneWithAPointWhateverTheLocale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                LBNative.Instance.ShowFloatAds(0.5f, 12.25f);
+                LBNative.Instance.GameCenterSubmitAchievement(37.5f, "first_picture");
+                LBNative.Instance.ShowFeedList();
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Contains((7021, "0.50,12.25"), StandIn.Phone.Requests);
+            Assert.Contains((62, "37.50,first_picture"), StandIn.Phone.Requests);
+            Assert.Contains((139, "0.00|||0.00|||0.00|||0.00"), StandIn.Phone.Requests);
+        }
+
+        [Fact]
         public void NoBannerNorPanelOnceAdsAreRemovedByAPurchaseOrByTheGame()
         {
             StartHome();

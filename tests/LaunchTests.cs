@@ -53,5 +53,12 @@ namespace Tests
             Assert.True(EngineLoop.QuitRequested);
             Assert.True(Logged("Package Name Mismatch"));
         }
+
+        [Fact]
+        public void AWebPageThatNamesNoPlatformKeepsTheDefaultWebChannel()
+        {
+            LBNative_H5.WebGL_Platform = "browser";
+            Assert.Equal("TORVILOR_H5", new LBNative_H5().GetChannelName());
+        }
     }
 }

@@ -326,7 +326,7 @@ public class GameLaunchPrefab : MonoBehaviour
         string url = string.Format("https://status.example/review_app/h5/ad_param/v1?channel={0}&appId=com.example.h5g212&appVersion={1}",
             LBNative.Instance.GetChannelName(), Application.version);
         Debug.LogError("GetServerAdsRefreshTime:" + url);
-        UnityWebRequest webRequest = new UnityWebRequest(new Uri(url.Trim()));
+        using UnityWebRequest webRequest = new UnityWebRequest(new Uri(url.Trim()));
         webRequest.downloadHandler = new DownloadHandlerBuffer();
         // The request carries the channel name and app version. HTTP or network errors retry by
         // nesting the same coroutine up to three times, so at most four requests are made.

@@ -71,6 +71,8 @@ public class NativeAdUIOwn : MonoBehaviour
         // Child lookups use fixed prefab paths; a renamed child makes Find return null and the
         // following GetComponent throw. The bottom area stays hidden until ShowNativeAd.
         Instance = this;
+        _btnClose = transform.Find("Top/BtnClose").GetComponent<Button>();
+        _btnClose.onClick.AddListener(OnClickClose);
         _bottom = transform.Find("Bottom");
         _bottom.gameObject.SetActive(false);
 
@@ -172,8 +174,8 @@ public class NativeAdUIOwn : MonoBehaviour
 
             yield return web.SendWebRequest();
 
-            // Errors are only logged; unless the code is 404, processing continues and the content
-            // is checked.
+            // Errors are logged; unless the code is 404, a failed request then counts as a failed
+            // image below.
             if (web.isHttpError || web.isNetworkError)
             {
                 Debug.LogError(url + "    Error: \n" + web.error);
@@ -186,7 +188,7 @@ public class NativeAdUIOwn : MonoBehaviour
             }
             else
             {
-                Texture2D texture = DownloadHandlerTexture.GetContent(web);
+                Texture2D texture = web.isHttpError || web.isNetworkError ? null : DownloadHandlerTexture.GetContent(web);
 
 
                 // A texture narrower than 64 counts as failed. The layout then uses a 640x320

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using TORVILOR;
@@ -775,8 +776,8 @@ namespace TORVILOR
         #region FEED_LIST
         public virtual void ShowFeedList(float x = 0, float y = 0, float width = 0, float height = 0)
         {
-            string allInOne = x.ToString("0.00") + "|||" + y.ToString("0.00") + "|||" + width.ToString("0.00") + "|||" +
-                              height.ToString("0.00");
+            string allInOne = x.ToString("0.00", CultureInfo.InvariantCulture) + "|||" + y.ToString("0.00", CultureInfo.InvariantCulture) + "|||" +
+                              width.ToString("0.00", CultureInfo.InvariantCulture) + "|||" + height.ToString("0.00", CultureInfo.InvariantCulture);
 
             CallAction_Void(139, allInOne);
         }
@@ -796,7 +797,7 @@ namespace TORVILOR
 
         public virtual void ShowFloatAds(float x, float y)
         {
-            string param = x.ToString("0.00") + "," + y.ToString("0.00");
+            string param = x.ToString("0.00", CultureInfo.InvariantCulture) + "," + y.ToString("0.00", CultureInfo.InvariantCulture);
             CallAction_Void(7021, param);
         }
 
@@ -1038,7 +1039,7 @@ namespace TORVILOR
 
         public virtual void GameCenterSubmitAchievement(float percent, string achievement)
         {
-            string str = string.Format("{0:F2},{1}", percent, achievement);
+            string str = string.Format(CultureInfo.InvariantCulture, "{0:F2},{1}", percent, achievement);
             CallAction_Void(62, str);
         }
 

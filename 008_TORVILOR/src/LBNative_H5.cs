@@ -26,10 +26,9 @@ namespace TORVILOR
 
         public LBNative_H5()
         {
-            // A null, empty or "0" reply keeps the current value; anything else is stored
-            // lower-cased, so the "unknown" reply of CallAction_Retstr here yields channel
-            // UNKNOWN_H5.
-            var p = CallAction_Retstr(3000);
+            // Asks the page itself; a null, empty or "0" reply keeps the current value, anything
+            // else is stored lower-cased.
+            var p = h5_callaction_retstr(3000, "");
             if (!String.IsNullOrEmpty(p) && p != "0")
             {
                 WebGL_Platform = p.ToLower();

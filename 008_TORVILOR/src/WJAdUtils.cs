@@ -42,8 +42,8 @@ public static class WJAdUtils
     static void CallAction_Void(int actiontype, string param = "")
     {
         // A new proxy is built for every call.
-        AndroidJavaClass acl = new AndroidJavaClass("com.torvilor.jni.AdUtils");
-        acl.CallStatic("android_call_action_void", actiontype, param);
+        using (AndroidJavaClass acl = new AndroidJavaClass("com.torvilor.jni.AdUtils"))
+            acl.CallStatic("android_call_action_void", actiontype, param);
     }
 }
 }

@@ -46,7 +46,8 @@ public static class WJChannelUtils
 	private static string CallAction_RetStr(int actiontype, string param = "")
 	{
         // A new AndroidJavaClass proxy is built per call, and the Java static runs synchronously.
-        return new AndroidJavaClass("com.torvilor.jni.ChannelUtils").CallStatic<string>("android_call_action_return_string", actiontype, param);
+        using (AndroidJavaClass acl = new AndroidJavaClass("com.torvilor.jni.ChannelUtils"))
+            return acl.CallStatic<string>("android_call_action_return_string", actiontype, param);
 	}
 		
 	private static bool CallAction_RetBool(int actiontype, string param = "")

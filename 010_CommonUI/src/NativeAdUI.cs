@@ -171,7 +171,7 @@ namespace CommonUI
                     yield break;
                 }
 
-                Texture2D t = DownloadHandlerTexture.GetContent(web);
+                Texture2D t = web.isHttpError || web.isNetworkError ? null : DownloadHandlerTexture.GetContent(web);
 
                 if (t && t.width >= 64)
                 {

@@ -39,7 +39,9 @@ namespace UnityEngine.Networking
         /// <summary>The decoded image, or null when the body is not one.</summary>
         public Texture2D texture { get; private set; }
 
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
+        /// <summary>As in Unity, a request that failed to connect has no content to give: it throws.</summary>
+        public static Texture2D GetContent(UnityWebRequest www) =>
+            www.isNetworkError ? throw new InvalidOperationException(www.error) : ((DownloadHandlerTexture)www.downloadHandler).texture;
 
         internal override void Receive(byte[] body)
         {
