@@ -88,6 +88,71 @@ namespace Tests
         }
 
         [Fact]
+        public void PollingWhileTheVideoDownloadsStartsOneDownloadAndKeepsTheInterstitial()
+        {
+            var server = StartServer();
+            int asked = 0, videos = 0;
+            server.Log = line =>
+            {
+                if (line.Contains("cross/ad_info")) System.Threading.Interlocked.Increment(ref asked);
+                if (line.Contains(".mp4")) System.Threading.Interlocked.Increment(ref videos);
+            };
+            StartGameBehindLicenceCheck();
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady && asked == 2, 1500));
+            EngineLoop.Step();
+            File.Delete(Directory.GetFiles(VideoFolder).Single());
+            System.Threading.Interlocked.Exchange(ref videos, 0);
+
+            // Polled several times before the download is in: the picture ad is shown and given up, then the video's.
+            Assert.True(Promote.isInterstitialReady);
+            Promote.currentInterstitial = null;
+            for (int i = 0; i < 4; i++)
+                Assert.False(Promote.isInterstitialReady);
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady, 30));
+            Assert.Equal("Puzzle World", Promote.GetInterstitialDisplayModel().gameName);
+            Assert.Equal(1, videos);
+        }
+
+        [Fact]
+        public void AVideoTheServerAnswersWithAnErrorPageIsNotCached()
+        {
+            StartServer();
+            StartGameBehindLicenceCheck();
+            Assert.True(EngineLoop.RunUntil(() => Promote.isInterstitialReady && InterstitialVideoCached(), 1500));
+            var gone = "http://promo.example/promote/gone.mp4"; // the server answers 404 with a text page
+            Promote.currentInterstitial.materialsVid.vid = gone;
+            Assert.False(File.Exists(Promote.GetVideoFullLocalPath(gone)));
+            _ = Promote.isInterstitialReady;
+            EngineLoop.Run(10);
+            Assert.False(File.Exists(Promote.GetVideoFullLocalPath(gone)));
+        }
+
+        [Fact]
+        public void ReportsGiveTheLocalZoneWithItsSignAndMinutes()
+        {
+            var server = StartServer();
+            StartGameBehindLicenceCheck();
+            EngineLoop.Step();
+            var names = new[] { "queued", "direct" };
+            var zone = System.Environment.GetEnvironmentVariable("TZ");
+            System.Environment.SetEnvironmentVariable("TZ", "Pacific/Marquesas"); // UTC-09:30 all year
+            System.TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Promote.ReportAd("com.example.petsalon", "click", "queued", "cross", "interstitial", "home", "myart", "", "", "queued");
+                Promote.StartCoroutine(Report.ReportAd(Promote.appKey, "udid", "com.example.colormyworld", "com.example.petsalon", "phone", "OPPO",
+                    "1.0.0", "show", "cross", "interstitial", "direct", "home"));
+                Assert.True(EngineLoop.RunUntil(() => server.PromoteReports.Count(r => names.Contains((string)r["pictureId"])) == 2, 900));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("TZ", zone);
+                System.TimeZoneInfo.ClearCachedData();
+            }
+            Assert.All(server.PromoteReports.Where(r => names.Contains((string)r["pictureId"])), r => Assert.Equal("-09:30", (string)r["localTimeZone"]));
+        }
+
+        [Fact]
         public void QueuedReportsReachTheReportEndpointSignedAndLeaveTheQueue()
         {
             var server = StartServer();

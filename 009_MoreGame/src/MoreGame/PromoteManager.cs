@@ -591,7 +591,7 @@ namespace MoreGame
         pictureName = pictureName,
         adLocation = adLocation,
         localTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-        localTimeZone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Hours.ToString("+00") + ":00",
+        localTimeZone = DateTime.Now.ToString("zzz"),
       });
       mReportLog.Enqueue(json);
       mNeedToSave = true;
@@ -709,9 +709,11 @@ namespace MoreGame
 
 
 
+    HashSet<string> mCachingVideos = new HashSet<string>();
+
     void CacheVideo(InterstitialDataModel model)
     {
-      if (model.materialType != "vid") return;
+      if (model.materialType != "vid" || mCachingVideos.Contains(model.materialsVid.vid)) return;
       if (model.triedCount > 3) model.willDrop = true;
       model.triedCount++;
       var url = model.materialsVid.vid;
@@ -756,11 +758,16 @@ namespace MoreGame
 
     IEnumerator CacheVideo(string url)
     {
+      mCachingVideos.Add(url);
       using (var request = UnityWebRequest.Get(url))
       {
         yield return request.SendWebRequest();
+        mCachingVideos.Remove(url);
         if (request.isHttpError || request.isNetworkError)
+        {
           LogError("failed to fetch video: " + url + "\n" + request.error);
+          yield break;
+        }
         var bytes = request.downloadHandler.data;
         if (bytes.Length > 10)
         {

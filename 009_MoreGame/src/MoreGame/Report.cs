@@ -27,7 +27,7 @@ namespace MoreGame
         pictureId = pictureId,
         adLocation = adLocation,
         localTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-        localTimeZone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Hours.ToString("+00") + ":00",
+        localTimeZone = DateTime.Now.ToString("zzz"),
       });
       var url = "http://track.example/v2/promo";
       yield return Requests.RequestInfo<ReportResponseModel>(url, json, null, appKey);
