@@ -54,6 +54,19 @@ namespace Tests
         }
 
         [Fact]
+        public void APictureAskedForBeforeTheConfigLoadedFailsAtOnce()
+        {
+            StartHome();
+            // A new engine: its download manager has not fetched the config yet.
+            EngineLoop.Reset();
+            bool? ok = null;
+            DownloadManager.Instance.StartDownLoadP001(201, null, b => ok = b);
+
+            Assert.False(ok);
+            Assert.False(DownloadManager.Instance.IsLoading);
+        }
+
+        [Fact]
         public void WithoutTheServerTheClockFallsBackToTheLocalOneAndTheStartStops()
         {
             StandIn.Settings.ServerPort = 1;   // nothing listens there

@@ -343,6 +343,8 @@ namespace DownloadModule
             if (!IsInited)
             {
                 Debug.LogError("[DownloadManager] 配置表 未完成初始化");
+                IsLoading = false;
+                endCall?.Invoke(false);
                 return;
             }
 
