@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using DownloadModule;
 using TORVILOR;
 using UnityEngine;
@@ -78,6 +81,50 @@ namespace Tests
             Assert.True(Logged("启用本地时间"));
             Assert.True(Logged("no resource config"));
             Assert.NotEqual(Host.Scenes.Home, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Theory]
+        [InlineData("{\"code\":1,\"message\":\"busy\",\"data\":null}")]
+        [InlineData("busy")]
+        public void ARefusedOrUnreadableReplyStillAnswersEachCaller(string reply)
+        {
+            using (Answering(reply))
+            {
+                StartGameBehindLicenceCheck();
+                EngineLoop.Run(120);
+                // The clock stays local and the start goes on to the config, which the reply fails too.
+                var time = ServerManager.Instance.ServerTime;
+                Assert.InRange(time.NowStamp - System.DateTimeOffset.Now.ToUnixTimeSeconds(), -5, 5);
+                Assert.True(Logged("no resource config"));
+
+                bool? tasksLoaded = null;
+                ServerManager.Instance.InitDailyTask(1, true, ok => tasksLoaded = ok);
+                Assert.True(EngineLoop.RunUntil(() => tasksLoaded != null, 120));
+                Assert.False(tasksLoaded);
+            }
+        }
+
+        /// <summary>A server on the settings' port that gives every request the same reply.</summary>
+        static HttpListener Answering(string reply)
+        {
+            var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            StandIn.Settings.ServerPort = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + StandIn.Settings.ServerPort + "/");
+            listener.Start();
+            Task.Run(async () =>
+            {
+                var body = Encoding.UTF8.GetBytes(reply);
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
         }
     }
 }

@@ -167,8 +167,9 @@ namespace DownloadModule
                 {
                     this.ServerTime.SyncServerTime(response.data);
                     Debug.Log("[Server] 同步服务器时间");
-                    if (endcall != null) { endcall(); }
                 }
+                // A refused reply keeps the local clock that ServerTime started with.
+                if (endcall != null) { endcall(); }
             }, (exception) =>
             {
                 // On any failure the local clock is turned into a Unix timestamp string and fed
@@ -252,6 +253,10 @@ namespace DownloadModule
                     ColorMyWorld.DailyTaskManager.Instance.InitData(response.data.taskinfo);
                     Debug.Log("[Server] 同步 每日任务");
                     if (endCall != null) { endCall(true); }
+                }
+                else
+                {
+                    if (endCall != null) { endCall(false); }
                 }
             },
             (exception) =>
@@ -581,9 +586,13 @@ namespace DownloadModule
             ServerResponse<T> response = new ServerResponse<T>();
             try
             {
-                // A parse failure is only logged, so the caller's promise still resolves with
-                // whatever response holds.
-                JsonTool.StringToJson<ServerResponse<T>>(result, out response);
+                // A parse failure is only logged; the promise resolves with code -1, which callers
+                // take as a failure.
+                if (!JsonTool.StringToJson<ServerResponse<T>>(result, out response))
+                {
+                    response = new ServerResponse<T>();
+                    response.code = -1;
+                }
             }
             catch (Exception e)
             {
