@@ -70,6 +70,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AQueuedIconThatFailsIsFetchedAgainAndTheOthersStayQueued()
+        {
+            StartHome();
+            // The network drops while two icons wait in the queue, then comes back.
+            Server.Dispose();
+            var done = new List<int>();
+            DownloadManager.Instance.AddDownloadQueue(new DownloadInfo(eDownloadType.ImgWebpType, 202, -1, null, ok => { if (ok) done.Add(202); }));
+            DownloadManager.Instance.AddDownloadQueue(new DownloadInfo(eDownloadType.ImgWebpType, 203, -1, null, ok => { if (ok) done.Add(203); }));
+            EngineLoop.Run(10);
+            Server = StandIn.Server.GameServer.Start(Server.Port);
+
+            Assert.True(EngineLoop.RunUntil(() => done.Count == 2, 600));
+        }
+
+        [Fact]
         public void WithoutTheServerTheClockFallsBackToTheLocalOneAndTheStartStops()
         {
             StandIn.Settings.ServerPort = 1;   // nothing listens there

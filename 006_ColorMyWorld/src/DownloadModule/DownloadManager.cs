@@ -630,7 +630,7 @@ namespace DownloadModule
                     else
                     {
                         //重新下载
-                        CancelCacheDownload();
+                        _curCacheDownloadReq = null;
                         print("[DownloadManager] 重新下载：" + _downLoadInfo.id);
                         downloadCache.Enqueue(_downLoadInfo);
                         isError = false;//重置flag
