@@ -22,12 +22,12 @@ namespace DownloadModule
         /// <summary>
         /// 1 for both test-config choices, 2 for official config.
         /// </summary>
-        [HideInInspector] public int Status => (serverConfig == eDownLoadType.TestServerTestConfig || 
+        public int Status => (serverConfig == eDownLoadType.TestServerTestConfig || 
                                          serverConfig == eDownLoadType.OfficialsServerTestConfig) ? 1 : 2;
 
         /// <summary>
         /// True only for the test server, which selects the test endpoints.
         /// </summary>
-        [HideInInspector] public bool ServerUrl => serverConfig == eDownLoadType.TestServerTestConfig;
+        public bool ServerUrl => serverConfig == eDownLoadType.TestServerTestConfig;
     }
 }
