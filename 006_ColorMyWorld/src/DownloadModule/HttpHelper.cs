@@ -71,9 +71,15 @@ namespace DownloadModule
             var bytes = memory.ToArray();
             var fileStream = new FileStream(fileName, FileMode.Create);
             var writer = new BinaryWriter(fileStream);
-            writer.Write(bytes);
-            writer.Close();
-            fileStream.Close();
+            try
+            {
+                writer.Write(bytes);
+            }
+            finally
+            {
+                writer.Close();
+                fileStream.Close();
+            }
         }
     }
 }
