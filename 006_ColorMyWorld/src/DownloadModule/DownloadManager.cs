@@ -343,6 +343,8 @@ namespace DownloadModule
             if (!IsInited)
             {
                 Debug.LogError("[DownloadManager] 配置表 未完成初始化");
+                IsLoading = false;
+                endCall?.Invoke(false);
                 return;
             }
 
@@ -628,7 +630,7 @@ namespace DownloadModule
                     else
                     {
                         //重新下载
-                        CancelCacheDownload();
+                        _curCacheDownloadReq = null;
                         print("[DownloadManager] 重新下载：" + _downLoadInfo.id);
                         downloadCache.Enqueue(_downLoadInfo);
                         isError = false;//重置flag
