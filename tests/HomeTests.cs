@@ -118,6 +118,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ACollectItemsThumbnailIsFreedWithTheHome()
+        {
+            StartHome();
+            string thumbnail = CJQUtil.GetRuntimeSVGIconPath("205");
+            Directory.CreateDirectory(Path.GetDirectoryName(thumbnail));
+            File.WriteAllBytes(thumbnail, new Texture2D(8, 8).EncodeToPNG());
+            ParseJsonData.incompleteArtClass.incompleteArtDic["205"] = 1700000000;
+            SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(120);
+            var texture = Below<UI_CollectItem>(ImageListSceneManager.Instance.reward.page).Single(c => c.name == "205").icon.texture;
+            Assert.Equal(8, texture.width);
+            SceneManager.LoadScene(Host.Scenes.Home);
+            EngineLoop.Run(60);
+            Assert.True(texture == null);
+        }
+
+        [Fact]
         public void ADoneTasksRewardAddsToItsProp()
         {
             var home = StartHome();

@@ -93,6 +93,19 @@ namespace Tests
         }
 
         [Fact]
+        public void APackThatListsAPictureNotServedShowsTheOthers()
+        {
+            var home = StartHome();
+            var pack = ParseJsonData.subThemeDataDic["1101"];
+            var served = pack.artistkeyList.ToArray();
+            pack.artistkeyList.Insert(0, "999");
+            Tap(LockOn<UI_PurchaseLock>(home.gallery.page, "203").button);
+            var content = Object.FindObjectOfType<UI_PurchasePage>().scrollRect.content;
+            Assert.Equal(served, content.GetComponentsInChildren<UI_PageItem>(true).Select(i => i.name));
+            Assert.Equal("Place1", content.GetChild(content.childCount - 1).name);
+        }
+
+        [Fact]
         public void APaidPackOpensItsLockAndGivesItsBulbs()
         {
             var home = StartHome();

@@ -261,7 +261,7 @@ namespace ColorMyWorld
                     break;
                 case eIconType.Painting:
                 case eIconType.Painted:
-                    var localTexture = Texture2DIO.LoadTexture2DByIO(CJQUtil.GetRuntimeSVGIconPath(artistData.key));
+                    var localTexture = saveTex = Texture2DIO.LoadTexture2DByIO(CJQUtil.GetRuntimeSVGIconPath(artistData.key));
                     icon.texture = localTexture;
                     CJQUtil.SetItemSize(icon.GetComponent<RectTransform>(), localTexture);
                     SetMaskFrame();

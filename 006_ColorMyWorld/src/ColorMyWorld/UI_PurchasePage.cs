@@ -218,7 +218,7 @@ namespace ColorMyWorld
                 }
                 AssetBundleBrowser.AssetBundlePacker.ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["PageItem"]).Then(obj =>
                 {
-                    for (int i = 0; i < purchaseTheme.artistkeyList.Count; i++)
+                    for (int i = 0; i < purchaseArtistList.Count; i++)
                     {
                         var artistClass = purchaseArtistList[i];
                         var art = GameObject.Instantiate(obj as GameObject, scrollRect.content.transform);
