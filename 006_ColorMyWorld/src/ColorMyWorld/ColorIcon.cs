@@ -86,6 +86,11 @@ namespace ColorMyWorld
              });
         }
 
+        private void OnDestroy()
+        {
+            Destroy(compress.material);
+        }
+
         public float GetCompress()
         {
             return compress.material.GetFloat("_Progress");

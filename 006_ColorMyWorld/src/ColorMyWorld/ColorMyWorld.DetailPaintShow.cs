@@ -198,6 +198,7 @@ namespace ColorMyWorld
                     paintData.RemoveAt(pageNum);
                     paintAreaShow.paintSortTable.RemoveAt(pageNum);
                     items.RemoveAt(pageNum);
+                    Destroy(textures[pageNum]);
                     textures.RemoveAt(pageNum);
                     if (paintData.Count == 0)
                     {

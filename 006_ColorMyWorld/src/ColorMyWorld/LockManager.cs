@@ -305,7 +305,7 @@ namespace ColorMyWorld
             }
             else
             {
-                if (LBNative.Instance.IsInterstitialReady())
+                if (!LBNative.Instance.IsInterstitialReady())
                 {
                     MagicTavernHelper.Track("interstitial",
                 3,

@@ -145,10 +145,12 @@ namespace ColorMyWorld
                     const float height = 720f;
                     icon= Capture(targetRectTransform.sizeDelta, 1 << LayerMask.NameToLayer(SVG_TARGET_LAYER));
                     yield return null;
-                    icon = Texture2DIO.ZoomTexture2D(icon, height / icon.height);
+                    var zoomIcon = Texture2DIO.ZoomTexture2D(icon, height / icon.height);
 
                     yield return null;
-                    Texture2DIO.SaveTexture(icon, iconPath);
+                    Texture2DIO.SaveTexture(zoomIcon, iconPath);
+                    Destroy(zoomIcon);
+                    Destroy(icon);
                     yield return null;
 
                     if (ParseJsonData.incompleteArtClass.incompleteArtDic.ContainsKey(manager.RKey))

@@ -189,7 +189,7 @@ namespace ColorMyWorld
 						this.btn_Play.gameObject.SetActive(true);
 					}
 				}
-				else
+				else if (this != null)
 				{
 					UIBase<UI_DownloadTip>.Create(PageRequire.PageDic["UI_DownloadTip"], base.transform.parent, delegate(UI_DownloadTip page)
 					{
@@ -245,7 +245,7 @@ namespace ColorMyWorld
 			this.StopCoroutine("AnimEffect");
 			if (this.m_bannerShowCallback != null)
 			{
-				NativeBigAdUIAdapter.OnBannerShowEvents += this.m_bannerShowCallback;
+				NativeBigAdUIAdapter.OnBannerShowEvents -= this.m_bannerShowCallback;
 			}
 		}
 	}

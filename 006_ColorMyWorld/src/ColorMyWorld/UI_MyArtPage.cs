@@ -215,7 +215,7 @@ namespace ColorMyWorld {
             if (donePageCS != null) donePageCS.Hide();
 
             drawingButton.ButtonInvoke(false);
-            drawingButton.ButtonInvoke(false);
+            doneButton.ButtonInvoke(false);
         }
     }
 }
