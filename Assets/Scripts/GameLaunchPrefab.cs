@@ -14,7 +14,7 @@ using CommonUI;
 using DG.Tweening;
 using DownloadModule;
 using TORVILOR;
-using TORVILOR.LitJson;
+using LitJson;
 using MainApp.Scripts.Common;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TORVILOR.LitJson;
+using LitJson;
 using LBLibraryLRUCache;
 
 public static class JsonTool

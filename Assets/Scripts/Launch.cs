@@ -3,7 +3,7 @@ using AssetBundleBrowser.AssetBundlePacker;
 using ColorMyWorld;
 using CommonUI;
 using TORVILOR;
-using TORVILOR.LitJson;
+using LitJson;
 using MainApp;
 using MainApp.Scripts.Common;
 using Spine.Unity;

@@ -14,7 +14,7 @@ using ContainerCoreMain;
 using DownloadModule;
 using Game.ColoringMyWorld.CSScripts.Common;
 using TORVILOR;
-using TORVILOR.LitJson;
+using LitJson;
 using UnityEngine;
 
 /// <summary>

@@ -11,7 +11,7 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using TORVILOR;
-using TORVILOR.LitJson;
+using LitJson;
 
 public class SaveDataManager : MonoSingleton<SaveDataManager>
 {
