@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 7: the banner and the native ad panel in the home scene, per the ad rules.</summary>
+    /// <summary>The banner and the native ad panel in the home scene, per the ad rules.</summary>
     public class AdTests : GameTest
     {
         public AdTests()

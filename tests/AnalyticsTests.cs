@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 10: the game's analytics wrapper, from the launch to the home page's taps and timer.</summary>
+    /// <summary>The game's analytics wrapper, from the launch to the home page's taps and timer.</summary>
     public class AnalyticsTests : GameTest
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Steps 7 and 10 in the colouring scene: its banner, the debug page's colouring commands, the session's analytics.</summary>
+    /// <summary>The colouring scene: its banner, the debug page's colouring commands, the session's analytics.</summary>
     public class ColoringSessionTests : ColoringTest
     {
         static bool BannerShownAgain()

@@ -57,7 +57,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Step 4: the colouring scene p001_Coloring, opened from the home scene with a sample picture.</summary>
+    /// <summary>The colouring scene p001_Coloring, opened from the home scene with a sample picture.</summary>
     public class ColoringTests : ColoringTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 10: the debug command page, opened by its hidden gesture in the home scene.</summary>
+    /// <summary>The debug command page, opened by its hidden gesture in the home scene.</summary>
     public class DebugPageTests : GameTest
     {
         static void TapAt(float x, float y)
@@ -65,7 +65,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Step 10: the phone's back key, through the persistent key handler Launch creates.</summary>
+    /// <summary>The phone's back key, through the persistent key handler Launch creates.</summary>
     public class BackKeyTests : GameTest
     {
         static void Back()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 3: the home scene p000_Start and its four tabs, from the data start.</summary>
+    /// <summary>The home scene p000_Start and its four tabs, from the data start.</summary>
     public class HomeTests : GameTest
     {
         static T[] Below<T>(GameObject page) where T : Component => page.GetComponentsInChildren<T>(true);

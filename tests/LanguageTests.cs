@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 7: the phone's language setting picks the strings and fonts.</summary>
+    /// <summary>The phone's language setting picks the strings and fonts.</summary>
     public class LanguageTests : GameTest
     {
         [Fact]

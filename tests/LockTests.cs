@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 6: the picture locks on the home scene, the picture-pack page, the hint store and the rating.</summary>
+    /// <summary>The picture locks on the home scene, the picture-pack page, the hint store and the rating.</summary>
     public class LockTests : GameTest
     {
         static T LockOn<T>(GameObject page, string picture) where T : Component =>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Step 5: the colouring props, counted by LocalStorage and spent by their buttons.</summary>
+    /// <summary>The colouring props, counted by LocalStorage and spent by their buttons.</summary>
     public class PropTests : ColoringTest
     {
         static int Count(ePropsType prop) => LocalStorage.GetToolNum(prop);

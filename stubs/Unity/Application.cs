@@ -38,8 +38,8 @@ namespace UnityEngine
         public static string persistentDataPath { get { Directory.CreateDirectory(StandIn.Settings.DataFolder); return StandIn.Settings.DataFolder; } }
         public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
         public static string dataPath => Path.Combine(persistentDataPath, "data");
-        /// <summary>The game's StreamingAssets folder, as it ships (<repo>/<part folder>/StreamingAssets).</summary>
-        public static string streamingAssetsPath => Resources.PartFolders("StreamingAssets").FirstOrDefault() ?? "jar:file://" + dataPath + "!/assets";
+        /// <summary>The game's StreamingAssets folder, as it ships (<repo>/Assets/StreamingAssets).</summary>
+        public static string streamingAssetsPath => Resources.ProjectFolders("StreamingAssets").FirstOrDefault() ?? "jar:file://" + dataPath + "!/assets";
         public static string version => Environment.GetEnvironmentVariable("COLORMYWORLD_VERSION") is { Length: > 0 } v ? v : "1.0.0";
         public static string identifier => StandIn.Settings.PackageName;
         public static string bundleIdentifier => identifier;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: reads the project's Resources/ folders (<repo>/<part folder>/Resources/):
+// Stand-in for UnityEngine.Resources: reads the project's Resources/ folder (<repo>/Assets/Resources/):
 // TextAssets from any file, textures and sprites from images (SkiaSharp), ScriptableObject assets from JSON;
 // art that is not there is a blank placeholder, and a prefab that is not there is a placeholder GameObject.
 using System;
@@ -18,17 +18,17 @@ namespace UnityEngine
 
         internal static void ClearCache() { lock (cache) cache.Clear(); lock (prefabs) prefabs.Clear(); }
 
-        /// <summary>The Resources/ folders of the repo's part folders.</summary>
+        /// <summary>The Resources/ folders of the repo's top folders (<repo>/Assets/Resources).</summary>
         public static IReadOnlyList<string> Roots
         {
             get
             {
-                return roots ?? (roots = PartFolders("Resources"));
+                return roots ?? (roots = ProjectFolders("Resources"));
             }
         }
 
-        /// <summary>The repo's part folders' subfolders of the given name (<repo>/<part folder>/name).</summary>
-        internal static List<string> PartFolders(string name)
+        /// <summary>The repo's top folders' subfolders of the given name (<repo>/Assets/name).</summary>
+        internal static List<string> ProjectFolders(string name)
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) dir = dir.Parent;

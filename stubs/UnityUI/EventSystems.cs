@@ -51,6 +51,9 @@ namespace UnityEngine.EventSystems
 
         protected virtual void OnEnable() { current = this; }
 
+        /// <summary>False: there is no raycasting, so touches fed through Input never land on UI.</summary>
+        public bool IsPointerOverGameObject() { return false; }
+
         /// <summary>Stand-in feed: a tap on target (pointer down, up and click), as a finger on the screen gives.</summary>
         public static bool Click(GameObject target)
         {

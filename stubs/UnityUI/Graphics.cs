@@ -1,6 +1,6 @@
 /*
- * Stand-in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text):
- * they hold what the game sets and reads; nothing is drawn. Graphic and MaskableGraphic are not abstract
+ * Stand-in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text) and
+ * GraphicRaycaster: they hold what the game sets and reads; nothing is drawn. Graphic and MaskableGraphic are not abstract
  * here, so a placeholder can fill a field of those types.
  */
 using System;
@@ -79,4 +79,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
     }
+
+    /// <summary>Takes a canvas's clicks; clicks are fed straight to objects here, so it holds nothing.</summary>
+    public class GraphicRaycaster : EventSystems.UIBehaviour { }
 }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Step8Tests : GameTest
+    public class PromotionTests : GameTest
     {
         static PromoteManager Promote => PromoteManager.Instance;
 

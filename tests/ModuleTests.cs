@@ -12,9 +12,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The modules offered to callers: daily bonus, coin popup, panels, dynamic assets, scene switch.</summary>
-    public class Step9Tests : GameTest
+    public class ModuleTests : GameTest
     {
-        public Step9Tests()
+        public ModuleTests()
         {
             var channel = LBNative.Instance.GetChannelName();
             LBNative.Instance.Start(CommonTemplateByte.Instance.Tem(channel).PACKAGE_NAME, SettingReader.ScriptableObject.signature, false);
@@ -279,11 +279,11 @@ namespace Tests
         [Fact]
         public void LoadingSceneFadesInSwapsTheScenesAndFadesOut()
         {
-            EngineLoop.RegisterScene("Step9Target", () => new GameObject("Target"));
+            EngineLoop.RegisterScene("LoadingTarget", () => new GameObject("Target"));
             SceneManager.LoadScene(Host.Scenes.Home);
             EngineLoop.Run(1);
 
-            LoadingSceneScript.Load("Step9Target");
+            LoadingSceneScript.Load("LoadingTarget");
             LoadingSceneScript.Load(Host.Scenes.Loading);
             EngineLoop.Run(2);
             var loading = UnityEngine.Object.FindObjectOfType<LoadingSceneScript>();
@@ -293,7 +293,7 @@ namespace Tests
             Assert.Null(GameObject.Find("Target"));
 
             Seconds(1.5f);
-            Assert.Equal("Step9Target", SceneManager.GetActiveScene().name);
+            Assert.Equal("LoadingTarget", SceneManager.GetActiveScene().name);
             Assert.NotNull(GameObject.Find("Target"));
             Seconds(0.5f);
             Assert.True(loading == null);
