@@ -41,21 +41,21 @@ public class NativeAdUIAdapter : MonoBehaviour
             LBNative.Instance.HandleActionCallback(0, "", 3017);
         };
         yield return null;
-        // Lerp with t 0 returns ws, so scalef equals Screen.width / 768.
-        float ws = Mathf.Log(Screen.width / 768f, 2);
-        float hs = Mathf.Log(Screen.height / 1663f, 2);
-        float w = Mathf.Lerp(ws, hs, 0);
-        float scalef = Mathf.Pow(2, w);
-        float s = ((adArea.root).GetComponent<Canvas>()).scaleFactor;
+        // Lerp with t 0 returns logWidth, so scaleFactor equals Screen.width / 768.
+        float logWidth = Mathf.Log(Screen.width / 768f, 2);
+        float logHeight = Mathf.Log(Screen.height / 1663f, 2);
+        float logWeightedAverage = Mathf.Lerp(logWidth, logHeight, 0);
+        float scaleFactor = Mathf.Pow(2, logWeightedAverage);
+        float currentScaleFactor = adArea.root.GetComponent<Canvas>().scaleFactor;
         Canvas canvas = FindObjectsOfType<Canvas>().FirstOrDefault(t => t.name == "UICanvas" || t.name == "Canvas");
         if (canvas)
         {
-            float f = safeHeight / Screen.height;
-            float safeAreaScale = f * ((canvas.GetComponent<RectTransform>()).rect.height);
+            float ratio = safeHeight / Screen.height;
+            float safeAreaScale = ratio * canvas.GetComponent<RectTransform>().rect.height;
             // Height is normalHeight plus, on tall screens, 100 screen pixels mapped to canvas
             // units. For 1536x3200 with canvas height 1600 and scaleFactor 2: 100/3200*1600 = 50,
             // times 2 over 2 is 50, giving 360.
-            float resultHeight = normalHeight + (IsNotchScreen() ? safeAreaScale * scalef / s : 0);
+            float resultHeight = normalHeight + (IsNotchScreen() ? safeAreaScale * scaleFactor / currentScaleFactor : 0);
             adArea.sizeDelta = new Vector2(adArea.sizeDelta.x, resultHeight);
             if (OnBannerShowEvents != null)
             {

@@ -108,9 +108,9 @@ public class NativeAdUIOwn : MonoBehaviour
         string title = ads[1];
         string desc = ads[2];
         string imageAdUrl = ads[3];
-        string insatll_button_text = ads[4];
+        string installButtonText = ads[4];
 
-        _textTitle.text = insatll_button_text;
+        _textTitle.text = installButtonText;
         _textDesc.text = desc;
         // The install button label is fixed text, whatever the fifth field holds.
         _textInstallButton.text = "查看广告";
@@ -164,8 +164,8 @@ public class NativeAdUIOwn : MonoBehaviour
     IEnumerator SyncAdImage(string url, int retry = 0)
     {
         Debug.Log("获取图片 " + url);
-        Uri _url = new Uri(url);
-        using (UnityWebRequest web = UnityWebRequestTexture.GetTexture(_url))
+        Uri uri = new Uri(url);
+        using (UnityWebRequest web = UnityWebRequestTexture.GetTexture(uri))
         {
             // Identity encoding asks for an uncompressed response, and the request times out after
             // 5 seconds.
@@ -259,8 +259,8 @@ public class NativeAdUIOwn : MonoBehaviour
                 
                 var realAdHeight = adScale * height;
                 float installBtnCenterY = adTransmHeight / 2+ realAdHeight * 4 / 8;
-                float installBtnbBottomY = adTransmHeight / 2- realAdHeight / 4;
-                _btnInstall.transform.localPosition = new Vector3(adTransm.rect.width / 4, installBtnbBottomY,
+                float installBtnBottomY = adTransmHeight / 2- realAdHeight / 4;
+                _btnInstall.transform.localPosition = new Vector3(adTransm.rect.width / 4, installBtnBottomY,
                     _btnInstall.transform.localPosition.z);
                 float installBtnLeft = _btnInstall.transform.localPosition.x - _btnInstall.GetComponent<RectTransform>().rect.width/2;
                 _textTitle.transform.localPosition =
