@@ -106,7 +106,7 @@ public class DeerCSUtils
     /**
     * 计算两阶贝塞尔曲线上的点
     */
-    public static Vector3 CalculateCubicBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
+    public static Vector3 CalculateQuadraticBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
     {
         float u = 1 - t;
         float tt = t * t;
@@ -127,8 +127,7 @@ public class DeerCSUtils
         // pointCount 0 gives an empty array.
         for (int i = 1; i <= pointCount; i++)
         {
-            Vector3 tempVector = CalculateCubicBezierPoint(i / (float)pointCount, startPoint, controlPoint, endPoint);
-            beizerList[i - 1] = tempVector;
+            beizerList[i - 1] = CalculateQuadraticBezierPoint(i / (float)pointCount, startPoint, controlPoint, endPoint);
         }
 
         return beizerList;
@@ -191,14 +190,14 @@ public class DeerCSUtils
             return pixelSize;
         }
 
-        CanvasScaler uiCamera = gameUI.GetComponent<CanvasScaler>();
+        CanvasScaler canvasScaler = gameUI.GetComponent<CanvasScaler>();
         // In landscape the height ratio converts screen pixels into canvas reference units: a 768
         // reference height on a 1536-pixel-high screen gives 0.5. In portrait the width ratio is
         // used instead.
-        pixelSize = uiCamera.referenceResolution.y / Screen.height;
+        pixelSize = canvasScaler.referenceResolution.y / Screen.height;
         if (Screen.width < Screen.height)
         {
-            pixelSize = uiCamera.referenceResolution.x / Screen.width;
+            pixelSize = canvasScaler.referenceResolution.x / Screen.width;
         }
         return pixelSize;
     }
@@ -219,8 +218,8 @@ public class DeerCSUtils
         Debug.Log("读取文件的路径：" + filePath);
         // The text comes from a TextAsset loaded through ResourcesManager, not from the file
         // system.
-        var tempString  = ResourcesManager.LoadByRelativePath(filePath) as TextAsset;
-        return tempString.text;
+        var textAsset  = ResourcesManager.LoadByRelativePath(filePath) as TextAsset;
+        return textAsset.text;
     }
 
     public static Texture2D RemoveTextureBlackEdged(Texture2D texture)
@@ -228,17 +227,17 @@ public class DeerCSUtils
         Color[] colors = texture.GetPixels();
         for (int i = 0; i < colors.Length; i++)
         {
-            var temp = colors[i];
+            var color = colors[i];
             // Divides each colour channel by alpha to undo premultiplication; a channel of 0.25
             // with alpha 0.5 becomes 0.5. Fully transparent pixels are left as they are.
-            if (temp.a == 0)
+            if (color.a == 0)
             {
                 continue;
             }
-            temp.r = temp.r / temp.a;
-            temp.g = temp.g / temp.a;
-            temp.b = temp.b / temp.a;
-            colors[i] = temp;
+            color.r = color.r / color.a;
+            color.g = color.g / color.a;
+            color.b = color.b / color.a;
+            colors[i] = color;
         }
         texture.SetPixels(colors);
         return texture;
@@ -254,26 +253,26 @@ public class DeerCSUtils
         }
 
         Rect bounds = rect.rect;
-        float exp = GetPixelSizeAdjustment();
+        float pixelSize = GetPixelSizeAdjustment();
 
-        // Dividing by exp turns the rect's size and offset from canvas units into screen pixels.
+        // Dividing by pixelSize turns the rect's size and offset from canvas units into screen pixels.
         // Each coordinate starts at the screen centre minus half the captured size, then shifts by
         // the rect's offset.
-        int x = (int)(Screen.width / 2 - bounds.width / 2 / exp + bounds.x / exp);
-        int y = (int)(Screen.height / 2 - bounds.height / 2 / exp + bounds.y / exp);
+        int x = (int)(Screen.width / 2 - bounds.width / 2 / pixelSize + bounds.x / pixelSize);
+        int y = (int)(Screen.height / 2 - bounds.height / 2 / pixelSize + bounds.y / pixelSize);
 
-        var graphicsDeviceTpye = SystemInfo.graphicsDeviceType;
-        if (graphicsDeviceTpye == UnityEngine.Rendering.GraphicsDeviceType.Direct3D9 ||
-            graphicsDeviceTpye == UnityEngine.Rendering.GraphicsDeviceType.Direct3D11 ||
-            graphicsDeviceTpye == UnityEngine.Rendering.GraphicsDeviceType.Direct3D12)
+        var graphicsDeviceType = SystemInfo.graphicsDeviceType;
+        if (graphicsDeviceType == UnityEngine.Rendering.GraphicsDeviceType.Direct3D9 ||
+            graphicsDeviceType == UnityEngine.Rendering.GraphicsDeviceType.Direct3D11 ||
+            graphicsDeviceType == UnityEngine.Rendering.GraphicsDeviceType.Direct3D12)
         {
             // On Direct3D the rect's y offset is subtracted instead of added, mirroring it about
             // the screen centre.
-            y = (int)(Screen.height / 2 - bounds.height / 2 / exp - bounds.y / exp);
+            y = (int)(Screen.height / 2 - bounds.height / 2 / pixelSize - bounds.y / pixelSize);
         }
 
-        int width = (int)(bounds.width / exp);
-        int height = (int)(bounds.height / exp);
+        int width = (int)(bounds.width / pixelSize);
+        int height = (int)(bounds.height / pixelSize);
         SavePartScreenshot(x, y, width, height, savePath);
     }
 
@@ -313,7 +312,7 @@ public class DeerCSUtils
     /// <returns></returns>
     public static string GetProductNumericPriceByIapId(string iapId, bool isMagicTavern)
     {
-        var productInfoList = (List<System.Object>)LBNative.Instance.GetProductInfoList();
+        var productInfoList = LBNative.Instance.GetProductInfoList();
         return GetProductNumericPriceByIapId(productInfoList, iapId, isMagicTavern);
     }
 
@@ -324,18 +323,18 @@ public class DeerCSUtils
         foreach (var productInfo in productInfoList)
         {
             var dic = (Dictionary<string, object>)productInfo;
-            var tempProductID = (string)dic["productID"];
+            var productID = (string)dic["productID"];
 
-            if (tempProductID == iapId)
+            if (productID == iapId)
             {
                 //productPriceNumber: isMagicTavern ? (int(amount * 100)) : amount
                 if (dic.ContainsKey("productPriceNumber"))
                 {
-                    var a = System.Convert.ToSingle(dic["productPriceNumber"]);
+                    var price = System.Convert.ToSingle(dic["productPriceNumber"]);
                     // With isMagicTavern the result is whole cents: 4.99 times 100 is about 499
                     // and Convert.ToInt32 rounds it to 499. Otherwise the price gets two decimals
                     // with a dot, as 4.99.
-                    return isMagicTavern ? System.Convert.ToInt32(a * 100).ToString() : a.ToString("F2", CultureInfo.InvariantCulture);
+                    return isMagicTavern ? System.Convert.ToInt32(price * 100).ToString() : price.ToString("F2", CultureInfo.InvariantCulture);
                 }
 
                 var productPrice = dic["productPrice"];
@@ -364,8 +363,8 @@ public class DeerCSUtils
                     var point = n.LastIndexOfAny(new[] { '.', ',' });
                     var fraction = point >= 0 && n.Length - point <= 3 ? "." + n.Substring(point + 1) : "";
                     n = (fraction == "" ? n : n.Substring(0, point)).Replace(".", "").Replace(",", "") + fraction;
-                    var a = System.Convert.ToSingle(n, CultureInfo.InvariantCulture);
-                    return isMagicTavern ? System.Convert.ToInt32(a * 100).ToString() : a.ToString("F2", CultureInfo.InvariantCulture);
+                    var price = System.Convert.ToSingle(n, CultureInfo.InvariantCulture);
+                    return isMagicTavern ? System.Convert.ToInt32(price * 100).ToString() : price.ToString("F2", CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -383,9 +382,9 @@ public class DeerCSUtils
         foreach (var productInfo in productInfoList)
         {
             var dic = (Dictionary<string, object>)productInfo;
-            var tempProductID = (string)dic["productID"];
+            var productID = (string)dic["productID"];
 
-            if (tempProductID == iapId)
+            if (productID == iapId)
             {
                 //productCurrencyCode
                 if (dic.ContainsKey("productCurrencyCode"))
@@ -403,7 +402,7 @@ public class DeerCSUtils
 
     public static string GetProductCurrencyCodeByIapId(string iapId)
     {
-        var productInfoList = (List<System.Object>)LBNative.Instance.GetProductInfoList();
+        var productInfoList = LBNative.Instance.GetProductInfoList();
         return GetProductCurrencyCodeByIapId(productInfoList, iapId);
     }
 }
