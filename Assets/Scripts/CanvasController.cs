@@ -155,10 +155,10 @@ public class CanvasController : MonoBehaviour
             // The bundle path and image name joined by '|' form the texture key; it is kept so
             // OnDestroy releases the same texture.
             string originPath = artistClass.svgPath + "|" + textureBytePath;
-            m_oringinPath = originPath;
+            m_originPath = originPath;
             yield return null;
-            Texture2D t = DynamicAssetManager.Instance.GetTexture(originPath, false, null, false);
-            GetComponent<RawImage>().texture = t;
+            Texture2D texture = DynamicAssetManager.Instance.GetTexture(originPath, false, null, false);
+            GetComponent<RawImage>().texture = texture;
             // 已有压缩版
             string zoomIconPath = TORVILOR.LBNative.Instance.GetWritableFolderPath("") + "ZoomIcon/" + key + ".png";
             // The preview is written only once per key; later loads stop here.
@@ -170,8 +170,8 @@ public class CanvasController : MonoBehaviour
             // 目标大小
             float targetSize = 1024f;
             // Example: a 4096-high picture gives scale 0.25 and a 1024-high preview.
-            float scale = targetSize / t.height;
-            Texture2D zoomIcon = Texture2DIO.ZoomTexture2D(t, scale);
+            float scale = targetSize / texture.height;
+            Texture2D zoomIcon = Texture2DIO.ZoomTexture2D(texture, scale);
             yield return null;
 
             Texture2DIO.SaveTexture(zoomIcon, zoomIconPath);
@@ -327,8 +327,8 @@ public class CanvasController : MonoBehaviour
     private void OnDestroy()
     {
         // Set only once InitTexture has found the key, so nothing is released otherwise.
-        if(string.IsNullOrEmpty(m_oringinPath) == false){
-            DynamicAssetManager.Instance.RemoveTexture(m_oringinPath, false, null, true);
+        if(string.IsNullOrEmpty(m_originPath) == false){
+            DynamicAssetManager.Instance.RemoveTexture(m_originPath, false, null, true);
         }
         // The preview InitZoomTexture loaded from disk belongs to this view alone.
         if (m_zoomTexture != null)
@@ -337,7 +337,7 @@ public class CanvasController : MonoBehaviour
         }
     }
 
-    private string m_oringinPath;
+    private string m_originPath;
     private Texture2D m_zoomTexture;
 }
 
@@ -348,13 +348,13 @@ public static class ColorGroup
 {
     const int STEP = 32;
 
-    public static int GetColorGroup(Color scr)
+    public static int GetColorGroup(Color color)
     {
         // Scales each channel to 0–256, moves 256 down to 255 and divides by 32, giving 0–7.
         // Example: (1, 0.5, 0) gives r 7, g 4, b 0, so the group is 7 + 4*256 = 1031.
-        int r = Mathf.RoundToInt(scr.r * 256);
-        int g = Mathf.RoundToInt(scr.g * 256);
-        int b = Mathf.RoundToInt(scr.b * 256);
+        int r = Mathf.RoundToInt(color.r * 256);
+        int g = Mathf.RoundToInt(color.g * 256);
+        int b = Mathf.RoundToInt(color.b * 256);
 
         if (r == 256)
         {

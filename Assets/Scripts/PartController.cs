@@ -94,15 +94,15 @@ public class PartController
     /// 点击触发的涂色行为
     /// </summary>
     /// <param name="showIndex">绽放序号</param>
-    /// <param name="compress">进度</param>
-    public void Click(out int showIndex, out float compress)
+    /// <param name="progress">进度</param>
+    public void Click(out int showIndex, out float progress)
     {
         // The part is recorded before progress is read, so the returned 0–1 value already counts
         // this area.
         SetFinish();
         root.MTextureMsg.SetFinish(subTextureMsg);
         showIndex = subTextureMsg.ShowNum;
-        compress = root.MTextureMsg.GetProcessOfGroup(subTextureMsg.GroupId);
+        progress = root.MTextureMsg.GetProcessOfGroup(subTextureMsg.GroupId);
     }
 
     /// <summary>
@@ -149,10 +149,10 @@ public class TextureMsg
         {
             return 0;
         }
-        var t = SubTextures.FindAll(s => s.FinishIndex > -1);
-        if (t.Count != SubTextures.Count)
+        var finished = SubTextures.FindAll(s => s.FinishIndex > -1);
+        if (finished.Count != SubTextures.Count)
         {
-            return (float)t.Count / SubTextures.Count;
+            return (float)finished.Count / SubTextures.Count;
         }
         return 1;
     }
@@ -169,10 +169,10 @@ public class TextureMsg
         {
             return 0;
         }
-        var t = groupAll.FindAll(s => s.FinishIndex > -1);
-        if (t.Count != groupAll.Count)
+        var finished = groupAll.FindAll(s => s.FinishIndex > -1);
+        if (finished.Count != groupAll.Count)
         {
-            return (float)t.Count / groupAll.Count;
+            return (float)finished.Count / groupAll.Count;
         }
         return 1;
     }
