@@ -19,13 +19,13 @@ public class DissolveEffect : MonoBehaviour
 	void Start ()
 	{
 		if (DissolveDelay > 0) {
-			Invoke ("onDissovlve", DissolveDelay);
+			Invoke ("onDissolve", DissolveDelay);
 		} else {
-			onDissovlve ();
+			onDissolve ();
 		}
 	}
 
-	void onDissovlve ()
+	void onDissolve ()
 	{
 		mDissolving = true;
 		mCoroutineID = StartCoroutine (onCoroutine ());
@@ -37,7 +37,7 @@ public class DissolveEffect : MonoBehaviour
 			mSliceAmount -= Time.deltaTime * DissolveSpeed;
 			// The slice starts at 0, so the power starts at 0.65; with speed 0.2 and threshold 0.2
 			// it drops below the threshold after about 2.9 seconds.
-			transform.transform.GetComponent<Renderer> ().material.SetFloat ("_DissolvePower", 0.65f + Mathf.Sin (0.9f) * mSliceAmount);
+			GetComponent<Renderer> ().material.SetFloat ("_DissolvePower", 0.65f + Mathf.Sin (0.9f) * mSliceAmount);
 			if (GetComponent<Renderer> ().material.GetFloat ("_DissolvePower") < EndThreshold) {
 				mDissolving = false;
 			}

@@ -2,7 +2,7 @@
  * Splits one drag on a vertical list nested inside a horizontal pager so that only one of them
  * moves. Begin and end events are passed to both the parent PageScrollRect and its ScrollRect, so
  * the pager records where the drag started and can snap afterward. While dragging, the angle of
- * the first delta picks a direction, and moveDistance holds that choice until OnEndDrag clears it.
+ * the first delta picks a direction, and moveDirection holds that choice until OnEndDrag clears it.
  * The chosen scroller gets the delta with the other axis set to zero, and the other scroller is
  * disabled. A floating icon is hidden when a drag starts and shown again 0.65 seconds after it
  * ends.
@@ -19,7 +19,7 @@ public class NestedScrollRectForPage : MonoBehaviour, IBeginDragHandler, IDragHa
     /// 0 means no direction has been chosen in this gesture, 2 means the pager owns it and 1 means
     /// this list owns it; once it is set, the other branch is refused until OnEndDrag.
     /// </summary>
-    private int moveDistance; //记录滑动方向
+    private int moveDirection; //记录滑动方向
     /// <summary>
     /// Vector2.Angle against up is between 0 and 180 degrees, and deltas strictly between angelMin
     /// and angelMax count as horizontal; with 45 and 135, a delta of (10, 2) is about 79 degrees
@@ -68,31 +68,29 @@ public class NestedScrollRectForPage : MonoBehaviour, IBeginDragHandler, IDragHa
         if (anotherScrollRect != null)
         {
             //通过向量夹角计算此次的滑动方向
-            float angel = Vector2.Angle(eventData.delta, Vector2.up);
-            if (angel > angelMin && angel < angelMax)
+            float angle = Vector2.Angle(eventData.delta, Vector2.up);
+            if (angle > angelMin && angle < angelMax)
             {
-                if (moveDistance != 1)
+                if (moveDirection != 1)
                 {
-                    moveDistance = 2;
+                    moveDirection = 2;
                     // Disabling this ScrollRect stops it from scrolling the list vertically while
                     // the pager owns the gesture.
                     thisScrollRect.enabled = false;
                     anotherScrollRect.enabled = true;
-                    Vector2 targetDistance = new Vector2(eventData.delta.x, 0);
-                    eventData.delta = targetDistance;
+                    eventData.delta = new Vector2(eventData.delta.x, 0);
                     anotherScrollRect.rect.OnDrag(eventData);
                     return;
                 }
             }
             else
             {
-                if (moveDistance != 2)
+                if (moveDirection != 2)
                 {
-                    moveDistance = 1;
+                    moveDirection = 1;
                     anotherScrollRect.enabled = false;
                     thisScrollRect.enabled = true;
-                    Vector2 targetDistance = new Vector2(0, eventData.delta.y);
-                    eventData.delta = targetDistance;
+                    eventData.delta = new Vector2(0, eventData.delta.y);
                     thisScrollRect.OnDrag(eventData);
                 }
             }
@@ -101,7 +99,7 @@ public class NestedScrollRectForPage : MonoBehaviour, IBeginDragHandler, IDragHa
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        moveDistance = 0;
+        moveDirection = 0;
         Invoke("DelayShowFloatingIcon", 0.65f);
         if (anotherScrollRect != null)
         {

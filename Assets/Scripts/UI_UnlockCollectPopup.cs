@@ -70,9 +70,9 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
 
         pageCloseBtn.InitButton(null, delegate (GameObject obj)
         {
-            string tempC = string.Empty;
-            var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            MagicTavernHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            string themeKey = string.Empty;
+            var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
+            MagicTavernHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             Close();
         });
         goPaintBtn.InitButton(delegate (GameObject obj)
@@ -80,16 +80,16 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
             imageListSceneManager.allMask.gameObject.SetActive(true);
         }, delegate (GameObject obj)
         {
-            string tempC = string.Empty;
-            var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            MagicTavernHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            string themeKey = string.Empty;
+            var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
+            MagicTavernHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             if (LBNative.Instance.IsNetworkAvailable())
             {
                 LockManager.featureKey = 3;
                 //取以前滚动列表的滚动位移，如果打开此弹框关闭了不会调第二次updatedata，所以先用滚动位移的位置。
-                var v = imageListSceneManager.reward.page.GetComponent<UI_CollectPage>().collectContent
+                var grid = imageListSceneManager.reward.page.GetComponent<UI_CollectPage>().collectContent
                     .GetComponent<GridLayoutGroup>();
-                LockManager.reward_currentPos = (v.cellSize.y + v.spacing.y) * LockManager.reward_currentIndex;
+                LockManager.reward_currentPos = (grid.cellSize.y + grid.spacing.y) * LockManager.reward_currentIndex;
                 LockManager.reward_isPopup = true;
                 UIBase<Loading>.Create(PageRequire.PageDic["Loading"],
                     null,
@@ -119,8 +119,8 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         Debug.LogWarning("-------------- _unlockCount  " + _unlockCount);
         int itemRow = (int) Mathf.Sqrt(_artistClass.fragNum);
         int itemCol = _artistClass.fragNum / itemRow;
-        float itemWidth = (float) _cellSize / itemCol;
-        float itemHeight = (float) _cellSize / itemRow;
+        float itemWidth = _cellSize / itemCol;
+        float itemHeight = _cellSize / itemRow;
         var path = _artistClass.iconPath + "|" +
                                  MonoSingleton<DownloadAssetBundleManager>.Instance.GetAssetName(
                                      AssetType.PatternIcon, _artistClass.iconName);
@@ -135,15 +135,15 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         if (_unlockCount == _artistClass.fragNum)
         {
             icon.gameObject.SetActive(true);
-            string tempC = string.Empty;
-            var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            MagicTavernHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            string themeKey = string.Empty;
+            var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
+            MagicTavernHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
         }
         else
         {
-            string tempC = string.Empty;
-            var tempB = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out tempC);
-            MagicTavernHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, tempB ? tempC : "" });
+            string themeKey = string.Empty;
+            var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
+            MagicTavernHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             BornItem(itemRow, itemCol, itemWidth, itemHeight);
 
             var mask = transform.Find("Mask").gameObject;
@@ -176,9 +176,9 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
                 itemClone.transform.localPosition = new Vector3(posX, posY, 0);
                 itemClone.name = count.ToString();
                 RawImage iconClone = itemClone.transform.Find("Icon").GetComponent<RawImage>();
-                Vector2 uvPtam = new Vector2((float) 1 / itemCol, (float) 1 / itemRow);
-                Vector2 uvPtop = new Vector2((float) 1 / itemCol * j, 1 - (float) 1 / itemRow * (i + 1));
-                iconClone.uvRect = new Rect(uvPtop.x, uvPtop.y, uvPtam.x, uvPtam.y);
+                Vector2 uvSize = new Vector2((float) 1 / itemCol, (float) 1 / itemRow);
+                Vector2 uvPosition = new Vector2((float) 1 / itemCol * j, 1 - (float) 1 / itemRow * (i + 1));
+                iconClone.uvRect = new Rect(uvPosition.x, uvPosition.y, uvSize.x, uvSize.y);
                 if (count == _unlockCount)
                 {
                     pieceUnlock = itemClone;
