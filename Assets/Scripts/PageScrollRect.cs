@@ -198,18 +198,18 @@ public class PageScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     {
         isDrag = true;
         rect.content.transform.GetChild(currentPageIndex).GetChild(0).DOScale(0, 0.5f);
-        int i;
+        int neighbourIndex;
         // The view slides to a neighbour while the page shrinks: to the previous page if the last
         // page is being deleted, otherwise to the next one.
         if (currentPageIndex == page.Count - 1)
         {
-            i = currentPageIndex - 1;
+            neighbourIndex = currentPageIndex - 1;
         }
         else
         {
-            i = currentPageIndex+1;
+            neighbourIndex = currentPageIndex+1;
         }
-        rect.content.transform.DOLocalMoveX(page[i], 0.5f).OnComplete(() =>
+        rect.content.transform.DOLocalMoveX(page[neighbourIndex], 0.5f).OnComplete(() =>
         {
             // DestroyImmediate removes the child at once, so GetChild(i) in the loop below already
             // sees the shifted children. If a middle page was deleted, the next page takes its
@@ -236,9 +236,9 @@ public class PageScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
             for (int i = 0; i < pageCount; i++)
             {
-                var go = rect.content.transform.GetChild(i);
-                go.localPosition = new Vector3(i * (pageSize.x + spacing), 0, 0);
-                float horizontal = -(go.transform.localPosition.x + pageSize.x / 2);
+                var pageTransform = rect.content.transform.GetChild(i);
+                pageTransform.localPosition = new Vector3(i * (pageSize.x + spacing), 0, 0);
+                float horizontal = -(pageTransform.localPosition.x + pageSize.x / 2);
                 page.Add(horizontal);
             }
 

@@ -68,11 +68,11 @@ public static class Texture2DIO
             LBNative.Instance.CreatePath(subPath);
         }
 
-        float t = Time.realtimeSinceStartup;
+        float startTime = Time.realtimeSinceStartup;
         // 如果路径不存在
         while (!LBNative.Instance.IsPathExist(subPath))
         {
-            if (Time.realtimeSinceStartup - t > 2f)
+            if (Time.realtimeSinceStartup - startTime > 2f)
             {
                 throw new Exception("Create Path " + subPath + " fail!!");
             }
@@ -106,11 +106,11 @@ public static class Texture2DIO
             LBNative.Instance.CreatePath(subPath);
         }
 
-        float t = Time.realtimeSinceStartup;
+        float startTime = Time.realtimeSinceStartup;
         // 如果路径不存在
         while (!LBNative.Instance.IsPathExist(subPath))
         {
-            if (Time.realtimeSinceStartup - t > 2f)
+            if (Time.realtimeSinceStartup - startTime > 2f)
             {
                 throw new Exception("Create Path " + subPath + " fail!!");
             }
@@ -172,11 +172,11 @@ public static class Texture2DIO
         // the previous one is restored.
         RenderTexture prev = RenderTexture.active;//避免当前的RenderTexture被释放，先进行保存，最后设置回来
         RenderTexture.active = rt;//将RenderTextrue设置为当前的RenderTexture
-        Texture2D png = new Texture2D(rt.width, rt.height, format, false);//将图片信息保存到Texture2D中
-        png.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
-        png.Apply();
+        Texture2D texture = new Texture2D(rt.width, rt.height, format, false);//将图片信息保存到Texture2D中
+        texture.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+        texture.Apply();
         RenderTexture.active = prev;//将当前的RenderTexture设置回来
-        return png;
+        return texture;
     }
 
     public static void RenderingTexture2D(Texture2D t, RenderTexture rt)
@@ -220,8 +220,7 @@ public static class Texture2DIO
         else
         {
             Texture2D result = new Texture2D(src.width, src.height, src.format, false);
-            Color32[] c = src.GetPixels32();
-            result.SetPixels32(c);
+            result.SetPixels32(src.GetPixels32());
             result.Apply();
             return result;
         }
@@ -346,7 +345,7 @@ public static class Texture2DIO
     /// </summary>
     public static List<string> ReadAllTexture2DPath(string url)
     {
-        List<string> path = new List<string>();
+        List<string> paths = new List<string>();
         // 设置读取类型：Png
         string type = "*.png";
 
@@ -359,11 +358,11 @@ public static class Texture2DIO
             // 逐一读取文件
             for (int i = 0; i < files.Length; i++)
             {
-                path.Add(files[i]);
+                paths.Add(files[i]);
             }
         }
 
-        return path;
+        return paths;
     }
 
     public static void DeleteFile(string path)
