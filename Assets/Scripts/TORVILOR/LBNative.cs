@@ -281,53 +281,53 @@ namespace TORVILOR
 
         public void Broadcast(string funcName)
         {
-            GameObject[] array = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
+            GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
             int i = 0;
-            int num = array.Length;
-            while (i < num)
+            int count = gameObjects.Length;
+            while (i < count)
             {
-                array[i].SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
+                gameObjects[i].SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
                 i++;
             }
         }
 
         public void Broadcast(string funcName, object param)
         {
-            GameObject[] array = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
+            GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
             int i = 0;
-            int num = array.Length;
-            while (i < num)
+            int count = gameObjects.Length;
+            while (i < count)
             {
-                array[i].SendMessage(funcName, param, SendMessageOptions.DontRequireReceiver);
+                gameObjects[i].SendMessage(funcName, param, SendMessageOptions.DontRequireReceiver);
                 i++;
             }
         }
 
         public virtual void Native_Callback(string param)
         {
-            string[] array = param.Split(this.ACTION_MESSAGE_SEPARATOR, StringSplitOptions.None);
-            if (array.Length != 3)
+            string[] parts = param.Split(this.ACTION_MESSAGE_SEPARATOR, StringSplitOptions.None);
+            if (parts.Length != 3)
             {
             }
             else
             {
-                int tag = int.Parse(array[0]);
-                string text = array[1];
-                int num = int.Parse(array[2]);
-                if (num == 56)
+                int tag = int.Parse(parts[0]);
+                string value = parts[1];
+                int action = int.Parse(parts[2]);
+                if (action == 56)
                 {
-                    int num2 = text.IndexOf(',');
-                    if (num2 < 0)
+                    int commaIndex = value.IndexOf(',');
+                    if (commaIndex < 0)
                     {
                         return;
                     }
-                    string funcName = text.Substring(0, num2);
-                    string param2 = text.Substring(num2 + 1, text.Length - num2 - 1);
-                    this.Broadcast(funcName, param2);
+                    string funcName = value.Substring(0, commaIndex);
+                    string funcParam = value.Substring(commaIndex + 1, value.Length - commaIndex - 1);
+                    this.Broadcast(funcName, funcParam);
                 }
-                else if (!this.HandleActionCallback(tag, text, num) && this.f != null)
+                else if (!this.HandleActionCallback(tag, value, action) && this.f != null)
                 {
-                    this.f(tag, text);
+                    this.f(tag, value);
                 }
             }
         }
@@ -870,9 +870,9 @@ namespace TORVILOR
 
         public bool IsAndroidNotchSupport()
         {
-            float ratio = (float)System.Convert.ToDouble(Screen.width) / (float)System.Convert.ToDouble(Screen.height);
+            float ratio = (float)Screen.width / Screen.height;
 
-            float inRatio = (float)System.Convert.ToDouble(0.5625f); //这里我们按照16:9为宽屏手机的临界值，实际为19.5:9≈2.17 ratio 要大于 1/16:9
+            float inRatio = 0.5625f; //这里我们按照16:9为宽屏手机的临界值，实际为19.5:9≈2.17 ratio 要大于 1/16:9
 
             return ratio < inRatio;
         }
@@ -951,11 +951,11 @@ namespace TORVILOR
 
         private string getRandomString(string str)
         {
-            var array = str.Split(new string[]
+            var options = str.Split(new string[]
             {
                 "|||"
             }, StringSplitOptions.None);
-            return array[UnityEngine.Random.Range(0, array.Length)];
+            return options[UnityEngine.Random.Range(0, options.Length)];
         }
 
         public void AddCommonLocalNotifications(string morrowMsg, string day357Msg, string day468Msg)
@@ -1265,8 +1265,7 @@ namespace TORVILOR
         public void ShowMoreGameButton(int x, int y, int w, int h, string thisAppId, string defUrl,
             char textColor = '1', bool clickCallback = false)
         {
-            var size = new Vector2(w, h);
-            var allInOne = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", x, y, (int) size.x, (int) size.y, textColor, thisAppId, defUrl, clickCallback ? '1' : '0');
+            var allInOne = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", x, y, w, h, textColor, thisAppId, defUrl, clickCallback ? '1' : '0');
             CallAction_Void(19, allInOne);
         }
 
