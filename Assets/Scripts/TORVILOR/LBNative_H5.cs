@@ -28,10 +28,10 @@ namespace TORVILOR
         {
             // Asks the page itself; a null, empty or "0" reply keeps the current value, anything
             // else is stored lower-cased.
-            var p = h5_callaction_retstr(3000, "");
-            if (!String.IsNullOrEmpty(p) && p != "0")
+            var platform = h5_callaction_retstr(3000, "");
+            if (!String.IsNullOrEmpty(platform) && platform != "0")
             {
-                WebGL_Platform = p.ToLower();
+                WebGL_Platform = platform.ToLower();
             }
         }
 
@@ -252,8 +252,8 @@ namespace TORVILOR
         public override string GetDeviceType()
         {
             float ratio = (float)(Screen.width) / (float)(Screen.height);
-            float repeatRatio = (float)(Screen.height) / (float)(Screen.width);
-            float ipKRatio = 640 / 960.0f;
+            float inverseRatio = (float)(Screen.height) / (float)(Screen.width);
+            float ip4Ratio = 640 / 960.0f;
             float ip5Ratio = 640 / 1136.0f;
             float ipadRatio = 3 / 4.0f;
             float ipadProRatio = 1668 / 2388.0f;
@@ -261,31 +261,31 @@ namespace TORVILOR
             float iphoneXR = 828 / 1792.0f;
             float ipXS = 1242 / 2688.0f;
             string ret = "";
-            if (ratio == ipKRatio || repeatRatio == ipKRatio)
+            if (ratio == ip4Ratio || inverseRatio == ip4Ratio)
             {
                 ret = "iPhone";
             }
-            else if (ratio == ip5Ratio || repeatRatio == ip5Ratio)
+            else if (ratio == ip5Ratio || inverseRatio == ip5Ratio)
             {
                 ret = "iPhone5";
             }
-            else if (ratio == ipadRatio || repeatRatio == ipadRatio)
+            else if (ratio == ipadRatio || inverseRatio == ipadRatio)
             {
                 ret = "iPad";
             }
-            else if (ratio == ipadProRatio || repeatRatio == ipadProRatio)
+            else if (ratio == ipadProRatio || inverseRatio == ipadProRatio)
             {
                 ret = "iPadPro";
             }
-            else if (ratio == ipX || repeatRatio == ipX)
+            else if (ratio == ipX || inverseRatio == ipX)
             {
                 ret = "iPhoneX";
             }
-            else if (ratio == iphoneXR || repeatRatio == iphoneXR)
+            else if (ratio == iphoneXR || inverseRatio == iphoneXR)
             {
                 ret = "iPhoneXR";
             }
-            else if (ratio == ipXS || repeatRatio == ipXS)
+            else if (ratio == ipXS || inverseRatio == ipXS)
             {
                 ret = "iPhoneXSMax";
             }
