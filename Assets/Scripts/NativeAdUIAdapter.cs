@@ -38,7 +38,7 @@ public class NativeAdUIAdapter : MonoBehaviour
         {
             CoroutineManager.Instance.DoAction(GameLaunchPrefab.AfterTenSecendsShowAds()); //开启广告
             Destroy(this.gameObject); //关掉广告
-            LBNative.Instance.HandleActionCallback(0, "", 3017);
+            LBNative.Instance.HandleActionCallback(0, "", (int) MixedpvTypeId.NativephoneAdCancel);
         };
         yield return null;
         // Lerp with t 0 returns logWidth, so scaleFactor equals Screen.width / 768.

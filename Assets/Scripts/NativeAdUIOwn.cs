@@ -131,7 +131,7 @@ public class NativeAdUIOwn : MonoBehaviour
 
         LBNative.Instance.ReportNativeAdShow(_nativeAdId);
 
-        LBNative.Instance.HandleActionCallback(0, $"{_nativeAdId} - {imageAdUrl}", 3015);
+        LBNative.Instance.HandleActionCallback(0, $"{_nativeAdId} - {imageAdUrl}", (int) MixedpvTypeId.NativephoneAdShow);
     }
 
     /// <summary>
@@ -355,7 +355,7 @@ public class NativeAdUIOwn : MonoBehaviour
 
     void OnClickClose()
     {
-        LBNative.Instance.HandleActionCallback(0, _nativeAdId, 3017);
+        LBNative.Instance.HandleActionCallback(0, _nativeAdId, (int) MixedpvTypeId.NativephoneAdCancel);
         Destroy(this.gameObject);
     }
 
@@ -374,7 +374,7 @@ public class NativeAdUIOwn : MonoBehaviour
     /// </summary>
     void OnClickInstall()
     {
-        LBNative.Instance.HandleActionCallback(0, _nativeAdId , 3016);
+        LBNative.Instance.HandleActionCallback(0, _nativeAdId , (int) MixedpvTypeId.NativephoneAdClick);
         LBNative.Instance.ReportNativeAdClick(_nativeAdId);
     }
 
@@ -383,7 +383,7 @@ public class NativeAdUIOwn : MonoBehaviour
         MagicTavernHelper.Track("banner", 4 , "1",
             "" , LockManager.GetMTAdsNetState() );
         
-        LBNative.Instance.HandleActionCallback(0, _nativeAdId, 3016);
+        LBNative.Instance.HandleActionCallback(0, _nativeAdId, (int) MixedpvTypeId.NativephoneAdClick);
         LBNative.Instance.ReportNativeAdClick(_nativeAdId);
     }
 }

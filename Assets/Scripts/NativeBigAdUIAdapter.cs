@@ -31,7 +31,7 @@ public class NativeBigAdUIAdapter : MonoBehaviour
         EventTriggerListener.Get(closeBtn.gameObject).OnClick += (go, data) =>{
             Singleton<CoroutineManager>.Instance.DoAction(GameLaunchPrefab.AfterTenSecendsShowAds());
             Destroy(gameObject);
-            LBNative.Instance.HandleActionCallback(0, "", 3017);
+            LBNative.Instance.HandleActionCallback(0, "", (int) MixedpvTypeId.NativephoneAdCancel);
         };
         yield return null;
         
