@@ -25,7 +25,7 @@ namespace TORVILOR.MODULE.DailyBonus
 		private Sprite itemBgSprite;
 		private Sprite hBlockBgSprite;
 
-		private Sprite hItemBgSpriteSprite;
+		private Sprite hItemBgSprite;
 
 		private string layerName;
 
@@ -83,7 +83,7 @@ namespace TORVILOR.MODULE.DailyBonus
 			this.itemBgSprite = this.itemBg.sprite;
 
 			this.hBlockBgSprite = blockBgSprite;
-			this.hItemBgSpriteSprite = itemBgSprite;
+			this.hItemBgSprite = itemBgSprite;
 
 			if (state == ItemState.PreGot)
 			{
@@ -199,7 +199,7 @@ namespace TORVILOR.MODULE.DailyBonus
 					StartCoroutine(this.SetGotState());
 					break;
 				case ItemState.PreGot:
-					this.itemBg.sprite = this.hItemBgSpriteSprite;
+					this.itemBg.sprite = this.hItemBgSprite;
 					this.blockBg.sprite = this.hBlockBgSprite;
 					this.mask.gameObject.SetActive(false);
 					this.rightMark.transform.localScale = Vector3.zero;
