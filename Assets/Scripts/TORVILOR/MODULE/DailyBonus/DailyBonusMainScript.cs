@@ -112,7 +112,7 @@ namespace TORVILOR.MODULE.DailyBonus
             getMoreBtn.transform.localScale = Vector3.zero;
 
             panelMask.gameObject.SetActive(true);
-            PlaySound(DailyBonusHelper.GetSoundName("AUDIO_COME_TOMORROW"));
+            PlaySound(DailyBonusHelper.GetSoundName(DailyBonusHelper.AUDIO_COME_TOMORROW));
             if (DailyBonusHelper.GotDayInx >= 4)
             {
                 if (coinNums.IsNotEmpty())
@@ -197,7 +197,7 @@ namespace TORVILOR.MODULE.DailyBonus
                         panelMask.gameObject.SetActive(true);
                         DailyBonusHelper.SetItemGot();
                         if (OnSaveGiftClaimed != null)
-                            OnSaveGiftClaimed(DailyBonusHelper.GotDayInx, 0);
+                            OnSaveGiftClaimed(DailyBonusHelper.GotDayInx, (int)ClaimFrom.Day);
 
                         for (var j = 0; j < days.Length; j++)
                         {
@@ -222,7 +222,7 @@ namespace TORVILOR.MODULE.DailyBonus
 
         private IEnumerator OnDayGiftFinishMove()
         {
-            PlaySound(DailyBonusHelper.GetSoundName("AUDIO_CHEERS_GIFT"));
+            PlaySound(DailyBonusHelper.GetSoundName(DailyBonusHelper.AUDIO_CHEERS_GIFT));
 
             if (DailyBonusHelper.GotDayInx >= days.Length - 1)
             {
@@ -412,9 +412,9 @@ namespace TORVILOR.MODULE.DailyBonus
             if (OnVideoPlayedCallback != null)
             {
                 if (getFreeLockKey == mDayGetFreeKey)
-                    OnVideoPlayedCallback(1, DailyBonusHelper.GotDayInx, isUnlocked);
+                    OnVideoPlayedCallback((int)ClaimFrom.DayMore, DailyBonusHelper.GotDayInx, isUnlocked);
                 else
-                    OnVideoPlayedCallback(3, mToOpenIndex, isUnlocked);
+                    OnVideoPlayedCallback((int)ClaimFrom.BoxMore, mToOpenIndex, isUnlocked);
             }
 
             if (isUnlocked)
@@ -429,7 +429,7 @@ namespace TORVILOR.MODULE.DailyBonus
                 {
                     mToOpenIndex++;
                     if (OnSaveGiftClaimed != null)
-                        OnSaveGiftClaimed(mToOpenIndex, 3);
+                        OnSaveGiftClaimed(mToOpenIndex, (int)ClaimFrom.BoxMore);
                     StartCoroutine(DoBoxClaimGift(0.6f));
                 }
             }
@@ -462,7 +462,7 @@ namespace TORVILOR.MODULE.DailyBonus
             var theNextGotDay = days[DailyBonusHelper.GotDayInx + 1];
             DailyBonusHelper.SetItemGot();
             if (OnSaveGiftClaimed != null)
-                OnSaveGiftClaimed(DailyBonusHelper.GotDayInx, 1);
+                OnSaveGiftClaimed(DailyBonusHelper.GotDayInx, (int)ClaimFrom.DayMore);
             yield return theNextGotDay.DoGotEffect();
             mTheGift = theNextGotDay.item;
             for (var j = 0; j < days.Length; j++)
@@ -571,7 +571,7 @@ namespace TORVILOR.MODULE.DailyBonus
         {
             EventTriggerListener.Get(boxAnim.gameObject).OnUnityClick.RemoveAllListeners();
             if (OnSaveGiftClaimed != null)
-                OnSaveGiftClaimed(mToOpenIndex, 2);
+                OnSaveGiftClaimed(mToOpenIndex, (int)ClaimFrom.Box);
 
             PlaySound("Common_021");
             DailyBonusHelper.SaveClaimedDate();
@@ -627,7 +627,7 @@ namespace TORVILOR.MODULE.DailyBonus
             mTheGift = giftItem;
             giftItem.transform.DOScale(0.93f, 1.0f).SetEase(Ease.InOutSine).SetLoops(int.MaxValue, LoopType.Yoyo);
             yield return boxAnim.rectTransform.DOAnchorPosY(-2000, 0.5F).SetEase(Ease.InBack).SetDelay(0.2F).WaitForCompletion();
-            PlaySound(DailyBonusHelper.GetSoundName("AUDIO_CHEERS_BOX"));
+            PlaySound(DailyBonusHelper.GetSoundName(DailyBonusHelper.AUDIO_CHEERS_BOX));
             boxGetMoreBtn.transform.localScale = Vector3.one;
             boxGetMoreBtn.color = Color.white;
             boxCloseBtn.DOFade(1, 0.5F).SetDelay(0.4F);
