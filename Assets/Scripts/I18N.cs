@@ -85,15 +85,15 @@ public class I18N
     public static void AddDataToDic(string resPath)
     {
         var asset = Resources.Load<TextAsset>(resPath);
-        var textArr = asset.text.Split(new string[]{"\r\n", "\n"}, StringSplitOptions.None);
-        for (var i = 0; i < textArr.Length; i++)
+        var lines = asset.text.Split(new string[]{"\r\n", "\n"}, StringSplitOptions.None);
+        for (var i = 0; i < lines.Length; i++)
         {
-            if (textArr[i].IndexOf("=") >= 0 && !textArr[i].StartsWith("#"))
+            if (lines[i].IndexOf("=") >= 0 && !lines[i].StartsWith("#"))
             {
-                var key = textArr[i].Substring(0, textArr[i].IndexOf("="));
+                var key = lines[i].Substring(0, lines[i].IndexOf("="));
 
 
-                var langs = textArr[i].Substring(textArr[i].IndexOf("=") + 1, textArr[i].Length - textArr[i].IndexOf("=") - 1).Replace("\\n",System.Environment.NewLine).Split(new string[]{"|||"}, StringSplitOptions.None);
+                var langs = lines[i].Substring(lines[i].IndexOf("=") + 1, lines[i].Length - lines[i].IndexOf("=") - 1).Replace("\\n",System.Environment.NewLine).Split(new string[]{"|||"}, StringSplitOptions.None);
                 mWordDic[key] = new WordPair 
                 {
                     key = key, zh = langs[1],  en = langs[0]
@@ -135,11 +135,11 @@ public class I18N
     {
         List<string> keys = new List<string>();
         string channelName = LBNative.Instance.GetChannelName().ToLower();
-        foreach (var value in mPromoteGamesDic)
+        foreach (var entry in mPromoteGamesDic)
         {
-            if (value.Key.ToLower().Contains(channelName))
+            if (entry.Key.ToLower().Contains(channelName))
             {
-                keys.Add(value.Key);
+                keys.Add(entry.Key);
             }
         }
 
