@@ -331,12 +331,12 @@ namespace MoreGame
         if (mCachedTextures.Count > 0)
         {
           icon = mCachedTextures.Keys.ToList().GetRandom();
-          foreach (var a in mMoreGameData.appTableData)
+          foreach (var tableItem in mMoreGameData.appTableData)
           {
-            if (a.icon == icon)
+            if (tableItem.icon == icon)
             {
-              Log("MoreGame Internal Get Cached:" + a.link);
-              link = a.link;
+              Log("MoreGame Internal Get Cached:" + tableItem.link);
+              link = tableItem.link;
               break;
             }
           }
@@ -399,8 +399,7 @@ namespace MoreGame
       foreach (var url in mCachedTextures.Keys)
       {
         var path = mCachedTextures[url];
-        var k = url + "|" + path;
-        sb.AppendLine(k);
+        sb.AppendLine(url + "|" + path);
       }
       PlayerPrefs.SetString(CACHE_KEY, sb.ToString());
       PlayerPrefs.Save();
@@ -449,16 +448,16 @@ namespace MoreGame
     {
       if (IsEntryDataReady)
       {
-        var m = GetEntryTexAction();
-        if (m != null && (m.icon || isSelfFetchEnable))
+        var entryModel = GetEntryTexAction();
+        if (entryModel != null && (entryModel.icon || isSelfFetchEnable))
         {
-          return m;
+          return entryModel;
         }
       }
-      var d = GetRandomDefault();
-      if (d != null)
+      var defaultModel = GetRandomDefault();
+      if (defaultModel != null)
       {
-        return d;
+        return defaultModel;
       }
       return new DisplayModel() { icon = defaultIcon };
     }
@@ -484,13 +483,13 @@ namespace MoreGame
       return filePath;
     }
 
-    public void OnTextureFetched(Texture2D t, string url, bool isDisposeTex = true)
+    public void OnTextureFetched(Texture2D texture, string url, bool isDisposeTex = true)
     {
       if (mDownloading.Contains(url))
         mDownloading.Remove(url);
-      string[] split1 = url.Split('/');
-      var name = split1[split1.Length - 1];
-      var path = SaveImage(t, name, isDisposeTex);
+      string[] urlParts = url.Split('/');
+      var name = urlParts[urlParts.Length - 1];
+      var path = SaveImage(texture, name, isDisposeTex);
       mCachedTextures[url] = path;
     }
 
@@ -609,18 +608,18 @@ namespace MoreGame
             appId = appId,
             channel = channel,
             language = isChinese ? "CN" : "EN",
-          }), (request, t) =>
+          }), (request, response) =>
           {
-            if (t.act == 0)
+            if (response.act == 0)
             {
               isMoreGameEntryDataFetchFinished = true;
               Log("Server disable moregame");
               if (OnMoreGameEntryDataFinished != null) OnMoreGameEntryDataFinished(false);
             }
-            else if (t.act == 1)
+            else if (response.act == 1)
             {
               isMoreGameEntryDataFetchFinished = true;
-              mMoreGameEntryDataList = t.data.appInfo;
+              mMoreGameEntryDataList = response.data.appInfo;
               StartCoroutine(PreloadImages());
               if (OnMoreGameEntryDataFinished != null) OnMoreGameEntryDataFinished(true);
             }
@@ -640,15 +639,15 @@ namespace MoreGame
           model.launchTime = launchTime;
           string requestJson = JsonUtility.ToJson(model);
 
-          yield return Requests.RequestInfo("http://gamepromote.example/promote_app/cross/ad_info/v1", requestJson, (request, t) =>
+          yield return Requests.RequestInfo("http://gamepromote.example/promote_app/cross/ad_info/v1", requestJson, (request, response) =>
           {
-            if (t.GetInt("act") == 0)
+            if (response.GetInt("act") == 0)
             {
-              LogError(request.url + "\n" + requestJson + "\n-> Get Interstitial Failed " + t.GetString("msg"));
+              LogError(request.url + "\n" + requestJson + "\n-> Get Interstitial Failed " + response.GetString("msg"));
               return;
             }
               //Get dataModel
-              var dataModel = t.GetJSONObject("data");
+              var dataModel = response.GetJSONObject("data");
               var interstitialDataModel = new InterstitialDataModel
               {
                 appLink = dataModel.GetString("appLink"),
@@ -696,7 +695,7 @@ namespace MoreGame
         if (Application.internetReachability == NetworkReachability.NotReachable) { if (mNeedToSave) SaveReportLog(); continue; }
 
         // > Cool
-        var len = 5 <= mReportLog.Count ? 5 : mReportLog.Count;
+        var len = SendNumPer <= mReportLog.Count ? SendNumPer : mReportLog.Count;
         for (int i = 0; i < len; i++)
         {
           var data = mReportLog.Dequeue();
@@ -737,13 +736,13 @@ namespace MoreGame
 
     public string GetVideoShortLocalPath(string url)
     {
-      var cacheFileNameWithoutExtension = "more_game/video/";
-      var path = Application.persistentDataPath + "/" + cacheFileNameWithoutExtension;
+      var videoCacheFolder = "more_game/video/";
+      var path = Application.persistentDataPath + "/" + videoCacheFolder;
       if (!Directory.Exists(path))
       {
         Directory.CreateDirectory(path);
       }
-      return cacheFileNameWithoutExtension + CryptUtils.Md5(url) + Path.GetExtension(url);
+      return videoCacheFolder + CryptUtils.Md5(url) + Path.GetExtension(url);
     }
 
     public string GetVideoFullLocalPath(string url)
