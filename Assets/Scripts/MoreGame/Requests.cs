@@ -34,9 +34,8 @@ namespace MoreGame
             if (!string.IsNullOrEmpty(appKey))
             {
                 signKey = "sign";
-                var keyValue = GetSignValue(appKey, data);
-                PromoteManager.Log("KEY: " + keyValue + "  <-  " + data, null);
-                signKeyValue = keyValue;
+                signKeyValue = GetSignValue(appKey, data);
+                PromoteManager.Log("KEY: " + signKeyValue + "  <-  " + data, null);
             }
 
             yield return TORVILOR.CommonRequests.RequestInfo(url, data, signKey, signKeyValue, callback);
@@ -47,9 +46,8 @@ namespace MoreGame
             if (!string.IsNullOrEmpty(appKey))
             {
                 signKey = "sign";
-                var keyValue = GetSignValue(appKey, data);
-                PromoteManager.Log("KEY: " + keyValue + "  <-  " + data, null);
-                signKeyValue = keyValue;
+                signKeyValue = GetSignValue(appKey, data);
+                PromoteManager.Log("KEY: " + signKeyValue + "  <-  " + data, null);
             }
 
             yield return TORVILOR.CommonRequests.RequestInfo(url, data, signKey, signKeyValue, callback);
