@@ -27,13 +27,13 @@ namespace CommonUI
         {
             if (!parent)
             {
-                var ans = UnityEngine.Object.FindObjectsOfType<Canvas>();
-                if (ans == null || ans.Length == 0)
+                var canvases = UnityEngine.Object.FindObjectsOfType<Canvas>();
+                if (canvases == null || canvases.Length == 0)
                 {
                     Debug.LogError("No canvas in scene");
                     return null;
                 }
-                var mainCanvas = ans.FirstOrDefault(t => t.transform.parent == null);
+                var mainCanvas = canvases.FirstOrDefault(t => t.transform.parent == null);
                 if (mainCanvas != null)
                 {
                     parent = mainCanvas.gameObject;
@@ -46,8 +46,7 @@ namespace CommonUI
             }
             var go = UnityHelper.InstantiatePrefab(prefabPath);
             go.transform.SetParent(parent.transform, false);
-            var a = go.AddComponent<NativeAdUI>();
-            return a;
+            return go.AddComponent<NativeAdUI>();
         }
 
         private Transform _listRoot;
@@ -114,12 +113,12 @@ namespace CommonUI
             if (string.IsNullOrEmpty(info)) return;
             _bottom.gameObject.SetActive(true);
             LBNative.Instance.HideBanner();
-            var arr = info.Split('|');
-            _nativeAdId = arr[0];
-            var isInstall = arr[1];
-            var desc = arr[2];
-            var imgUrl = arr[3];
-            var title = arr[4];
+            var fields = info.Split('|');
+            _nativeAdId = fields[0];
+            var isInstall = fields[1];
+            var desc = fields[2];
+            var imgUrl = fields[3];
+            var title = fields[4];
             _textTitle.text = title;
             _textDesc.text = desc;
             _textInstallButton.text = "查看广告";
@@ -171,17 +170,17 @@ namespace CommonUI
                     yield break;
                 }
 
-                Texture2D t = web.isHttpError || web.isNetworkError ? null : DownloadHandlerTexture.GetContent(web);
+                Texture2D texture = web.isHttpError || web.isNetworkError ? null : DownloadHandlerTexture.GetContent(web);
 
-                if (t && t.width >= 64)
+                if (texture && texture.width >= 64)
                 {
                   
                     if (_rawImage.texture != null)
                     {
                         Destroy(_rawImage.texture);
                     }
-                    _rawImage.texture = t;
-                    UpdateRawImage(_rawImage, t.width, t.height);
+                    _rawImage.texture = texture;
+                    UpdateRawImage(_rawImage, texture.width, texture.height);
                     yield break;
                 }
 
