@@ -87,32 +87,32 @@ namespace ColorMyWorld
             Singleton<DailyTaskManager>.Instance.DoOnceTask(eTaskType.OpenRewardBox);
         }
 
-        public void DoDrawReward(Transform part, int startNum = 1)
+        public void DoDrawReward(Transform part, int partCount = 1)
         {
-            Sequence seqSeq = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
             GameObject reward = Instantiate(rewardGo, rewardGo.transform.parent);
             reward.transform.position = part.transform.position;
-            reward.transform.localScale = startNum > 1 ? Vector3.one * 2.5f : Vector3.one;
+            reward.transform.localScale = partCount > 1 ? Vector3.one * 2.5f : Vector3.one;
             reward.gameObject.SetActive(true);
-            seqSeq.Append(reward.transform.DOMove(btnReward.transform.position, .35f).SetEase(Ease.InQuad));
-            seqSeq.AppendCallback(() =>
+            seq.Append(reward.transform.DOMove(btnReward.transform.position, .35f).SetEase(Ease.InQuad));
+            seq.AppendCallback(() =>
             {
                 Destroy(reward.gameObject);
                 if (colorNum < DEFRWDCOUNT)
                 {
-                    if (startNum > 1)
+                    if (partCount > 1)
                     {
-                        colorNum += colorNum + startNum >= DEFRWDCOUNT ? DEFRWDCOUNT - colorNum : startNum;
+                        colorNum += colorNum + partCount >= DEFRWDCOUNT ? DEFRWDCOUNT - colorNum : partCount;
                     }
                     else
                     {
-                        colorNum += startNum;
+                        colorNum += partCount;
                     }
                     PlayerPrefs.SetInt(KEY, colorNum);
                     UpdateProgress();
                 }
             });
-            seqSeq.Play();
+            seq.Play();
 
         }
 
