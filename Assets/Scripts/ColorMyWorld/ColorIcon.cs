@@ -29,20 +29,20 @@ namespace ColorMyWorld
 
         public ToggleBase btn;
 
-        public void Init(DoodleSceneManager manager, ColorBar colorBar, int index, Color color, float progress)
+        public void Init(DoodleSceneManager manager, ColorBar colorBar, int showNum, Color color, float progress)
         {
             this.manager = manager;
             this.colorBar = colorBar;
-            num.text = index.ToString();
-            float nColor = color.r * 0.299f + color.g * 0.587f + color.b * 0.114f;
-            num.color = nColor < 0.5f ? Color.white : Color.black;
+            num.text = showNum.ToString();
+            float brightness = color.r * 0.299f + color.g * 0.587f + color.b * 0.114f;
+            num.color = brightness < 0.5f ? Color.white : Color.black;
             normal.color = color;
             chose.color = color;
-            showId = index;
+            showId = showNum;
             Material mat = new Material(Shader.Find("Unlit/WaveProgress"));
 
             Color sColor;
-            if (nColor > 0.5f)
+            if (brightness > 0.5f)
                 sColor = new Color(color.r - 0.1f, color.g - 0.1f, color.b - 0.1f);
             else
                 sColor = new Color(color.r + 0.1f, color.g + 0.1f, color.b + 0.1f);
@@ -75,12 +75,12 @@ namespace ColorMyWorld
                 callBack?.Invoke(this);
                 return;
             }
-            float target = manager.CurUsePropsType == ePropsType.AutoDraw ? 0.03f : 0.3f;
+            float duration = manager.CurUsePropsType == ePropsType.AutoDraw ? 0.03f : 0.3f;
             Material mat = compress.material;
             DOTween.To(GetCompress, f =>
              {
                  mat.SetFloat("_Progress", f);
-             }, com, target).OnComplete(() =>
+             }, com, duration).OnComplete(() =>
              {
                  callBack?.Invoke(this);
              });
