@@ -119,10 +119,10 @@ namespace ColorMyWorld
                     GameObject go = Instantiate(prefab, parent) as GameObject;
                     go.transform.localScale = Vector3.one;
                     go.transform.localPosition = Vector3.zero;
-                    ParticleSystem arr = go.GetComponent<ParticleSystem>();
-                    arr.Play();
-                    Destroy(go, arr.main.duration);
-                    resolve(arr);
+                    ParticleSystem particle = go.GetComponent<ParticleSystem>();
+                    particle.Play();
+                    Destroy(go, particle.main.duration);
+                    resolve(particle);
                 }, reject);
             });
         }
@@ -166,10 +166,10 @@ namespace ColorMyWorld
             if (ParseJsonData.artistDataDic.TryGetValue(rKey, out artistVo))
             {
                 // 与取色笔一对一绑定，保证顺序不会乱
-                GameObject textRoot = Instantiate(DownloadModule.DownloadAssetBundleManager.Instance.LoadAllAssets<GameObject>(artistVo.svgPath)[0], textureRoot.transform);
-                textRoot.transform.localScale = Vector3.one;
-                textRoot.transform.localPosition = Vector3.zero;
-                svgTexture = textRoot.GetComponent<CanvasController>();
+                GameObject svgRoot = Instantiate(DownloadModule.DownloadAssetBundleManager.Instance.LoadAllAssets<GameObject>(artistVo.svgPath)[0], textureRoot.transform);
+                svgRoot.transform.localScale = Vector3.one;
+                svgRoot.transform.localPosition = Vector3.zero;
+                svgTexture = svgRoot.GetComponent<CanvasController>();
                 svgTexture.Init(rKey);
 
                 textureRoot.Init(this);
@@ -206,7 +206,7 @@ namespace ColorMyWorld
                         tipStoreAnim.Skeleton.SetSlotsToSetupPose();
                         btnFindPurChase.InitButton(null, delegate (GameObject obj)
                         {
-                            LockManager.SetMTAdsSource(4, "MTIAPSource");
+                            LockManager.SetMTAdsSource((int)LockManager.MTIAPSourceEnum.Tips, LockManager.MTIAPSource);
                             UIBase<UI_StorePage>.Create(PageRequire.PageDic["UI_StorePage"], displayArea, delegate (UI_StorePage page)
                             {
                                 page.safeArea = safeArea;
@@ -232,8 +232,8 @@ namespace ColorMyWorld
             yield return null;
 
             string theme;
-            bool bo = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
-            MagicTavernHelper.Track("colorStart", new object[] { levelType, rKey, bo ? theme : "" });
+            bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
+            MagicTavernHelper.Track("colorStart", new object[] { levelType, rKey, hasTheme ? theme : "" });
 
             yield return new WaitForEndOfFrame();
             if (Loading.GetInstance())
@@ -272,11 +272,10 @@ namespace ColorMyWorld
             SoundUtil.PlaySoundEffect("Common:004");
             yield return new WaitForEndOfFrame();
             string theme;
-            bool bo = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
-            MagicTavernHelper.Track("colorEnd", new object[] { levelType, rKey, bo ? theme : "", MagicTavernHelper.ColorPageTimeCount, 1, svgTexture.MTextureMsg.GetProcess() });
+            bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
+            MagicTavernHelper.Track("colorEnd", new object[] { levelType, rKey, hasTheme ? theme : "", MagicTavernHelper.ColorPageTimeCount, 1, svgTexture.MTextureMsg.GetProcess() });
             yield return new WaitForSeconds(3f);
-            RectTransform parent = displayArea;
-            UIBase<UI_CompletePage>.Create(PageRequire.PageDic["UI_CompletePage"], parent, (page) =>
+            UIBase<UI_CompletePage>.Create(PageRequire.PageDic["UI_CompletePage"], displayArea, (page) =>
             {
                 MaskBtns(false);
                 page.iconName = key;
@@ -291,8 +290,8 @@ namespace ColorMyWorld
             svgTexture.SaveState();
             yield return null;
             string theme;
-            bool bo = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
-            MagicTavernHelper.Track("colorEnd", new object[] { levelType, rKey, bo ? theme : "", MagicTavernHelper.ColorPageTimeCount, 0, svgTexture.MTextureMsg.GetProcess() });
+            bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(rKey, out theme);
+            MagicTavernHelper.Track("colorEnd", new object[] { levelType, rKey, hasTheme ? theme : "", MagicTavernHelper.ColorPageTimeCount, 0, svgTexture.MTextureMsg.GetProcess() });
             yield return null;
             UIBase<Loading>.Create(PageRequire.PageDic["Loading"], null, (loading) =>
             {
