@@ -39,7 +39,7 @@ namespace ColorMyWorld
 
         [FormerlySerializedAs("CanvasMinScale")] [Tooltip("画布最小scale")] public float canvasMinScale = 0.2f;
         [Tooltip("画布默认scale")] public float canvasNormalSize = 0.25f;
-        [Tooltip("画布最小scale")] public float canvasMaxScale = 1.5f;
+        [Tooltip("画布最大scale")] public float canvasMaxScale = 1.5f;
         [Tooltip("点击判断半径")] public float clickRadius = 0.1f;
         [Tooltip("移动判断")] public float moveThreshold = 0.2f;
         [Tooltip("查找标准大小")] public float stdFindScale = 200;
@@ -251,9 +251,9 @@ namespace ColorMyWorld
                     seq.AppendCallback(() =>
                     {
                         ResourcesManager.LoadByRelativePathPromise(typeof(GameObject), "Prefabs/P001_Coloring/UI/FindRing.prefab")
-                       .Then((obj) =>
+                       .Then((prefab) =>
                        {
-                           GameObject go = Instantiate(obj, manager.SvgTexture.transform) as GameObject;
+                           GameObject go = Instantiate(prefab, manager.SvgTexture.transform) as GameObject;
                            this.ringCache = go;
                            var rt = go.GetComponent<RectTransform>();
                            rt.position = partCache.num.position;
@@ -310,7 +310,7 @@ namespace ColorMyWorld
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["AutoDrawAinm"])
             .Then((prefab) =>
             {
-                GameObject autoDrawAnimObj = Instantiate(prefab as GameObject, manager.btnsRect.transform.Find("AutoDraw/PenAnimParent")) as GameObject;
+                GameObject autoDrawAnimObj = Instantiate(prefab as GameObject, manager.btnsRect.transform.Find("AutoDraw/PenAnimParent"));
                 StartCoroutine(DoAutoDraw(autoDrawAnimObj));
             });
         }
@@ -319,10 +319,9 @@ namespace ColorMyWorld
         {
             for (int i = manager.BtnAutoDraw.drawCount - 1; i >= 0; i--)
             {
-                var part = GetActivePart();
-                if (part == null)
+                var pc = GetActivePart();
+                if (pc == null)
                     break;
-                var pc = part;
                 if (pc != null)
                 {
                     pc.Click(out int showIndex, out float compress);
@@ -381,7 +380,7 @@ namespace ColorMyWorld
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["BombAinm"])
             .Then((prefab) =>
             {
-                GameObject bombAinmObj = Instantiate(prefab as GameObject, manager.btnsRect) as GameObject;
+                GameObject bombAinmObj = Instantiate(prefab as GameObject, manager.btnsRect);
                 var skeleton = bombAinmObj.transform.Find("bomb").GetComponent<SkeletonGraphic>();
                 skeleton.AnimationState.Complete += (entry) =>
                 {
@@ -406,10 +405,9 @@ namespace ColorMyWorld
             int countCache = 0;
             while (--drawCount >= 0)
             {
-                var part = GetActivePart();
-                if (part == null)
+                var pc = GetActivePart();
+                if (pc == null)
                     break;
-                var pc = part;
                 pc.Click(out int showIndex, out float compress);
 
                 if (pc == partCache && ringCache != null)
@@ -519,13 +517,13 @@ namespace ColorMyWorld
 
                         var curPos = new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y);
                         var mainCamera = Camera.main;
-                        var finalScale = mainCamera.ScreenToWorldPoint(curPos) - mainCamera.ScreenToWorldPoint(prePos1);
-                        if (finalScale.magnitude > moveThreshold)
+                        var moveDelta = mainCamera.ScreenToWorldPoint(curPos) - mainCamera.ScreenToWorldPoint(prePos1);
+                        if (moveDelta.magnitude > moveThreshold)
                         {
                             touchType = TouchType.Move;
                             targetRigidbody2D.simulated = false;
                             var target = targetRectTransform;
-                            target.position += finalScale;
+                            target.position += moveDelta;
                             prePos1 = curPos;
                             CorrectBoundary(target);
                         }
@@ -604,7 +602,6 @@ namespace ColorMyWorld
         /// <param name="size">原size不乘scale的尺寸 </param>
         private void CorrectBoundary(ref Vector3 pos, ref Vector3 scale, Vector2 size)
         {
-            Vector2 delta = size;
             if (scale.x < canvasMinScale || scale.y < canvasMinScale)
                 scale = new Vector3(canvasMinScale, canvasMinScale, 1);
             else if (scale.x > canvasMaxScale || scale.y > canvasMaxScale)
@@ -615,7 +612,7 @@ namespace ColorMyWorld
                 yMax = 0, yMin = 0;
 
             float posX = pos.x;
-            Vector2 halfVec = new Vector2(delta.x * scale.x, delta.y * scale.y) * 0.5f;
+            Vector2 halfVec = new Vector2(size.x * scale.x, size.y * scale.y) * 0.5f;
             if (posX - halfVec.x > xMax)
                 posX = xMax + halfVec.x;
             else if (posX + halfVec.x < xMin)
