@@ -155,7 +155,7 @@ namespace ColorMyWorld
             stateValue = new UniRx.ReactiveProperty<int>();
             stateValue.Subscribe(value =>
             {
-                if (value == 1)
+                if (value == (int)StateEnum.GalleryReady)
                 {
                     StartCoroutine(ReadyCallBack());
                 }
@@ -229,15 +229,15 @@ namespace ColorMyWorld
                     {
                         rates.gameObject.SetActive(false);
                     }
-                    var tp = GlobeSetupByte.Instance.Tem("FiveStarReward");
-                    string[] r = tp.value.Split('|');
-                    string fiveRates = r[0];
-                    string fiveRate_Value = r[1];
-                    if (fiveRates == "1")
+                    var fiveStarReward = GlobeSetupByte.Instance.Tem("FiveStarReward");
+                    string[] rewardValues = fiveStarReward.value.Split('|');
+                    string rewardSwitch = rewardValues[0];
+                    string rewardPicKey = rewardValues[1];
+                    if (rewardSwitch == "1")
                     {
                         UI_5RateAnim.Create("Prefabs/Common/UI_5RateAnim.prefab", screenCenter, (ui_5RateAnim) =>
                          {
-                            ui_5RateAnim.picKey = fiveRate_Value;
+                            ui_5RateAnim.picKey = rewardPicKey;
                         });
                     }
                 };
@@ -262,17 +262,17 @@ namespace ColorMyWorld
             };
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["TipStoreButton"]).Then((tipStorePrefab) =>
             {
-                GameObject tipStoreBtn_Prefab = Instantiate(tipStorePrefab as GameObject, screenButtomL);
+                GameObject tipStoreObj = Instantiate(tipStorePrefab as GameObject, screenButtomL);
 
-                this.tipStoreBtn = tipStoreBtn_Prefab.GetComponent<ButtonBase>();
-                this.tipStoreAnim = tipStoreBtn_Prefab.transform.Find("Spine GameObject (tipstore)").GetComponent<SkeletonAnimation>();
-                this.tipStoreRect = tipStoreBtn_Prefab.GetComponent<RectTransform>();
-                this.tipStoreText = tipStoreBtn_Prefab.transform.Find("Spine GameObject (tipstore)/SkeletonUtility-SkeletonRoot/root/all/zi/Text").GetComponent<ChangeTextByLanguage>();
+                this.tipStoreBtn = tipStoreObj.GetComponent<ButtonBase>();
+                this.tipStoreAnim = tipStoreObj.transform.Find("Spine GameObject (tipstore)").GetComponent<SkeletonAnimation>();
+                this.tipStoreRect = tipStoreObj.GetComponent<RectTransform>();
+                this.tipStoreText = tipStoreObj.transform.Find("Spine GameObject (tipstore)/SkeletonUtility-SkeletonRoot/root/all/zi/Text").GetComponent<ChangeTextByLanguage>();
                 this.tipStoreText.SetText("TipStore:discount");
 
                 tipStoreBtn.InitButton(null, (btn) =>
                 {
-                    LockManager.SetMTAdsSource(2, "MTIAPSource");
+                    LockManager.SetMTAdsSource((int)LockManager.MTIAPSourceEnum.P000, LockManager.MTIAPSource);
                     UIBase<UI_StorePage>.Create(PageRequire.PageDic["UI_StorePage"], screenCenter, (page) =>
                     {
                         page.safeArea = screenCenter;
@@ -309,26 +309,26 @@ namespace ColorMyWorld
 
         private void OpenPurchase(System.Action callBack = null)
         {
-            LockManager.SetMTAdsSource(2, "MTIAPSource");
-            UIBase<UI_PurchasePage>.Create(PageRequire.PageDic["UI_PurchasePage"], screenCenter, (uiPurchaseLock) =>
+            LockManager.SetMTAdsSource((int)LockManager.MTIAPSourceEnum.P000, LockManager.MTIAPSource);
+            UIBase<UI_PurchasePage>.Create(PageRequire.PageDic["UI_PurchasePage"], screenCenter, (page) =>
             {
-                uiPurchaseLock.imageListSceneManager = this;
-                uiPurchaseLock.purchaseThemeKey = ParseJsonData.purchaseKey;
-                uiPurchaseLock.index = -1;
-                uiPurchaseLock.showPiece = callBack;
+                page.imageListSceneManager = this;
+                page.purchaseThemeKey = ParseJsonData.purchaseKey;
+                page.index = -1;
+                page.showPiece = callBack;
             });
         }
         private void FreshPage()
         {
-            if (LockManager.featureKey == 2)
+            if (LockManager.featureKey == (int)Features.find)
             {
                 PageChange(Features.find);
             }
-            else if (LockManager.featureKey == 3)
+            else if (LockManager.featureKey == (int)Features.reward)
             {
                 PageChange(Features.reward);
             }
-            else if (LockManager.featureKey == 4)
+            else if (LockManager.featureKey == (int)Features.myArt)
             {
                 PageChange(Features.myArt);
             }
@@ -384,9 +384,9 @@ namespace ColorMyWorld
             string imageTemplatePath = artistClass.iconPath + "|" + MonoSingleton<DownloadAssetBundleManager>.Instance.GetAssetName(AssetType.PatternIcon, artistClass.iconName);
             Texture2D originTex = MonoSingleton<DynamicAssetManager>.Instance.GetTexture(imageTemplatePath, false, "", true);
 
-            ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["UI_PieceItem"]).Then((o) =>
+            ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["UI_PieceItem"]).Then((prefab) =>
             {
-                GameObject flayGo = Instantiate(o as GameObject, displayArea.transform);
+                GameObject flayGo = Instantiate(prefab as GameObject, displayArea.transform);
                 flayGo.transform.localPosition = Vector3.zero;
                 flayGo.transform.localScale = Vector3.one;
                 flayGo.GetComponent<UI_CollectPieceItem>().SetParam(unlockNum, artistClass, originTex, 574f);
