@@ -96,7 +96,7 @@ namespace ColorMyWorld
                             }
                         });
 
-                        LockManager.SetMTAdsSource(7, "MTGetFreeAdsAdsSource");
+                        LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.AutoDraw, LockManager.MTGetFreeAdsAdsSource);
                         LBNative.Instance.PlayGetFreeRewardVideo("AddAutoDrawNum", true);
 
                     }

@@ -88,7 +88,7 @@ namespace ColorMyWorld
                                 AddNum(RewardNum);
                             }
                         });
-                        LockManager.SetMTAdsSource(8, "MTGetFreeAdsAdsSource");
+                        LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.Bomb, LockManager.MTGetFreeAdsAdsSource);
                         LBNative.Instance.PlayGetFreeRewardVideo("AddColorBombNum", true);
                     }
                     else

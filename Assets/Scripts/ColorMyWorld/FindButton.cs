@@ -61,7 +61,7 @@ namespace ColorMyWorld
                                 AddNum(1);
                             }
                         });
-                       LockManager.SetMTAdsSource(2,"MTGetFreeAdsAdsSource");
+                       LockManager.SetMTAdsSource(2,LockManager.MTGetFreeAdsAdsSource);
                         TORVILOR.LBNative.Instance.PlayGetFreeRewardVideo("AddFindNum");
                     }
                     else
@@ -92,7 +92,7 @@ namespace ColorMyWorld
                             btnAdd.gameObject.SetActive(false);
                         }
                     });
-                    LockManager.SetMTAdsSource(3,"MTGetFreeAdsAdsSource");
+                    LockManager.SetMTAdsSource(3,LockManager.MTGetFreeAdsAdsSource);
                     TORVILOR.LBNative.Instance.PlayGetFreeRewardVideo("AddFindNum");
                 }
             }, null, ButtonBase.EffectTypes.SCALE);
