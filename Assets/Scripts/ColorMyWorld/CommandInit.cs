@@ -14,12 +14,12 @@ namespace ColorMyWorld
             {
                 if (FindObjectOfType<CommandPage>() == null)
                 {
-                    GameObject _gameObject = GameObject.Find("UICanvas");
-                    if (_gameObject == null)
+                    GameObject canvas = GameObject.Find("UICanvas");
+                    if (canvas == null)
                     {
-                        _gameObject = GameObject.Find("Canvas");
+                        canvas = GameObject.Find("Canvas");
                     }
-                    Instantiate(Resources.Load<GameObject>("CommandPage"), _gameObject.transform);
+                    Instantiate(Resources.Load<GameObject>("CommandPage"), canvas.transform);
                 }
             });
         }
