@@ -171,12 +171,12 @@ namespace ColorMyWorld
                 }
             }
 
-            ResourcesManager.LoadByRelativePathPromise(typeof(GameObject), "Prefabs/P001_Coloring/UI/ColorIcon.prefab").Then((obj) =>
+            ResourcesManager.LoadByRelativePathPromise(typeof(GameObject), "Prefabs/P001_Coloring/UI/ColorIcon.prefab").Then((prefab) =>
             {
                 var toggleGroup = content.GetComponent<ToggleGroup>();
                 for (int i = 0; i < groups.Count; i++)
                 {
-                    var go = Instantiate(obj, content) as GameObject;
+                    var go = Instantiate(prefab, content) as GameObject;
                     var rect = go.GetComponent<RectTransform>();
                     rect.anchoredPosition3D = new Vector3(CONTENT_OFFSET_X + i * (rect.sizeDelta.x + CONTENT_OFFSET_X), 0, 0);
                     rect.localScale = Vector3.one;

@@ -24,9 +24,9 @@ namespace ColorMyWorld
         /// <param name="closeCallBack">Destroy回调</param>
         public static T Create(string path, Transform parent = null, Action<T> openCallBack = null, Action<T> closeCallBack = null)
         {
-            ResourcesManager.LoadByRelativePathPromise(path).Then((obj) =>
+            ResourcesManager.LoadByRelativePathPromise(path).Then((prefab) =>
             {
-                var item = (parent == null ? UnityEngine.Object.Instantiate(obj) : UnityEngine.Object.Instantiate(obj, parent)) as GameObject;
+                var item = (parent == null ? UnityEngine.Object.Instantiate(prefab) : UnityEngine.Object.Instantiate(prefab, parent)) as GameObject;
                 if (item != null)
                 {
                     m_Instance = item.GetComponent<T>();
