@@ -56,8 +56,7 @@ namespace ColorMyWorld
             StringsTemplateByte.StringsTemplate info = StringsTemplateByte.Instance.Tem(key);
             if (info!=null)
             {
-                string _text = Regex.Unescape(info.Text);
-                text.text = _text;
+                text.text = Regex.Unescape(info.Text);
             }                
             else
             {
