@@ -144,9 +144,9 @@ namespace ColorMyWorld
                             {
                                 GameObject[] prefabs = MonoSingleton<DownloadModule.DownloadAssetBundleManager>.Instance.LoadAllAssets<GameObject>(ac.svgPath);
                                 this.animGo = Instantiate(prefabs[0], items[pageNum].transform.GetChild(1));
-                                var tempRect = animGo.GetComponent<RectTransform>().rect;
+                                var animRect = animGo.GetComponent<RectTransform>().rect;
                                 var sizeDelta = items[pageNum].transform.GetChild(0).GetChild(0).GetComponent<RectTransform>().sizeDelta;
-                                animGo.transform.localScale = new Vector3(sizeDelta.x / tempRect.width, sizeDelta.y / tempRect.height, 1);
+                                animGo.transform.localScale = new Vector3(sizeDelta.x / animRect.width, sizeDelta.y / animRect.height, 1);
                                 animGo.transform.localPosition = Vector3.zero;
                                 var controller = animGo.GetComponent<CanvasController>();
                                 controller.InitFromDetail(paintData[pageNum].fileName);
@@ -330,10 +330,10 @@ namespace ColorMyWorld
         {
             if(partList.Count > 0)
             {
-                var dura = new WaitForSeconds(0.3f);
+                var wait = new WaitForSeconds(0.3f);
                 foreach (PartController partValue in partList)
                 {
-                    yield return dura;
+                    yield return wait;
                     partValue.gameObject.SetActive(false);
                 }
             }
