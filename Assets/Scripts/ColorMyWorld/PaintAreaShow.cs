@@ -47,14 +47,14 @@ namespace ColorMyWorld
             }
             //处理推广图
             var gaps = GlobeSetupByte.Instance.Tem("MoreGameGap").value.Split('|');
-            var tempIndex = 0;
+            var insertIndex = 0;
             foreach (var gap in gaps)
             {
-                tempIndex += Convert.ToInt32(gap) + 1;
-                if (this.paintSortTable.Count > tempIndex)
+                insertIndex += Convert.ToInt32(gap) + 1;
+                if (this.paintSortTable.Count > insertIndex)
 
                 {
-                    this.showSortTable.Insert(tempIndex, new PaintClass { paintType = 3 });
+                    this.showSortTable.Insert(insertIndex, new PaintClass { paintType = 3 });
                 }
             }
 
