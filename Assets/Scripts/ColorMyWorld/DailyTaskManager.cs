@@ -76,27 +76,27 @@ namespace ColorMyWorld
 
         public int RewardType()
         {
-            int id;
+            int type;
             switch(rewardType)
             {
                 case "色彩炸弹":
-                    id = (int)ePropsType.ColorBomb;
+                    type = (int)ePropsType.ColorBomb;
                     break;
                 case "魔法笔":
-                    id = (int)ePropsType.FastColor;
+                    type = (int)ePropsType.FastColor;
                     break;
                 case "灯泡提示":
-                    id = (int)ePropsType.Hint;
+                    type = (int)ePropsType.Hint;
                     break;
                 default:
-                    id = 0;
+                    type = 0;
                     break;
             }
-            if(id == 0)
+            if(type == 0)
             {
                 Debug.LogError("奖励类型错误");
             }
-            return id;
+            return type;
         }
     }
 
