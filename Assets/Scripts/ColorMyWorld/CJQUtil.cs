@@ -63,10 +63,10 @@ namespace ColorMyWorld
         }
 
         /// <summary>
-        /// Sizes rect along axis (0 across, 1 down) to its laid-out children, as its
+        /// Sizes rect along axis (a RectTransform.Axis: Horizontal across, Vertical down) to its laid-out children, as its
         /// ContentSizeFitter would, and returns that size.
         /// </summary>
-        public static float HandleSelfFittingAlongAxis(RectTransform rect, ContentSizeFitter fitter, int axis = 0)
+        public static float HandleSelfFittingAlongAxis(RectTransform rect, ContentSizeFitter fitter, int axis = (int)RectTransform.Axis.Horizontal)
         {
             float size = 0;
             var grid = rect.GetComponent<GridLayoutGroup>();
@@ -77,9 +77,9 @@ namespace ColorMyWorld
             if (grid != null && count > 0)
             {
                 int perLine = Mathf.Max(1, grid.constraintCount);
-                int lines = axis == 0 ? count : (count + perLine - 1) / perLine;
-                float cell = axis == 0 ? grid.cellSize.x : grid.cellSize.y;
-                float space = axis == 0 ? grid.spacing.x : grid.spacing.y;
+                int lines = axis == (int)RectTransform.Axis.Horizontal ? count : (count + perLine - 1) / perLine;
+                float cell = axis == (int)RectTransform.Axis.Horizontal ? grid.cellSize.x : grid.cellSize.y;
+                float space = axis == (int)RectTransform.Axis.Horizontal ? grid.spacing.x : grid.spacing.y;
                 size = lines * cell + (lines - 1) * space;
             }
             else
@@ -88,11 +88,11 @@ namespace ColorMyWorld
                 {
                     var child = rect.GetChild(i) as RectTransform;
                     if (child != null && child.gameObject.activeSelf)
-                        size += axis == 0 ? child.sizeDelta.x : child.sizeDelta.y;
+                        size += axis == (int)RectTransform.Axis.Horizontal ? child.sizeDelta.x : child.sizeDelta.y;
                 }
             }
             Vector2 delta = rect.sizeDelta;
-            if (axis == 0) delta.x = size; else delta.y = size;
+            if (axis == (int)RectTransform.Axis.Horizontal) delta.x = size; else delta.y = size;
             rect.sizeDelta = delta;
             return size;
         }
