@@ -386,38 +386,38 @@ namespace ColorMyWorld
 
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["UI_PieceItem"]).Then((prefab) =>
             {
-                GameObject flayGo = Instantiate(prefab as GameObject, displayArea.transform);
-                flayGo.transform.localPosition = Vector3.zero;
-                flayGo.transform.localScale = Vector3.one;
-                flayGo.GetComponent<UI_CollectPieceItem>().SetParam(unlockNum, artistClass, originTex, 574f);
-                CJQUtil.SetCanvas(flayGo, true, "GameUI", 16, true);
+                GameObject flyGo = Instantiate(prefab as GameObject, displayArea.transform);
+                flyGo.transform.localPosition = Vector3.zero;
+                flyGo.transform.localScale = Vector3.one;
+                flyGo.GetComponent<UI_CollectPieceItem>().SetParam(unlockNum, artistClass, originTex, 574f);
+                CJQUtil.SetCanvas(flyGo, true, "GameUI", 16, true);
                 Sequence sequence = DOTween.Sequence();
                 sequence.AppendInterval(0.1f);
-                sequence.Append(flayGo.transform.Find("Content").DOScale(1.5f, 0.5f).SetEase(Ease.OutBack));
+                sequence.Append(flyGo.transform.Find("Content").DOScale(1.5f, 0.5f).SetEase(Ease.OutBack));
                 sequence.AppendInterval(1.35f);
                 sequence.AppendCallback(() =>
                 {
-                    StartCoroutine(PieceAnim(flayGo));
+                    StartCoroutine(PieceAnim(flyGo));
                 });
             });
             
         }
 
-        IEnumerator PieceAnim(GameObject flayGo)
+        IEnumerator PieceAnim(GameObject flyGo)
         {
             ShowOrHideCollectAnim();
             isShowFragAnim = true;
             yield return new WaitForEndOfFrame();
             ShowOrHideFloatingIcon(true);
             yield return new WaitForSeconds(0.21f);
-            flayGo.transform.SetParent(displayArea.transform);
-            CJQUtil.SetCanvas(flayGo, true, "GameUI", 16, true);
-            flayGo.transform.localScale = Vector3.one;
-            flayGo.transform.SetAsLastSibling();
-            flayGo.transform.DOScale(0.0f, 0.75f);
-            flayGo.GetComponent<RectTransform>().DOMove(collectBtn.transform.position, 0.75f);
+            flyGo.transform.SetParent(displayArea.transform);
+            CJQUtil.SetCanvas(flyGo, true, "GameUI", 16, true);
+            flyGo.transform.localScale = Vector3.one;
+            flyGo.transform.SetAsLastSibling();
+            flyGo.transform.DOScale(0.0f, 0.75f);
+            flyGo.GetComponent<RectTransform>().DOMove(collectBtn.transform.position, 0.75f);
             yield return new WaitForSeconds(0.75f);
-            Destroy(flayGo.gameObject);
+            Destroy(flyGo.gameObject);
             CJQUtil.AddOnceParticle("Particles/P001/particle_tipsui.prefab", collectBtn.transform);
             SoundUtil.PlaySoundEffect("Common:009");
             yield return new WaitForSeconds(1.25f);
