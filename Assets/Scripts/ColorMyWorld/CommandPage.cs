@@ -75,24 +75,24 @@ namespace ColorMyWorld
                     PlayerPrefs.SetInt("UseLocalTime", 0);
                 });
 
-                NestedScrollRectForPage[] nestObj = FindObjectsOfType<NestedScrollRectForPage>();
-                angelMin.text = nestObj[0].angelMin.ToString();
+                NestedScrollRectForPage[] nestedScrolls = FindObjectsOfType<NestedScrollRectForPage>();
+                angelMin.text = nestedScrolls[0].angelMin.ToString();
                 angelMin.onEndEdit.AddListener((string str) =>
                 {
                     if (str != "")
                     {
-                        foreach (var scroll in nestObj)
+                        foreach (var scroll in nestedScrolls)
                         {
                             scroll.angelMin = float.Parse(str);
                         }
                     }
                 });
-                angelMax.text = nestObj[0].angelMax.ToString();
+                angelMax.text = nestedScrolls[0].angelMax.ToString();
                 angelMax.onEndEdit.AddListener((string str) =>
                 {
                     if (str != "")
                     {
-                        foreach (var scroll in nestObj)
+                        foreach (var scroll in nestedScrolls)
                         {
                             scroll.angelMax = float.Parse(str);
                         }
