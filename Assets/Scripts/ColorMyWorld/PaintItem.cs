@@ -80,14 +80,14 @@ namespace ColorMyWorld
                         if (paintShow != null)
                         {
                             paintShow.rectTransform.sizeDelta = originSize;
-                            ReleaseFunc();
+                            ReleaseTexture();
                         }
                     });
                 }
             });
         }
 
-        private void ReleaseFunc()
+        private void ReleaseTexture()
         {
             paintShow.texture = null;
             if (savePaint != null)
@@ -99,7 +99,7 @@ namespace ColorMyWorld
 
         private void OnDestroy()
         {
-            ReleaseFunc();
+            ReleaseTexture();
         }
     }
 }
