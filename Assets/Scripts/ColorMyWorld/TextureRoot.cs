@@ -380,11 +380,11 @@ namespace ColorMyWorld
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["BombAinm"])
             .Then((prefab) =>
             {
-                GameObject bombAinmObj = Instantiate(prefab as GameObject, manager.btnsRect);
-                var skeleton = bombAinmObj.transform.Find("bomb").GetComponent<SkeletonGraphic>();
+                GameObject bombAnimObj = Instantiate(prefab as GameObject, manager.btnsRect);
+                var skeleton = bombAnimObj.transform.Find("bomb").GetComponent<SkeletonGraphic>();
                 skeleton.AnimationState.Complete += (entry) =>
                 {
-                    Destroy(bombAinmObj);
+                    Destroy(bombAnimObj);
                 };
                 skeleton.AnimationState.SetAnimation(0, "aniBomb", false);
                 skeleton.Skeleton.SetSlotsToSetupPose();
