@@ -129,7 +129,7 @@ public class DynamicAsset : MonoBehaviour
         {
             if (assetData != null)
             {
-                Sprite t = null;
+                Sprite sprite = null;
                 if (string.IsNullOrEmpty(value))
                 {
                     _spriteName = "";
@@ -137,16 +137,16 @@ public class DynamicAsset : MonoBehaviour
                 else
                 {
                     _spriteName = value;
-                    t = CreateSprite();
+                    sprite = CreateSprite();
                 }
 
                 if (mImage)
                 {
-                    mImage.sprite = t;
+                    mImage.sprite = sprite;
                 }
                 else if (mSpriteRender)
                 {
-                    mSpriteRender.sprite = t;
+                    mSpriteRender.sprite = sprite;
                 }
             }
         }

@@ -46,30 +46,30 @@ public class DynamicAssetData : ScriptableObject
     /// </summary>
     public SpriteInfo GetSpriteInfo(string name)
     {
-        SpriteInfo o = null;
+        SpriteInfo found = null;
         if (sprites == null) sprites = new List<SpriteInfo>();
         for (int i = 0; i < sprites.Count; ++i)
         {
             SpriteInfo s = sprites[i];
             if (s.name == name)
             {
-                o = s;
+                found = s;
                 break;
             }
         }
 
         //多图模式采用的动态创建的图集得到的默认Rect的值都是Nullstring
-        for (int i = 0; o == null && i < sprites.Count; ++i)
+        for (int i = 0; found == null && i < sprites.Count; ++i)
         {
             SpriteInfo s = sprites[i];
             if (string.IsNullOrEmpty(s.name))
             {
-                o = s;
+                found = s;
                 break;
             }
         }
 
-        return o;
+        return found;
     }
 
     public List<SpriteInfo> GetListOfSprites(string match)
