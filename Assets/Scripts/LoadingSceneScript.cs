@@ -42,8 +42,7 @@ public class LoadingSceneScript : MonoBehaviour
         yield return new WaitUntil(()=>!IsAdPlaying);
 
         //异步加载真正的场景
-        var op1 = SceneManager.LoadSceneAsync(TargetSceneName, LoadSceneMode.Single);
-        yield return op1;
+        yield return SceneManager.LoadSceneAsync(TargetSceneName, LoadSceneMode.Single);
 
         yield return canvasGroup.DOFade(0, 0.2f).WaitForCompletion();
 
@@ -80,10 +79,10 @@ public class LoadingSceneScript : MonoBehaviour
 
     }
 
-    protected virtual void ProgressTo(float p)
+    protected virtual void ProgressTo(float progress)
     {
         if (ProgressBar)
-            ProgressBar.DOValue(p, 0.3f).OnUpdate(()=> { });
+            ProgressBar.DOValue(progress, 0.3f).OnUpdate(()=> { });
     }
 
     protected virtual void PlayAds()
