@@ -121,8 +121,8 @@ public class BaseFullScreenPanel : MonoBehaviour
             if(_mAudioSource.clip)
                 Resources.UnloadAsset(_mAudioSource.clip);
 
-            var ac = Resources.Load<AudioClip>(clipPath);
-            _mAudioSource.PlayOneShot(ac);
+            var clip = Resources.Load<AudioClip>(clipPath);
+            _mAudioSource.PlayOneShot(clip);
         }
     }
 

@@ -54,9 +54,9 @@ public class BasePanel : MonoBehaviour
         {
             if (mAudioSource.clip)
                 Resources.UnloadAsset(mAudioSource.clip);
-            var ac = Resources.Load<AudioClip>(clipName);
-            mAudioSource.clip = ac;
-            mAudioSource.PlayOneShot(ac);
+            var clip = Resources.Load<AudioClip>(clipName);
+            mAudioSource.clip = clip;
+            mAudioSource.PlayOneShot(clip);
         }
     }
 
