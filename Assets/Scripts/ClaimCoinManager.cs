@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class ClaimCoinManager
 {
-    public static ClaimCoinScript Show(bool isLandscape, Texture2D coinTex, int coinCount, Action<int> onVideoPlayed, Canvas renderCanvas = null, Transform tran = null)
+    public static ClaimCoinScript Show(bool isLandscape, Texture2D coinTex, int coinCount, Action<int> onVideoPlayed, Canvas renderCanvas = null, Transform origin = null)
     {
         // With no canvas given, the first canvas Unity finds is used; a scene without one fails at
         // SetParent.
@@ -22,7 +22,7 @@ public class ClaimCoinManager
         // Centered on the canvas, lifted 20 units up.
         claimCoinScript.transform.localPosition = Vector3.zero + Vector3.up * 20;
 
-        claimCoinScript.Show(coinTex, onVideoPlayed, coinCount, tran);
+        claimCoinScript.Show(coinTex, onVideoPlayed, coinCount, origin);
 
         return claimCoinScript;
     }

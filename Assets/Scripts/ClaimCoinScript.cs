@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public class ClaimCoinScript : BasePanel
 {
-    private static readonly string mClaimCoin = "claimCoinKey";
+    private static readonly string mClaimCoinKey = "claimCoinKey";
 
     public Image getBtn;
     public Text btnText;
@@ -47,9 +47,9 @@ public class ClaimCoinScript : BasePanel
     /// Sets content before the open coroutine runs, so the first visible frame already shows the
     /// coin texture, text and amount.
     /// </summary>
-    public void Show(Texture2D coinTex, Action<int> onVideoPlayedCallback, int count, Transform tran = null)
+    public void Show(Texture2D coinTex, Action<int> onVideoPlayedCallback, int count, Transform origin = null)
     {
-        mOrigin = tran;
+        mOrigin = origin;
 
         SetBtnText();
 
@@ -62,7 +62,7 @@ public class ClaimCoinScript : BasePanel
         coinText.font = I18N.Font();
         countText.text = "+" + count;
 
-        StartCoroutine(Open(tran));
+        StartCoroutine(Open(origin));
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class ClaimCoinScript : BasePanel
             {
                 OnStartPlayGetFreeRewardVideo();
             }
-            LBNative.Instance.PlayGetFreeRewardVideo(mClaimCoin, true);
+            LBNative.Instance.PlayGetFreeRewardVideo(mClaimCoinKey, true);
             return;
         }
 
@@ -195,8 +195,8 @@ public class ClaimCoinScript : BasePanel
         // Texture names encode the state: "_cn" marks the Chinese icon, "_s" the small not-ready
         // icon. Reloading only on mismatch avoids a Resources load every frame.
         bool isChineseIcon = videoIcon.texture.name.Contains("_cn");
-        bool isSmallSizeIcon = !videoIcon.texture.name.Contains("_s");
-        if (isChineseIcon != I18N.isChinese || isSmallSizeIcon != isNetworkOK)
+        bool isFullSizeIcon = !videoIcon.texture.name.Contains("_s");
+        if (isChineseIcon != I18N.isChinese || isFullSizeIcon != isNetworkOK)
         {
             videoIcon.texture = Resources.Load<Texture2D>("ClaimCoin/ads" + (isNetworkOK ? "" : "_s") + (I18N.isChinese ? "_cn" : ""));
         }
