@@ -29,8 +29,8 @@ public class LaunchSceneScript : MonoBehaviour {
 	
 	IEnumerator Start(){
 		HealthText.gameObject.SetActive(SettingReader.ScriptableObject.showHealthNotice);		
-		var flag = I18N.isChinese;
-		if(flag){
+		var isChinese = I18N.isChinese;
+		if(isChinese){
 			ProgressBar = ProgressBar_CN;
 			Loading = Loading_CN;
 			LoadingText = LoadingText_CN;
@@ -39,13 +39,13 @@ public class LaunchSceneScript : MonoBehaviour {
 			Loading = Loading_EN;
 			LoadingText = LoadingText_EN;
 		}
-		Panel_CN.gameObject.SetActive(flag);
-		Panel_EN.gameObject.SetActive(!flag);
+		Panel_CN.gameObject.SetActive(isChinese);
+		Panel_EN.gameObject.SetActive(!isChinese);
 
 		loadingStr = I18N.Get("LOADING");
 		LoadingText.font = I18N.Font(true);
 		loadingStrLength = loadingStr.Length;
-		if (SettingReader.ScriptableObject.showTorvilorGameCode && flag) {
+		if (SettingReader.ScriptableObject.showTorvilorGameCode && isChinese) {
             CopyRightText.text = SettingReader.ScriptableObject.GetCopyRightString();
 		}else{
 		    CopyRightText.text = null;
@@ -65,8 +65,8 @@ public class LaunchSceneScript : MonoBehaviour {
 		}
 	}
 	
-	public void ProgressTo(float p){
-		ProgressBar.DOValue (p, 0.3f).OnUpdate (delegate {
+	public void ProgressTo(float progress){
+		ProgressBar.DOValue (progress, 0.3f).OnUpdate (delegate {
 			float x = sourcePos.x + ProgressBar.value * progressBarWidth;
 			float y = sourcePos.y;
 			if(Loading.rectTransform){
@@ -75,8 +75,8 @@ public class LaunchSceneScript : MonoBehaviour {
 		});
 	}
 
-	public IEnumerator ProgressToCoroutine(float p) {
-		yield return ProgressBar.DOValue (p, 0.3f).OnUpdate (delegate {
+	public IEnumerator ProgressToCoroutine(float progress) {
+		yield return ProgressBar.DOValue (progress, 0.3f).OnUpdate (delegate {
 			float x = sourcePos.x + ProgressBar.value * progressBarWidth;
 			float y = sourcePos.y;
 			if(Loading.rectTransform){
