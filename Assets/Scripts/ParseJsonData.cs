@@ -210,29 +210,29 @@ public static class ParseJsonData
         tipStoreList = new List<TipStoreClass>();
         tipStoreDic = new Dictionary<string, TipStoreClass>();
         fragUnlockArtistList = new List<string>();
-        foreach (var oInfo in resData.bulbInfo)
+        foreach (var bulbInfo in resData.bulbInfo)
         {
-            var key = oInfo.bulbId.ToString();
+            var key = bulbInfo.bulbId.ToString();
             TipStoreClass bulb = new TipStoreClass()
             {
                 key = key,
-                tipsNum = oInfo.count,
-                name = I18N.isChinese ? oInfo.bulbDesc : oInfo.bulbDescEn,
-                frameType = oInfo.isBig,
-                originProductId = oInfo.originProductId,
-                productID = oInfo.currentProductId,
-                videoNum = oInfo.videoNum,
+                tipsNum = bulbInfo.count,
+                name = I18N.isChinese ? bulbInfo.bulbDesc : bulbInfo.bulbDescEn,
+                frameType = bulbInfo.isBig,
+                originProductId = bulbInfo.originProductId,
+                productID = bulbInfo.currentProductId,
+                videoNum = bulbInfo.videoNum,
                 numName = "tip_num.webp",
                 iconName = "tip_icon.webp",
                 iconPath = DownloadManager.Instance.GetDownloadFilePath(DownloadModule.eDownloadType.BulbType,
-                    oInfo.bulbId)
+                    bulbInfo.bulbId)
             };
             tipStoreList.Add(bulb);
             tipStoreDic.Add(key, bulb);
             // Items without a current product ID can't be found through productIDDic.
-            if (!string.IsNullOrEmpty(oInfo.currentProductId))
+            if (!string.IsNullOrEmpty(bulbInfo.currentProductId))
             {
-                productIDDic.Add(oInfo.currentProductId, new ProductIDClass() {key = key, type = 1});
+                productIDDic.Add(bulbInfo.currentProductId, new ProductIDClass() {key = key, type = 1});
             }
 
         }
@@ -244,9 +244,9 @@ public static class ParseJsonData
         var versionPicCount = 0; // 版本内图片统计一级
         artistDataList = new List<ArtistClass>();
         artistDataDic = new Dictionary<string, ArtistClass>();
-        foreach (var lInfo in resData.imgInfo)
+        foreach (var imgInfo in resData.imgInfo)
         {
-            string key = lInfo.imgId.ToString();
+            string key = imgInfo.imgId.ToString();
             // These two image IDs are left out of artistDataList and artistDataDic, so category
             // lookups for them find nothing.
             if (key == "341" || key == "342")
@@ -257,25 +257,25 @@ public static class ParseJsonData
             ArtistClass data = new ArtistClass()
             {
                 key = key,
-                iconName = Path.GetFileNameWithoutExtension(lInfo.webpPath),
+                iconName = Path.GetFileNameWithoutExtension(imgInfo.webpPath),
                 iconPath = DownloadManager.Instance.GetDownloadFilePath(DownloadModule.eDownloadType.ImgWebpType,
-                    lInfo.imgId),
+                    imgInfo.imgId),
                 svgPath = DownloadManager.Instance.GetDownloadFilePath(DownloadModule.eDownloadType.ImgType,
-                    lInfo.imgId),
-                lockType = lInfo.lockType,
-                autoTime = lInfo.autoTime,
-                productID = lInfo.currentProductId,
-                originProductId = lInfo.originProductId,
-                fragNum = lInfo.fragNum,
-                sort =lInfo.imgId,
+                    imgInfo.imgId),
+                lockType = imgInfo.lockType,
+                autoTime = imgInfo.autoTime,
+                productID = imgInfo.currentProductId,
+                originProductId = imgInfo.originProductId,
+                fragNum = imgInfo.fragNum,
+                sort =imgInfo.imgId,
             };
             // Three pictures with fragNum 2, 0 and 3 give a total of 5.
             versionPicCount += data.fragNum;
             artistDataList.Add(data);
             artistDataDic.Add(key, data);
-            if (!string.IsNullOrEmpty(lInfo.currentProductId))
+            if (!string.IsNullOrEmpty(imgInfo.currentProductId))
             {
-                productIDDic.Add(lInfo.currentProductId, new ProductIDClass() {key = key, type = 2});
+                productIDDic.Add(imgInfo.currentProductId, new ProductIDClass() {key = key, type = 2});
             }
         }
 
@@ -292,65 +292,65 @@ public static class ParseJsonData
         subThemeDataList = new List<SubThemeClass>();
         subThemeDataDic = new Dictionary<string, SubThemeClass>();
         artistCorrespondThemeDic = new Dictionary<string, string>();
-        foreach (var mInfo in resData.category)
+        foreach (var categoryInfo in resData.category)
         {
-            var key = mInfo.categoryId.ToString();
+            var key = categoryInfo.categoryId.ToString();
             List<string> pictureList = new List<string>();
 
             List<string> subThemeList = new List<string>();
             // A category that lists pictures is treated as a plain picture theme, and its children
             // are ignored; only a category with no pictures has its children made into sub-themes.
-            if (mInfo.imgIds.IsNotEmpty())
+            if (categoryInfo.imgIds.IsNotEmpty())
             {
-                foreach (var index in mInfo.imgIds)
+                foreach (var imgId in categoryInfo.imgIds)
                 {
-                    pictureList.Add(index.ToString());
+                    pictureList.Add(imgId.ToString());
                 }
             }
-            else if (mInfo.children.IsNotEmpty())
+            else if (categoryInfo.children.IsNotEmpty())
             {
-                foreach (var index in mInfo.children)
+                foreach (var child in categoryInfo.children)
                 {
-                    var parentKey = index.categoryId.ToString();
-                    subThemeList.Add(parentKey);
-                    List<string> pictureList_ = new List<string>();
-                    if (index.imgIds.IsNotEmpty())
+                    var subThemeKey = child.categoryId.ToString();
+                    subThemeList.Add(subThemeKey);
+                    List<string> subThemePictureList = new List<string>();
+                    if (child.imgIds.IsNotEmpty())
                     {
-                        foreach (var j in index.imgIds)
+                        foreach (var imgId in child.imgIds)
                         {
-                            pictureList_.Add(j.ToString());
-                            ArtistClass mData;
+                            subThemePictureList.Add(imgId.ToString());
+                            ArtistClass artistData;
                             // A picture listed by several sub-themes keeps the key of the last one
                             // parsed.
-                            bool isFind = artistDataDic.TryGetValue(j.ToString(), out  mData);
+                            bool isFind = artistDataDic.TryGetValue(imgId.ToString(), out  artistData);
                             if (isFind)
                             {
-                                mData.subThemeID = parentKey;
+                                artistData.subThemeID = subThemeKey;
                             }
                         }
                     }
 
-                    subThemeDataDic.Add(parentKey, new SubThemeClass()
+                    subThemeDataDic.Add(subThemeKey, new SubThemeClass()
                     {
-                        key = parentKey,
-                        name = I18N.isChinese ? index.name : index.nameEn,
+                        key = subThemeKey,
+                        name = I18N.isChinese ? child.name : child.nameEn,
                         iconPath = DownloadManager.Instance.GetDownloadFilePath(
                             DownloadModule.eDownloadType.ChildCategoryInfoType,
-                            index.parentId, index.categoryId),
-                        artistkeyList = pictureList_,
-                        iconName = Path.GetFileNameWithoutExtension(index.webpPath),
-                        videoNum = index.videoNum,
-                        productID = index.currentProductId,
-                        bulbNum = index.bulbNum,
-                        originProductId = index.originProductId
+                            child.parentId, child.categoryId),
+                        artistkeyList = subThemePictureList,
+                        iconName = Path.GetFileNameWithoutExtension(child.webpPath),
+                        videoNum = child.videoNum,
+                        productID = child.currentProductId,
+                        bulbNum = child.bulbNum,
+                        originProductId = child.originProductId
                     });
-                    if (!string.IsNullOrEmpty(index.currentProductId))
+                    if (!string.IsNullOrEmpty(child.currentProductId))
                     {
-                        purchaseKey = parentKey;
-                        if (!string.IsNullOrEmpty(index.currentProductId))
+                        purchaseKey = subThemeKey;
+                        if (!string.IsNullOrEmpty(child.currentProductId))
                         {
-                            productIDDic.Add(index.currentProductId,
-                                new ProductIDClass() {key = parentKey, type = 3});
+                            productIDDic.Add(child.currentProductId,
+                                new ProductIDClass() {key = subThemeKey, type = 3});
 
                         }
                     }
@@ -362,29 +362,29 @@ public static class ParseJsonData
             ThemeClass data = new ThemeClass()
             {
                 key = key,
-                name = I18N.isChinese ? mInfo.name : mInfo.nameEn,
-                pageType = mInfo.themeId,
-                iconName = Path.GetFileNameWithoutExtension(mInfo.webpPath),
+                name = I18N.isChinese ? categoryInfo.name : categoryInfo.nameEn,
+                pageType = categoryInfo.themeId,
+                iconName = Path.GetFileNameWithoutExtension(categoryInfo.webpPath),
                 artistKeyList = pictureList,
                  themeKeyList = subThemeList,
-                 sortIconPath = DownloadManager.Instance.GetDownloadFilePath(DownloadModule.eDownloadType.CategoryInfoType, mInfo.categoryId),
-                 videoNum = mInfo.videoNum,
-                 productID = mInfo.currentProductId,
-                 bulbNum = mInfo.bulbNum,
-                 originProductId = mInfo.originProductId
+                 sortIconPath = DownloadManager.Instance.GetDownloadFilePath(DownloadModule.eDownloadType.CategoryInfoType, categoryInfo.categoryId),
+                 videoNum = categoryInfo.videoNum,
+                 productID = categoryInfo.currentProductId,
+                 bulbNum = categoryInfo.bulbNum,
+                 originProductId = categoryInfo.originProductId
                  };
 
             // Categories 101 to 104 are held apart and never enter themeDataDic, galleryDataList
             // or findDataList, so ParseArtistCorrespondTheme does not see their pictures.
-            if (mInfo.categoryId == 101)
+            if (categoryInfo.categoryId == 101)
             {
                 dailyData = data;
             }
-            else if (mInfo.categoryId == 102)
+            else if (categoryInfo.categoryId == 102)
             {
                 fragData = data;
             }
-            else if (mInfo.categoryId == 103)  // 全部图片。为了方便
+            else if (categoryInfo.categoryId == 103)  // 全部图片。为了方便
             {
                 // Keys that are not in artistDataDic, such as the two skipped IDs, are dropped. If
                 // the category is empty, the config-order list stays as it is.
@@ -392,25 +392,25 @@ public static class ParseJsonData
                 if (allPictureList.Count > 0)
                 {
                     artistDataList = new List<ArtistClass>();
-                    foreach (var pictureIndex in allPictureList)
+                    foreach (var pictureKey in allPictureList)
                     {
-                        ArtistClass mData;
-                        bool isArtistExist = artistDataDic.TryGetValue(pictureIndex, out  mData);
+                        ArtistClass artistData;
+                        bool isArtistExist = artistDataDic.TryGetValue(pictureKey, out  artistData);
                         if (isArtistExist)
                         {
-                            artistDataList.Add(mData);
+                            artistDataList.Add(artistData);
                         }
                     }
                 }
             }
-            else if (mInfo.categoryId == 104)  // 卡片数据
+            else if (categoryInfo.categoryId == 104)  // 卡片数据
             {
                 cardData = data;
-                foreach (var artistIndex in data.artistKeyList)
+                foreach (var artistKey in data.artistKeyList)
                 {
-                    if (!artistCorrespondThemeDic.ContainsKey(artistIndex))
+                    if (!artistCorrespondThemeDic.ContainsKey(artistKey))
                     {
-                        artistCorrespondThemeDic.Add(artistIndex, "104,");
+                        artistCorrespondThemeDic.Add(artistKey, "104,");
                     }
                 }
             }
@@ -439,7 +439,7 @@ public static class ParseJsonData
             }
 
             // This check runs for every category, including those held apart above.
-            if (mInfo.categoryId == 1||mInfo.categoryId == 8)
+            if (categoryInfo.categoryId == 1||categoryInfo.categoryId == 8)
             {
                 fragUnlockArtistList.AddRange(data.artistKeyList);
             }
@@ -514,29 +514,29 @@ public static class ParseJsonData
     /// </summary>
     private static void ParseArtistCorrespondTheme()
     {
-        foreach (ThemeClass mData in themeDataDic.Values)
+        foreach (ThemeClass theme in themeDataDic.Values)
         {
-            foreach (string artistKey in mData.artistKeyList)
+            foreach (string artistKey in theme.artistKeyList)
             {
                 if (!artistCorrespondThemeDic.ContainsKey(artistKey))
                 {
                     artistCorrespondThemeDic.Add(artistKey, "");
                 }
 
-                artistCorrespondThemeDic[artistKey] += mData.key + ",";
+                artistCorrespondThemeDic[artistKey] += theme.key + ",";
             }
         }
 
-        foreach (SubThemeClass mData in subThemeDataDic.Values)
+        foreach (SubThemeClass subTheme in subThemeDataDic.Values)
         {
-            foreach (string artistKey in mData.artistkeyList)
+            foreach (string artistKey in subTheme.artistkeyList)
             {
                 if (!artistCorrespondThemeDic.ContainsKey(artistKey))
                 {
                     artistCorrespondThemeDic.Add(artistKey, "");
                 }
 
-                artistCorrespondThemeDic[artistKey] += mData.key + ",";
+                artistCorrespondThemeDic[artistKey] += subTheme.key + ",";
             }
         }
     }
