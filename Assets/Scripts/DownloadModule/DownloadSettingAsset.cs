@@ -28,6 +28,6 @@ namespace DownloadModule
         /// <summary>
         /// True only for the test server, which selects the test endpoints.
         /// </summary>
-        public bool ServerUrl => serverConfig == eDownLoadType.TestServerTestConfig;
+        public bool UseTestServer => serverConfig == eDownLoadType.TestServerTestConfig;
     }
 }

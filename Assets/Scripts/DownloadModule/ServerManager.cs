@@ -160,7 +160,7 @@ namespace DownloadModule
             ServerTime = new SyncTime();
             var promiseServerTime = new Promise<ServerResponse<ServerTimeResponse>>();
             // No request object is passed, so the body sent is the empty JSON object.
-            PostDataAsync(promiseServerTime, downloadAsset.ServerUrl ? _serverTimeUrlTest : _serverTimeUrl);
+            PostDataAsync(promiseServerTime, downloadAsset.UseTestServer ? _serverTimeUrlTest : _serverTimeUrl);
             promiseServerTime.Done((response) =>
             {
                 if (response.code == 0)
@@ -211,7 +211,7 @@ namespace DownloadModule
             // 1 requests test config and 2 official config, as derived in DownloadSettingAsset.
             request.status = downloadAsset.Status;
             var promiseConfigResponse = new Promise<ServerResponse<ResConfigData>>();
-            PostDataAsync<ResConfigData>(promiseConfigResponse, downloadAsset.ServerUrl ? _configTestUrl : _configUrl, request);
+            PostDataAsync<ResConfigData>(promiseConfigResponse, downloadAsset.UseTestServer ? _configTestUrl : _configUrl, request);
             promiseConfigResponse.Done((response) =>
             {
                 Debug.Log("[DownloadManager] 拉取 服务器数据 成功");
@@ -242,9 +242,9 @@ namespace DownloadModule
             request.configVersion = configVersion;
             // The server takes an integer flag, so the bool becomes 1 or 0.
             request.isfirst = isFirstDay ? 1 : 0;
-            var promiseConfigResponse = new Promise<ServerResponse<DailyTaskResponse>>();
-            PostDataAsync<DailyTaskResponse>(promiseConfigResponse, downloadAsset.ServerUrl ? _dailyTaskUrlTest : _dailyTaskUrl, request);
-            promiseConfigResponse.Done((response) =>
+            var promiseDailyTaskResponse = new Promise<ServerResponse<DailyTaskResponse>>();
+            PostDataAsync<DailyTaskResponse>(promiseDailyTaskResponse, downloadAsset.UseTestServer ? _dailyTaskUrlTest : _dailyTaskUrl, request);
+            promiseDailyTaskResponse.Done((response) =>
             {
                 if (response.code == 0)
                 {
@@ -276,9 +276,9 @@ namespace DownloadModule
             request.device_id = TORVILOR.LBNative.Instance.GetDeviceUID();
             request.bundle_id = CommonTemplateByte.Instance.Tem(TORVILOR.LBNative.Instance.GetChannelName()).PACKAGE_NAME;
             request.channel = TORVILOR.LBNative.Instance.GetChannelName();
-            var promiseConfigResponse = new Promise<ServerResponse<ProductResponse>>();
-            PostDataAsync<ProductResponse>(promiseConfigResponse, downloadAsset.ServerUrl ? _productUrlTest : _productUrl, request);
-            promiseConfigResponse.Done((response) =>
+            var promiseProductResponse = new Promise<ServerResponse<ProductResponse>>();
+            PostDataAsync<ProductResponse>(promiseProductResponse, downloadAsset.UseTestServer ? _productUrlTest : _productUrl, request);
+            promiseProductResponse.Done((response) =>
             {
                 if (response.code == 0)
                 {
@@ -384,7 +384,7 @@ namespace DownloadModule
 
             // A WWWForm post sends multipart form data, unlike the JSON bodies built by
             // PostDataAsync.
-            UnityWebRequest www = UnityWebRequest.Post(downloadAsset.ServerUrl ? _imgLogUrlTest : _imgLogUrl, wf);
+            UnityWebRequest www = UnityWebRequest.Post(downloadAsset.UseTestServer ? _imgLogUrlTest : _imgLogUrl, wf);
             // Five-second timeout, with no retry.
             www.timeout = 5;
             yield return www.SendWebRequest();
