@@ -129,8 +129,7 @@ namespace DownloadModule
 
         private void CreateResConfig(ResConfigData result, Action<bool> endCall)
         {
-            ResConfigData tData = result;
-            if (tData == null || tData.imgInfo.Count == 0)
+            if (result == null || result.imgInfo.Count == 0)
             {
                 Debug.Log("[DownloadManager] 读取 服务器数据 失败");
                 endCall?.Invoke(false);
@@ -138,7 +137,7 @@ namespace DownloadModule
             else
             {
                 //更新配置文件信息 同时更新本地保存的configdata
-                UpdateResConfig(tData);
+                UpdateResConfig(result);
                 endCall?.Invoke(true);
             }
         }
@@ -154,23 +153,21 @@ namespace DownloadModule
             }
             ResConfigData = resConfigData;
 
-            ResConfigData tData = resConfigData;
-
             //判断新旧的资源 对比更新 下载
             if (_resNode.imgInfo.IsEmpty_())
             {
                 Debug.LogWarning("[DownloadManager] _resNode.Count: New");
                 //第一次进入游戏 配置表为空时才走这个方案
-                foreach (BulbInfo tNode in tData.bulbInfo)
+                foreach (BulbInfo tNode in resConfigData.bulbInfo)
                 {
                     tNode.updateType = (int)eUpdateMode.New;
                 }
-                foreach (ImgInfo tNode in tData.imgInfo)
+                foreach (ImgInfo tNode in resConfigData.imgInfo)
                 {
                     tNode.updateType_web = (int)eUpdateMode.New;
                     tNode.updateType_unity = (int)eUpdateMode.New;
                 }
-                foreach (CategoryInfo tNode in tData.category)
+                foreach (CategoryInfo tNode in resConfigData.category)
                 {
                     tNode.updateType = (int)eUpdateMode.New;
                     foreach (ChildCategoryInfo child in tNode.children)
@@ -184,14 +181,14 @@ namespace DownloadModule
                 Debug.LogWarning("[DownloadManager] _resNode.Count: Update");
                 //以本地的配置表 为标准, 更新不一致的文件
                 var _oldConfigs = _resNode;
-                foreach (BulbInfo tNode in tData.bulbInfo)
+                foreach (BulbInfo tNode in resConfigData.bulbInfo)
                 {
                     var _oldInfo = _oldConfigs.bulbInfo.Find(n => { return n.bulbId == tNode.bulbId; });
                     if (_oldInfo == null || !_oldInfo.webpMd5.Equals(tNode.webpMd5))
                         tNode.updateType = (int)eUpdateMode.New;
                     else tNode.updateType = _oldInfo.updateType;
                 }
-                foreach (ImgInfo tNode in tData.imgInfo)
+                foreach (ImgInfo tNode in resConfigData.imgInfo)
                 {
                     var _oldInfo = _oldConfigs.imgInfo.Find(n => { return n.imgId == tNode.imgId; });
 
@@ -203,7 +200,7 @@ namespace DownloadModule
                         tNode.updateType_unity = (int)eUpdateMode.New;
                     else tNode.updateType_unity = _oldInfo.updateType_unity;
                 }
-                foreach (CategoryInfo tNode in tData.category)
+                foreach (CategoryInfo tNode in resConfigData.category)
                 {
                     var _oldInfo = _oldConfigs.category.Find(n => { return n.categoryId == tNode.categoryId; });
                     if (_oldInfo == null || !_oldInfo.webpMd5.Equals(tNode.webpMd5))
@@ -227,7 +224,7 @@ namespace DownloadModule
                 }
             }
 
-            _resNode = tData;
+            _resNode = resConfigData;
 
             //本地的保存配置数据
             CJQUtil.CheckAndCreatePath(DownLoadResources.GetResourceRootPath() + _resNodeConfigPath);
@@ -357,8 +354,7 @@ namespace DownloadModule
             _queue = new Queue<DownloadInfo>();
             foreach (var info in downloadInfo)
             {
-                eDownloadType type = info.type;
-                switch (type)
+                switch (info.type)
                 {
                     case eDownloadType.BulbType:
                         BulbInfo _tBulb = _resNode.bulbInfo.Find(n => { return n.bulbId == info.id; });
@@ -646,8 +642,7 @@ namespace DownloadModule
         /// </summary>
         public void UpdateDownloadInfo(DownloadInfo downLoadInfo)
         {
-            eDownloadType type = downLoadInfo.type;
-            switch (type) //每个下载完成后都直接写进配置表
+            switch (downLoadInfo.type) //每个下载完成后都直接写进配置表
             {
                 case eDownloadType.BulbType:
                     _resNode.bulbInfo.Find(n => { return downLoadInfo.id.Equals(n.bulbId); }).updateType = (int)eUpdateMode.None;
@@ -800,8 +795,7 @@ namespace DownloadModule
 
         private IEnumerator DownloadImage(string localPath, string webPath, Action<bool, Texture2D> endCall)
         {
-            string url = string.Empty;
-            url = ResConfigData.cdnPrefix + webPath;
+            string url = ResConfigData.cdnPrefix + webPath;
             UnityWebRequest request = new UnityWebRequest(url);
             _ImgCacheDownloadReq = request;// 取消下载
             DownloadHandlerTexture handler = new DownloadHandlerTexture(true); //不是异步转texture会失败
@@ -809,8 +803,7 @@ namespace DownloadModule
             yield return request.SendWebRequest();
             if (string.IsNullOrEmpty(request.error))
             {
-                Texture2D map = handler.texture;
-                endCall(true, map);
+                endCall(true, handler.texture);
             }
             else
             {

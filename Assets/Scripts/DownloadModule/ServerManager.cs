@@ -431,9 +431,8 @@ namespace DownloadModule
 
         private void GetDataAsync(string api, Promise<string> promise, object obj = null, bool withBlock = true)
         {
-            var url = api;
             StartCoroutine(
-                DoGetRequestAsync(url,
+                DoGetRequestAsync(api,
                     (data) => { promise.Resolve(data); },
                     (ex) => { promise.Reject(ex); }, true)
             );
@@ -469,8 +468,7 @@ namespace DownloadModule
                 }
             }
 
-            var result = request.downloadHandler.text;
-            successCallback(result);
+            successCallback(request.downloadHandler.text);
         }
 
         /// <summary>
@@ -507,7 +505,6 @@ namespace DownloadModule
         /// </summary>
         private void PostDataAsync(string api, Promise<string> promise, object obj = null, bool withBlock = true)
         {
-            string url = api;
             string parameters = "{}";
             if (obj != null)
             {
@@ -515,7 +512,7 @@ namespace DownloadModule
             }
 
             StartCoroutine(
-                DoPostDataAsync(url, parameters,
+                DoPostDataAsync(api, parameters,
                     (data) => { promise.Resolve(data); },
                     (ex) => { promise.Reject(ex); }, true)
             );
