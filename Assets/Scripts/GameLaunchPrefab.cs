@@ -74,7 +74,7 @@ public class GameLaunchPrefab : MonoBehaviour
         // texture decoded from WebP, or null when decoding fails.
         DynamicAssetManager.LoadTextureDelegate = (path, writable, hasAlpha) =>
         {
-            var finalPath = path.Split('|');
+            var pathParts = path.Split('|');
 
 
             var lruCachePath = LBNative.Instance.GetWritableFolderPath("LRU_Webp") + "/";
@@ -83,21 +83,21 @@ public class GameLaunchPrefab : MonoBehaviour
             // Two parts means an asset inside a downloaded bundle. Bundles under the pattern
             // folders bypass the cache. Others are keyed by bundle file name and asset file name,
             // so 'x/patterns_a|pic01' gives LRU_Webp/patterns_a/pic01.
-            if (finalPath.Length > 1)
+            if (pathParts.Length > 1)
             {
-                if (finalPath[0].Contains("[PersistentData]/pattern/") ||
-                    finalPath[0].Contains("[PersistentData]/DownloadAsset/pattern/"))
+                if (pathParts[0].Contains("[PersistentData]/pattern/") ||
+                    pathParts[0].Contains("[PersistentData]/DownloadAsset/pattern/"))
                 {
                     isUseLRU = false;
-                    Debug.Log(finalPath[0] + " 不使用 Lru ");
+                    Debug.Log(pathParts[0] + " 不使用 Lru ");
                 }
                 else
                 {
-                    string folderPath = "LRU_Webp/" + System.IO.Path.GetFileName(finalPath[0]) + "/";
+                    string folderPath = "LRU_Webp/" + System.IO.Path.GetFileName(pathParts[0]) + "/";
                     LBNative.Instance.GetWritableFolderPath(folderPath);
 
-                    lruCachePath += System.IO.Path.GetFileName(finalPath[0]) + "/" +
-                                    System.IO.Path.GetFileName(finalPath[1]);
+                    lruCachePath += System.IO.Path.GetFileName(pathParts[0]) + "/" +
+                                    System.IO.Path.GetFileName(pathParts[1]);
                 }
             }
             else
@@ -117,7 +117,7 @@ public class GameLaunchPrefab : MonoBehaviour
 
             // A cache hit reads the stored WebP bytes. A miss loads the TextAsset from the bundle
             // or from Resources and takes its bytes.
-            if (finalPath.Length > 1)
+            if (pathParts.Length > 1)
             {
                 if (LBLibraryLRUCache.LRUManager.Instance.HasKey(lruCachePath))
                 {
@@ -126,7 +126,7 @@ public class GameLaunchPrefab : MonoBehaviour
                 else
                 {
 
-                    data = MonoSingleton<DownloadAssetBundleManager>.Instance.LoadAsset<TextAsset>(finalPath[0], finalPath[1]).bytes;
+                    data = MonoSingleton<DownloadAssetBundleManager>.Instance.LoadAsset<TextAsset>(pathParts[0], pathParts[1]).bytes;
                 }
             }
             else
