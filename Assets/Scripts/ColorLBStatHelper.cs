@@ -9,7 +9,7 @@ public class ColorLBStatHelper : LBStatHelper
 	{
 		get
 		{
-			return LBStatHelper.CreateInstance<ColorLBStatHelper>() as ColorLBStatHelper;
+			return LBStatHelper.CreateInstance<ColorLBStatHelper>();
 		}
 	}
 
