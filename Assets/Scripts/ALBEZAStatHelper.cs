@@ -40,14 +40,14 @@ public class ALBEZAStatHelper:LIBIISTAT.LBStatHelper
 		if (isInit) {
 			// Stored events are rebuilt from their JSON and recorded type so the conf version
 			// field can be overwritten before sending.
-			object obj = JsonUtility.FromJson (jsdata.json, jsdata.data_type);
+			object eventData = JsonUtility.FromJson (jsdata.json, jsdata.data_type);
 			if (jsdata.data_type == typeof(LIBIISTAT.LBStateData_BaseData)) {
-				(obj as LIBIISTAT.LBStateData_BaseData).confVersion = GetConfVersion ();
+				(eventData as LIBIISTAT.LBStateData_BaseData).confVersion = GetConfVersion ();
 			} else if (jsdata.data_type == typeof(LIBIISTAT.LBStateData_ADSData)) {
-				(obj as LIBIISTAT.LBStateData_ADSData).confVersion = GetConfVersion ();
+				(eventData as LIBIISTAT.LBStateData_ADSData).confVersion = GetConfVersion ();
 			}
 
-			jsdata.json = JsonUtility.ToJson (obj);
+			jsdata.json = JsonUtility.ToJson (eventData);
 			base.ResendTrackMTEvent (jsdata);
 		}
 	}
