@@ -75,14 +75,14 @@ public class SubThemeTemplateByte
 		List<SubThemeTemplate> reDatas = new List<SubThemeTemplate>();
 
 		string lanuage = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language.ToString().ToLower();
-		Dictionary<string, SubThemeTemplate> dicTmp;
+		Dictionary<string, SubThemeTemplate> languageData;
 		if(Dic.ContainsKey(lanuage)){
-			dicTmp = Dic[lanuage];
+			languageData = Dic[lanuage];
 		}else{
-			dicTmp = Dic["english"];
+			languageData = Dic["english"];
 		}
 		
-		foreach (var item in dicTmp.Values)
+		foreach (var item in languageData.Values)
 		{
 			if ((item.key + ":").StartsWith(keyString))
 			{

@@ -75,14 +75,14 @@ public class ThemeTemplateByte
 		List<ThemeTemplate> reDatas = new List<ThemeTemplate>();
 		
 		string lanuage = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language.ToString().ToLower();
-		Dictionary<string, ThemeTemplate> dicTmp;
+		Dictionary<string, ThemeTemplate> languageData;
 		if(Dic.ContainsKey(lanuage)){
-			dicTmp = Dic[lanuage];
+			languageData = Dic[lanuage];
 		}else{
-			dicTmp = Dic["english"];
+			languageData = Dic["english"];
 		}
 
-		foreach (var item in dicTmp.Values)
+		foreach (var item in languageData.Values)
 		{
 			if ((item.key + ":").StartsWith(keyString))
 			{
