@@ -16,44 +16,44 @@ namespace ColorMyWorld
 		public void SetParam(int unlockNum, ArtistClass artistClass, Texture texture, float cellSize)
 		{
 			this._artistClass = artistClass;
-			int num = Mathf.FloorToInt(Mathf.Sqrt((float)this._artistClass.fragNum));
-			int num2 = this._artistClass.fragNum / num;
-			float num3 = cellSize / (float)num2;
-			float num4 = cellSize / (float)num;
+			int row = Mathf.FloorToInt(Mathf.Sqrt(this._artistClass.fragNum));
+			int col = this._artistClass.fragNum / row;
+			float itemWidth = cellSize / col;
+			float itemHeight = cellSize / row;
 			this.icon.texture = texture;
-			float num5 = ((num3 > num4) ? num3 : num4) / 576f + 0.15f;
-			this.star.transform.localScale = Vector3.one * num5;
-			this.light.transform.localScale = Vector3.one * num5;
-			base.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(num3, num4);
-			this.content.GetComponent<RectTransform>().sizeDelta = new Vector2(num3, num4);
-			this.icon.GetComponent<RectTransform>().sizeDelta = new Vector2(num3, num4);
-			this.frame.GetComponent<RectTransform>().sizeDelta = new Vector2(num3 + 6f, num4 + 6f);
-			this.SetItem(unlockNum, num, num2, num3, num4);
-			string text = string.Empty;
-			bool flag = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this._artistClass.key, out text);
+			float effectScale = ((itemWidth > itemHeight) ? itemWidth : itemHeight) / 576f + 0.15f;
+			this.star.transform.localScale = Vector3.one * effectScale;
+			this.light.transform.localScale = Vector3.one * effectScale;
+			base.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth, itemHeight);
+			this.content.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth, itemHeight);
+			this.icon.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth, itemHeight);
+			this.frame.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth + 6f, itemHeight + 6f);
+			this.SetItem(unlockNum, row, col, itemWidth, itemHeight);
+			string themeName = string.Empty;
+			bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this._artistClass.key, out themeName);
 			MagicTavernHelper.Track("bonusPage", new object[]
 			{
 				1,
-				(LockManager.featureKey == 3) ? "2" : "",
+				(LockManager.featureKey == (int)ImageListSceneManager.Features.reward) ? "2" : "",
 				this._artistClass.key,
-				flag ? text : ""
+				hasTheme ? themeName : ""
 			});
 		}
 		private void SetItem(int unlockNum, int itemRow, int itemCol, float itemWidth, float itemHeight)
 		{
-			int num = 0;
+			int pieceNumber = 0;
 			for (int i = 0; i < itemRow; i++)
 			{
 				for (int j = 0; j < itemCol; j++)
 				{
-					num++;
-					if (unlockNum == num)
+					pieceNumber++;
+					if (unlockNum == pieceNumber)
 					{
-						base.name = num.ToString();
-						RawImage component = this.icon.GetComponent<RawImage>();
-						Vector2 vector = new Vector2(1f / (float)itemCol, 1f / (float)itemRow);
-						Vector2 vector2 = new Vector2(1f / (float)itemCol * (float)j, 1f - 1f / (float)itemRow * (float)(i + 1));
-						component.uvRect = new Rect(vector2.x, vector2.y, vector.x, vector.y);
+						base.name = pieceNumber.ToString();
+						RawImage iconImage = this.icon.GetComponent<RawImage>();
+						Vector2 itemUV = new Vector2(1f / itemCol, 1f / itemRow);
+						Vector2 startUV = new Vector2(1f / itemCol * j, 1f - 1f / itemRow * (i + 1));
+						iconImage.uvRect = new Rect(startUV.x, startUV.y, itemUV.x, itemUV.y);
 					}
 				}
 			}
