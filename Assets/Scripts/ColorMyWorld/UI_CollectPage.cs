@@ -54,12 +54,12 @@ namespace ColorMyWorld
 		private void InitList()
 		{
 			this._artistClassList = new List<ArtistClass>();
-			foreach (string current in ParseJsonData.fragData.artistKeyList)
+			foreach (string artistKey in ParseJsonData.fragData.artistKeyList)
 			{
-				ArtistClass item;
-				if (ParseJsonData.artistDataDic.TryGetValue(current, out item))
+				ArtistClass artistClass;
+				if (ParseJsonData.artistDataDic.TryGetValue(artistKey, out artistClass))
 				{
-					this._artistClassList.Add(item);
+					this._artistClassList.Add(artistClass);
 				}
 			}
 			this.dailyCardBtn.InitButton(null, delegate(GameObject obj)
@@ -80,14 +80,14 @@ namespace ColorMyWorld
 				this.collectItemPrefab = (o as GameObject);
 			}).Then(delegate
 			{
-				int num = 0;
-				foreach (ArtistClass current in this._artistClassList)
+				int fragCount = 0;
+				foreach (ArtistClass artistClass in this._artistClassList)
 				{
 					UI_CollectItem collectItem = UnityEngine.Object.Instantiate<GameObject>(this.collectItemPrefab, this.collectContent).GetComponent<UI_CollectItem>();
-					collectItem.InitData(this.collectScroll, num, current, this.imageListSceneManager);
-					collectItem.name = current.key;
+					collectItem.InitData(this.collectScroll, fragCount, artistClass, this.imageListSceneManager);
+					collectItem.name = artistClass.key;
 					collectItem.PlayClickCallback = new Action(this.PlayClickCallback);
-					num += current.fragNum;
+					fragCount += artistClass.fragNum;
 					this.RegisterPageItem(collectItem);
 				}
 			}).Then(delegate
@@ -161,9 +161,9 @@ namespace ColorMyWorld
 		}
 		private void FreshScroll()
 		{
-			float num = CJQUtil.HandleSelfFittingAlongAxis(this.collectContent, this.collectFitter, 1);
+			float contentHeight = CJQUtil.HandleSelfFittingAlongAxis(this.collectContent, this.collectFitter, (int)RectTransform.Axis.Vertical);
 			Vector2 sizeDelta = this.collectContent.GetComponent<RectTransform>().sizeDelta;
-			float y = this.taskPartRT.sizeDelta.y + this.dailyCardRT.sizeDelta.y + num + this.collectTitleRT.sizeDelta.y;
+			float y = this.taskPartRT.sizeDelta.y + this.dailyCardRT.sizeDelta.y + contentHeight + this.collectTitleRT.sizeDelta.y;
 			this.scrollContentRT.sizeDelta = new Vector2(0f, y);
 		}
 		private void Update()
@@ -179,9 +179,9 @@ namespace ColorMyWorld
 					IEnumerable<UI_CollectItem> visibleItems = from t in this.allPageItems
 					where t && t.icon && !t.icon.canvasRenderer.cull
 					select t;
-					foreach (UI_CollectItem current in visibleItems)
+					foreach (UI_CollectItem item in visibleItems)
 					{
-						current.CheckReloadItem();
+						item.CheckReloadItem();
 					}
 				}
 			}
