@@ -223,17 +223,17 @@ namespace ColorMyWorld
                     LockManager.reward_verticalNormalizedPos = _collectScroll.verticalNormalizedPosition;
                     UIBase<Loading>.Create(PageRequire.PageDic[nameof(Loading)], null,  (Loading loading) =>
                     {
-                        ArtistClass ad;
+                        ArtistClass targetArtist;
                         if (LocalStorage.IsPieceAllUnlock(_artistData.key))
                         {
-                            ad        = _artistData;
+                            targetArtist = _artistData;
                         }else
                         {
-                            ad = LocalStorage.GetRandomUnCompleteArt();
+                            targetArtist = LocalStorage.GetRandomUnCompleteArt();
                         }
                         loading.sceneName = "p001_Coloring";
-                        loading.targetKey = ad.key;
-                        loading.targetName = ad.iconName;
+                        loading.targetKey = targetArtist.key;
+                        loading.targetName = targetArtist.iconName;
                         loading.levelType = _levelType; 
                     }, null);
                 }else
@@ -288,15 +288,15 @@ namespace ColorMyWorld
         private void ReloadItem()
         {
             textureMsg = ParseJsonData.ParseTextureMsgFromJson(_artistData.key);
-            float tempNumber = 0f;
+            float process = 0f;
             if (textureMsg != null)
             {
-                tempNumber = textureMsg.GetProcess();
+                process = textureMsg.GetProcess();
             }
 
             if (icon != null && icon.isActiveAndEnabled)
             {
-                if (tempNumber > 0f)
+                if (process > 0f)
                 {
                     if ((saveTex == false) || (icon.texture != saveTex))
                     {
@@ -407,35 +407,35 @@ namespace ColorMyWorld
 
             icon.color = Color.clear;
 
-            int num = 0;
+            int pieceNumber = 0;
 
             for (int row = 0; row < itemRow; row++)
             {
                 for (int col = 0; col < itemCol; col++)
                 {
-                    num += 1;
-                    GameObject itemItem = Instantiate(itemGo, content);
-                    itemItem.transform.localScale = Vector3.one;
+                    pieceNumber += 1;
+                    GameObject pieceItem = Instantiate(itemGo, content);
+                    pieceItem.transform.localScale = Vector3.one;
                     float x = -(_cellSize / 2) + (itemWidth * (col + 0.5f));
                     float y =  (_cellSize / 2) - (itemHeight * (row + 0.5f));
-                    itemItem.transform.localPosition = new Vector3(x, y, 0);
-                    itemItem.name = (num).ToString();
+                    pieceItem.transform.localPosition = new Vector3(x, y, 0);
+                    pieceItem.name = (pieceNumber).ToString();
 
-                    RawImage itemImg = itemItem.transform.Find("Icon").GetComponent<RawImage>();
+                    RawImage itemImg = pieceItem.transform.Find("Icon").GetComponent<RawImage>();
 
                     // 解决滑块移动时，会变成黑白的bug.
                      Vector2 itemUV = new Vector2(1f / itemCol, 1f / itemRow);
                      Vector2 startUV = new Vector2(1f / itemCol * col, 1f - 1f / itemRow * (row + 1));
                      itemImg.uvRect = new Rect(startUV.x, startUV.y, itemUV.x, itemUV.y);
                     
-                    if (num <= _unlockCount)
+                    if (pieceNumber <= _unlockCount)
                     {
-                        itemItem.transform.Find("IconMask").gameObject.SetActive(false);
+                        pieceItem.transform.Find("IconMask").gameObject.SetActive(false);
                     }
                     
-                    itemItem.gameObject.AddComponent<Button>();
-                    itemItem.GetComponent<Button>().transition = Selectable.Transition.None;
-                    itemItem.GetComponent<Button>().onClick.AddListener(() =>
+                    pieceItem.gameObject.AddComponent<Button>();
+                    pieceItem.GetComponent<Button>().transition = Selectable.Transition.None;
+                    pieceItem.GetComponent<Button>().onClick.AddListener(() =>
                     {
                         ShowPieceItemTip();
                     });
