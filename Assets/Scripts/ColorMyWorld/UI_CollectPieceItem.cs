@@ -29,14 +29,14 @@ namespace ColorMyWorld
 			this.icon.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth, itemHeight);
 			this.frame.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth + 6f, itemHeight + 6f);
 			this.SetItem(unlockNum, row, col, itemWidth, itemHeight);
-			string themeName = string.Empty;
-			bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this._artistClass.key, out themeName);
+			string themeKeys = string.Empty;
+			bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this._artistClass.key, out themeKeys);
 			MagicTavernHelper.Track("bonusPage", new object[]
 			{
 				1,
 				(LockManager.featureKey == (int)ImageListSceneManager.Features.reward) ? "2" : "",
 				this._artistClass.key,
-				hasTheme ? themeName : ""
+				hasTheme ? themeKeys : ""
 			});
 		}
 		private void SetItem(int unlockNum, int itemRow, int itemCol, float itemWidth, float itemHeight)

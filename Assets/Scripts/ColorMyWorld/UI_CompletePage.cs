@@ -50,17 +50,17 @@ namespace ColorMyWorld
 			ArtistClass artistData;
 		    if (ParseJsonData.artistDataDic.TryGetValue(this.iconKey, out artistData))
 			{
-				string artistThemeData = "";
-				bool flag = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this.iconKey, out artistThemeData);
+				string themeKeys = "";
+				bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(this.iconKey, out themeKeys);
 				MagicTavernHelper.Track("resultPage", new object[]
 				{
 					0,
 					this.iconKey,
-					flag ? artistThemeData : ""
+					hasTheme ? themeKeys : ""
 				});
 				Texture2D saveTex = Texture2DIO.LoadTexture2DByIO(CJQUtil.GetRuntimeSVGIconPath(this.iconKey));
-				Vector2 vector = CJQUtil.SetItemSize(this.paintShowRT, saveTex,default(Vector2));
-				this.paintBGRT.sizeDelta = new Vector2(vector.x + 50f, vector.y + 50f);
+				Vector2 paintSize = CJQUtil.SetItemSize(this.paintShowRT, saveTex,default(Vector2));
+				this.paintBGRT.sizeDelta = new Vector2(paintSize.x + 50f, paintSize.y + 50f);
 				this.paintShow.texture = saveTex;
 				yield return null;
 				this.btn_Play.InitButton(null, delegate(GameObject obj)
@@ -76,9 +76,9 @@ namespace ColorMyWorld
 				            this.animGo.transform.localScale = new Vector3(this.paintShow.rectTransform.rect.width / rect.width,
 				                this.paintShow.rectTransform.rect.height / rect.height, 1f);
 				            this.animGo.transform.localPosition = Vector3.zero;
-				            CanvasController component = this.animGo.GetComponent<CanvasController>();
-				            component.InitFromDetail(this.iconKey);
-				            this.partList = new List<PartController>(component.listParts);
+				            CanvasController canvasController = this.animGo.GetComponent<CanvasController>();
+				            canvasController.InitFromDetail(this.iconKey);
+				            this.partList = new List<PartController>(canvasController.listParts);
 				            this.partList.Sort((PartController aPart, PartController bPart) =>
 				            {
 				                return aPart.subTextureMsg.FinishIndex.CompareTo(bPart.subTextureMsg.FinishIndex);
@@ -92,8 +92,8 @@ namespace ColorMyWorld
 						{
 							while (enumerator.MoveNext())
 							{
-								PartController current = enumerator.Current;
-								current.gameObject.SetActive(true);
+								PartController part = enumerator.Current;
+								part.gameObject.SetActive(true);
 							}
 						}
 						this.StartCoroutine("AnimEffect");
@@ -116,7 +116,7 @@ namespace ColorMyWorld
 					{
 						2,
 						this.iconKey,
-						artistThemeData
+						themeKeys
 					});
 					LBNative.Instance.SaveTextureToSystemAlbum(saveTex, "ColorMyWorld");
 				}, ButtonBase.EffectTypes.SCALE);
@@ -126,11 +126,11 @@ namespace ColorMyWorld
 					{
 						3,
 						this.iconKey,
-						artistThemeData
+						themeKeys
 					});
-					string text = CJQUtil.GetWritableFolderPath(Application.productName) + "/Temp/SharePhoto.png";
-					Texture2DIO.SaveTexture(saveTex, text);
-					LBNative.Instance.SharePhoto(text, "", CommonTemplateByte.Instance.Tem(new object[]
+					string sharePhotoPath = CJQUtil.GetWritableFolderPath(Application.productName) + "/Temp/SharePhoto.png";
+					Texture2DIO.SaveTexture(saveTex, sharePhotoPath);
+					LBNative.Instance.SharePhoto(sharePhotoPath, "", CommonTemplateByte.Instance.Tem(new object[]
 					{
 						LBNative.Instance.GetChannelName()
 					}).FACEBOOK_APPID);
@@ -141,7 +141,7 @@ namespace ColorMyWorld
 					{
 						1,
 						this.iconKey,
-						artistThemeData
+						themeKeys
 					});
 					if (ParseJsonData.completeArtClass.completeArtDic.ContainsKey(this.iconKey))
 					{
@@ -167,7 +167,7 @@ namespace ColorMyWorld
 					{
 						4,
 						this.iconKey,
-						artistThemeData
+						themeKeys
 					});
 					this.Close();
 				}, ButtonBase.EffectTypes.SCALE);
