@@ -110,7 +110,7 @@ namespace ColorMyWorld
         public void CreateDaily()
         {
             ShowDaily();
-            if (LockManager.find_PartIndex == 3)
+            if (LockManager.find_PartIndex == (int)find_Part.Daily_Pic)
             {
                 checkAllBtnBase.ButtonInvoke(false);
             }
@@ -142,7 +142,7 @@ namespace ColorMyWorld
 
         public void TimeFresh()
         {
-            timeText.text.text = GetLeroLeadTime();
+            timeText.text.text = GetTimeToNextDay();
             if (uiDetailDailyPage != null)
             {
                 uiDetailDailyPage.TimeFresh(false);
@@ -193,21 +193,21 @@ namespace ColorMyWorld
         {
             dailyPicture = new List<string>();
             //修正Json数据的映射
-            List<ArtistClass> study = new List<ArtistClass>();
+            List<ArtistClass> dailyArtists = new List<ArtistClass>();
             var artistKeyList= ParseJsonData.dailyData.artistKeyList;
             foreach (var artistKey in artistKeyList)
             {
-                if (ParseJsonData.artistDataDic.TryGetValue(artistKey, out ArtistClass value))
+                if (ParseJsonData.artistDataDic.TryGetValue(artistKey, out ArtistClass artist))
                 {
-                    study.Add(value);
+                    dailyArtists.Add(artist);
                 }
             }
 			//Json的Map后，进行时间顺序排序
-			study.Sort(new Comparison<ArtistClass>((ArtistClass a1, ArtistClass a2) => { return a1.autoTime.CompareTo(a2.autoTime); }));
-			foreach (var obj in study)
+			dailyArtists.Sort(new Comparison<ArtistClass>((ArtistClass a1, ArtistClass a2) => { return a1.autoTime.CompareTo(a2.autoTime); }));
+			foreach (var artist in dailyArtists)
             {
                 //准备完成的每日图片数据
-                dailyPicture.Add(obj.key);
+                dailyPicture.Add(artist.key);
             }
 
             for (int i = 0; i < dailyItems.Count; i++)
@@ -225,7 +225,7 @@ namespace ColorMyWorld
                 if (todayGet < dailyPicture.Count && dailyPicture[todayGet] != null)
                 {
                     int nowTimeStamp = Convert.ToInt32(ServerManager.Instance.ServerTime.NowStamp);
-                    int lastGetTimeStamp = Convert.ToInt32(PlayerPrefs.GetInt("GetTime", 0));
+                    int lastGetTimeStamp = PlayerPrefs.GetInt("GetTime", 0);
                     if (nowTimeStamp - lastGetTimeStamp > 0)
                     {
                         if (GetDateTime(nowTimeStamp + 2).Day != GetDateTime(lastGetTimeStamp).Day && LockManager.IsItemGetted(dailyPicture[todayGet], "dailygetted"))
@@ -242,7 +242,7 @@ namespace ColorMyWorld
             {
                 if(ParseJsonData.artistDataDic.TryGetValue(dailyPicture[todayGet], out todayArtistData))
                 {
-                    bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string artistThemeData);
+                    bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string themeKeys);
                     originSize = dailyGet.rectTransform.sizeDelta;
                     savePath = CJQUtil.GetRuntimeSVGIconPath(todayArtistData.key);
                     fullPath = todayArtistData.iconPath + "|" +
@@ -281,7 +281,7 @@ namespace ColorMyWorld
                             UI_CompletePage.Create(PageRequire.PageDic["UI_CompletePage"], imageListSceneManager.displayArea,
                                 (page) =>
                                 {
-                                    page.iconKey = todayArtistData.key.ToString();
+                                    page.iconKey = todayArtistData.key;
                                     page.iconName = todayArtistData.iconName;
                                     //当日特殊按钮打开时，自动播放Lottie
                                     page.isAutoPlay = true;
@@ -307,7 +307,7 @@ namespace ColorMyWorld
                     },
                     (obj) =>
                     {
-                        MagicTavernHelper.Track("dailyPicture", 1, dailyPicture[todayGet], isGet ? artistThemeData : "");
+                        MagicTavernHelper.Track("dailyPicture", 1, dailyPicture[todayGet], hasTheme ? themeKeys : "");
                         LockManager.SetItemGetted(dailyPicture[todayGet], "dailygetted");
                         lockAnim.AnimationState.Start +=
                              (TrackEntry entry) =>
@@ -318,7 +318,7 @@ namespace ColorMyWorld
                                      AssetBundleBrowser.AssetBundlePacker.ResourcesManager.LoadByRelativePathPromise("Particles/P000/getdailypic.prefab",
                                     null).Then((UnityEngine.Object o) =>
                                     {
-                                        var go = (UnityEngine.GameObject)(UnityEngine.Object.Instantiate(o, dailyGetPanel) as UnityEngine.GameObject);
+                                        var go = UnityEngine.Object.Instantiate(o, dailyGetPanel) as UnityEngine.GameObject;
                                         go.transform.localScale = Vector3.one;
                                         go.transform.localPosition = Vector3.zero;
                                         var particle = go.GetComponent<ParticleSystem>();
@@ -350,18 +350,18 @@ namespace ColorMyWorld
             //获取之前解锁的图片
             string[] dailyGetted = PlayerPrefs.GetString("dailygetted").Split('#');
             AssetBundleBrowser.AssetBundlePacker.ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["PageItem"],
-          null).Then((UnityEngine.Object pastGet) =>
+          null).Then((UnityEngine.Object pageItemPrefab) =>
           {
               for (int i = dailyGetted.Length - 1; i >= 0; i--)
               {
                   if (todayGet >= dailyPicture.Count || (todayGet < dailyPicture.Count && dailyPicture[todayGet] != dailyGetted[i]))
                   {
-                      if(ParseJsonData.artistDataDic.TryGetValue(dailyGetted[i], out ArtistClass value))
+                      if(ParseJsonData.artistDataDic.TryGetValue(dailyGetted[i], out ArtistClass artist))
                       {
-                          GameObject one = Instantiate(pastGet as GameObject, grid);
-                          one.name = value.key;
-                          UI_PageItem item = one.GetComponent<UI_PageItem>();
-                          item.SetParam(value, 3, gridLayout.cellSize, imageListSceneManager, i, 2);
+                          GameObject pageItemGo = Instantiate(pageItemPrefab as GameObject, grid);
+                          pageItemGo.name = artist.key;
+                          UI_PageItem item = pageItemGo.GetComponent<UI_PageItem>();
+                          item.SetParam(artist, 3, gridLayout.cellSize, imageListSceneManager, i, 2);
                           dailyItems.Add(item);
                       }
                   }
@@ -390,8 +390,8 @@ namespace ColorMyWorld
               {
                   if (todayGet < dailyPicture.Count && dailyPicture[todayGet] != null)
                   {
-                      bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string artistThemeData);
-                      MagicTavernHelper.Track("dailyPicture", 2, dailyPicture[todayGet], isGet ? artistThemeData : "");
+                      bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet], out string themeKeys);
+                      MagicTavernHelper.Track("dailyPicture", 2, dailyPicture[todayGet], hasTheme ? themeKeys : "");
                   }
                   uiDetailDailyPage = UI_DetailDailyPage.Create(PageRequire.PageDic["UI_DetailDailyPage"], imageListSceneManager.screenCenter,
                       (page) =>
@@ -405,7 +405,7 @@ namespace ColorMyWorld
               findPageCS.stateValue.Value = 2;
           });
         }
-        public string GetLeroLeadTime()
+        public string GetTimeToNextDay()
         {
             DateTime now = ServerManager.Instance.ServerTime.Now;
             DateTime target = now.AddDays(1d).Date;

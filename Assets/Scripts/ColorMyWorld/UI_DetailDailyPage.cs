@@ -179,22 +179,22 @@ namespace ColorMyWorld
             return dtStart.Add(toNow);
         }
 
-        public string GetLeroLeadTime()
+        public string GetTimeToNextDay()
         {
             DateTime serverTime = MonoSingleton<ServerManager>.Instance.ServerTime.Now;
             DateTime nextTime = serverTime.AddDays(1).Date;
-            TimeSpan ts1 = new TimeSpan(serverTime.Ticks);
-            TimeSpan ts2 = new TimeSpan(nextTime.Ticks);
-            TimeSpan ts3 = ts1.Subtract(ts2).Duration();
-            string result = (ts3.Hours >= 10 ? ts3.Hours.ToString() : "0" + ts3.Hours) +
-                            ":" + (ts3.Minutes >= 10 ? ts3.Minutes.ToString() : "0" + ts3.Minutes) +
-                            ":" + (ts3.Seconds >= 10 ? ts3.Seconds.ToString() : "0" + ts3.Seconds);
+            TimeSpan serverSpan = new TimeSpan(serverTime.Ticks);
+            TimeSpan nextSpan = new TimeSpan(nextTime.Ticks);
+            TimeSpan timeLeft = serverSpan.Subtract(nextSpan).Duration();
+            string result = (timeLeft.Hours >= 10 ? timeLeft.Hours.ToString() : "0" + timeLeft.Hours) +
+                            ":" + (timeLeft.Minutes >= 10 ? timeLeft.Minutes.ToString() : "0" + timeLeft.Minutes) +
+                            ":" + (timeLeft.Seconds >= 10 ? timeLeft.Seconds.ToString() : "0" + timeLeft.Seconds);
             return result;
         }
 
         public void TimeFresh(bool isFresh)
         {
-            timeText.text.text = GetLeroLeadTime();
+            timeText.text.text = GetTimeToNextDay();
             if (isFresh)
             {
                 ShowDaily();
@@ -255,10 +255,10 @@ namespace ColorMyWorld
                 // 加载数据
                 if (ParseJsonData.artistDataDic.TryGetValue(dailyPicture[todayGet], out todayArtistData))
                 {
-                    bool isGet = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet],
-                        out string artistThemeData);
+                    bool hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(dailyPicture[todayGet],
+                        out string themeKeys);
                     originSize = dailyGet.rectTransform.sizeDelta;
-                    savePath = CJQUtil.GetRuntimeSVGIconPath(todayArtistData.key.ToString());
+                    savePath = CJQUtil.GetRuntimeSVGIconPath(todayArtistData.key);
                     fullPath = todayArtistData.iconPath + "|" + MonoSingleton<DownloadAssetBundleManager>.Instance.GetAssetName(AssetType.PatternIcon, todayArtistData.iconName);
 
                     if (dailyGet != null && (dailyGet.texture == null))
@@ -297,7 +297,7 @@ namespace ColorMyWorld
                             UIBase<UI_CompletePage>.Create(PageRequire.PageDic["UI_CompletePage"],
                                 imageListSceneManager.displayArea, (page) =>
                                 {
-                                    page.iconKey = todayArtistData.key.ToString();
+                                    page.iconKey = todayArtistData.key;
                                     page.iconName = todayArtistData.iconName;
                                     page.isAutoPlay = true;
                                 });
@@ -307,7 +307,7 @@ namespace ColorMyWorld
                             UIBase<Loading>.Create(PageRequire.PageDic["Loading"], null, (loading) =>
                             {
                                 loading.sceneName = "p001_Coloring";
-                                loading.targetKey = todayArtistData.key.ToString();
+                                loading.targetKey = todayArtistData.key;
                                 loading.targetName = todayArtistData.iconName;
                                 loading.levelType = 3;
                             });
@@ -323,7 +323,7 @@ namespace ColorMyWorld
                         {
                             1,
                             dailyPicture[todayGet],
-                            isGet ? artistThemeData : "",
+                            hasTheme ? themeKeys : "",
                         });
 
                         LockManager.SetItemGetted(dailyPicture[todayGet], "dailygetted");
@@ -358,7 +358,7 @@ namespace ColorMyWorld
 
             string[] dailyGetted = PlayerPrefs.GetString("dailygetted").Split('#');
             ResourcesManager.LoadByRelativePathPromise(PageRequire.PageDic["PageItem"])
-                .Then((pastGet) =>
+                .Then((pageItemPrefab) =>
                 {
                     for (int i = dailyGetted.Length - 1; i >= 0; i--)
                     {
@@ -366,12 +366,12 @@ namespace ColorMyWorld
                         {
                             if (ParseJsonData.artistDataDic.TryGetValue(dailyGetted[i], out ArtistClass artistClass))
                             {
-                                GameObject go = Instantiate(pastGet as GameObject, subGrid.transform);
-                                go.name = artistClass.key.ToString();
-                                UI_PageItem page = go.GetComponent<UI_PageItem>();
-                                page.SetParam(artistClass, 3, gridLayout.cellSize, imageListSceneManager, i, 3, true,
+                                GameObject go = Instantiate(pageItemPrefab as GameObject, subGrid.transform);
+                                go.name = artistClass.key;
+                                UI_PageItem pageItem = go.GetComponent<UI_PageItem>();
+                                pageItem.SetParam(artistClass, 3, gridLayout.cellSize, imageListSceneManager, i, (int)find_Part.Daily_Pic, true,
                                     () => { Close(); });
-                                dailyItems.Add(page);
+                                dailyItems.Add(pageItem);
                             }
                         }
                     }
@@ -393,9 +393,9 @@ namespace ColorMyWorld
         private void FreshScroll()
         {
             // 副标题的 Grid
-            ContentSizeFitter subGridTran = subGrid.transform.GetComponent<ContentSizeFitter>();
+            ContentSizeFitter subGridFitter = subGrid.transform.GetComponent<ContentSizeFitter>();
             float dailyGridHeight =
-                CJQUtil.HandleSelfFittingAlongAxis(subGrid.GetComponent<RectTransform>(), subGridTran);
+                CJQUtil.HandleSelfFittingAlongAxis(subGrid.GetComponent<RectTransform>(), subGridFitter);
 
             // 计时器
             float countDownHeight = 0;
