@@ -63,8 +63,8 @@ public class UI_FindPage : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        Font f = CJQUtil.GetFont();
-        this.allArtistTitle.font = f;
+        Font font = CJQUtil.GetFont();
+        this.allArtistTitle.font = font;
         this.allArtistTitle.fontStyle = FontStyle.Normal;
         this.allArtistTitle.text = StringsTemplateByte.Instance.Tem("title:allArt").Text;
         this.stateValue.Value = (int)UI_FindPage.StateEnum.Ready;
@@ -175,8 +175,8 @@ public class UI_FindPage : MonoBehaviour
             {
                 if(LockManager.find_PartIndex == (int)ImageListSceneManager.FindPartIndex.Find_Pair)
                 {
-                    var normailItems = this.allPageItems.Where (t=> t && t.isActiveAndEnabled);
-                    this.findPageScroll.verticalNormalizedPosition = 1 - ((float)(LockManager.picIndex - 2) / (float)(normailItems.Count() - 1) + this.otherPercentage); //滑动到第三个（动画开始的位置）
+                    var normalItems = this.allPageItems.Where (t=> t && t.isActiveAndEnabled);
+                    this.findPageScroll.verticalNormalizedPosition = 1 - ((float)(LockManager.picIndex - 2) / (normalItems.Count() - 1) + this.otherPercentage); //滑动到第三个（动画开始的位置）
                     LockManager.find_PartIndex = (int)ImageListSceneManager.FindPartIndex.Find_Pair;
                     LockManager.picIndex = int.MaxValue;
                 }
@@ -209,7 +209,7 @@ public class UI_FindPage : MonoBehaviour
 
     public void FreshScroll()
     {       
-        var contentHeight = CJQUtil.HandleSelfFittingAlongAxis(this.grid, this.gridFitter, 1);
+        var contentHeight = CJQUtil.HandleSelfFittingAlongAxis(this.grid, this.gridFitter, (int)RectTransform.Axis.Vertical);
 
         Vector2 contentAreaSize = this.findPageScroll.content.GetComponent<RectTransform>().sizeDelta;
 
