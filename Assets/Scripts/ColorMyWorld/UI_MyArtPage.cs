@@ -138,7 +138,7 @@ namespace ColorMyWorld {
                     }, ButtonBase.EffectTypes.NONE, "Common:button");
 
                     TextureMsg textureMsg = ParseJsonData.ParseTextureMsgFromJson(LockManager.myArt_picKey);
-                    if (LockManager.featureKey == 3 && textureMsg != null && textureMsg.GetProcess() >= 0.9999f)
+                    if (LockManager.featureKey == (int)ImageListSceneManager.Features.reward && textureMsg != null && textureMsg.GetProcess() >= 0.9999f)
                     {
                         doneButton.ButtonInvoke(true);
                     }
@@ -148,7 +148,7 @@ namespace ColorMyWorld {
                     }
                     LockManager.myArt_picKey = "";
 
-                    ImageListSceneManager.Instance.stateValue.Value = 3;
+                    ImageListSceneManager.Instance.stateValue.Value = (int)ImageListSceneManager.StateEnum.MyArtReady;
                 });
             });
 
