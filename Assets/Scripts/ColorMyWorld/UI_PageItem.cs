@@ -274,7 +274,7 @@ namespace ColorMyWorld
             }, ButtonBase.EffectTypes.SCALE, "Common:006");
 
             //检查锁定状态
-            if (artistData.lockType == 5 && !LockManager.IsItemGetted(artistData.key, "dailygetted")) //日历锁
+            if (artistData.lockType == (int)LockManager.LockType.Daily && !LockManager.IsItemGetted(artistData.key, "dailygetted")) //日历锁
             {
                 UIBase<UI_DailyLock>.Create(PageRequire.PageDic["UI_DailyLock"], transform, (UI_DailyLock uiDailyLock) => {
                     uiDailyLock.sizeDelta = cellSize;
@@ -282,7 +282,7 @@ namespace ColorMyWorld
                     uiDailyLock.imageListSceneManager = imageListSceneManager;
                 });
             }
-            else if (artistData.lockType == 2) //finish pic unlock
+            else if (artistData.lockType == (int)LockManager.LockType.Video) //finish pic unlock
             {
                 if ((PlayerPrefs.GetInt("IsAllGet", 0) == 0) && !LockManager.IsItemGetted(artistData.key, "artistgetted"))
                 {
@@ -315,7 +315,7 @@ namespace ColorMyWorld
                     }
                 }
             }
-            else if (artistData.lockType == 6) //MultiPiece
+            else if (artistData.lockType == (int)LockManager.LockType.frag) //MultiPiece
             {
                 if (!LocalStorage.IsPieceAllUnlock(artistData.key))
                 {
