@@ -64,7 +64,7 @@ namespace ColorMyWorld
                                
                             }
                         });
-                        LockManager.SetMTAdsSource(5, "MTGetFreeAdsAdsSource");
+                        LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.TipStore, LockManager.MTGetFreeAdsAdsSource);
                         TORVILOR.LBNative.Instance.PlayGetFreeRewardVideo("GetFree", true);
                     }
                     else

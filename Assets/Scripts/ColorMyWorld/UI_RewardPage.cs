@@ -53,10 +53,10 @@ namespace ColorMyWorld
                     switch (rewardSource)
                     {
                         case eRewardSource.Box:
-                            LockManager.SetMTAdsSource(10, "MTGetFreeAdsAdsSource");
+                            LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.DoubleReward_Box, LockManager.MTGetFreeAdsAdsSource);
                             break;
                         case eRewardSource.Task:
-                            LockManager.SetMTAdsSource(9, "MTGetFreeAdsAdsSource");
+                            LockManager.SetMTAdsSource((int)LockManager.MTGetFreeAdsAdsSourceEnum.DoubleReward_Task, LockManager.MTGetFreeAdsAdsSource);
                             break;
                     }
                     TORVILOR.LBNative.Instance.PlayGetFreeRewardVideo("DoubleAddNum", true);
