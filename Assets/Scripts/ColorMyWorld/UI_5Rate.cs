@@ -22,9 +22,9 @@ namespace ColorMyWorld
             tidText.SetText("fivestar:locktipsTxt");
             closeText.SetText("tips:closeTxt");
 
-            var picClass = ParseJsonData.artistDataDic;
+            var artistDataDic = ParseJsonData.artistDataDic;
             ArtistClass artistClass;
-            if (picClass.TryGetValue(picKey, out artistClass))
+            if (artistDataDic.TryGetValue(picKey, out artistClass))
             {
                 string path = artistClass.iconPath + "|" + DownloadAssetBundleManager.Instance.GetAssetName(AssetType.PatternIcon, artistClass.iconName);
                 icon.texture = DynamicAssetManager.Instance.GetTexture(path);
@@ -39,18 +39,18 @@ namespace ColorMyWorld
             Invoke("ShowClose", time);
 
             //获取渠道号
-            string channleNumber = TORVILOR.LBNative.Instance.GetChannelName();
-            CommonTemplateByte.CommonTemplate commontemp = CommonTemplateByte.Instance.Tem(channleNumber);
+            string channelName = TORVILOR.LBNative.Instance.GetChannelName();
+            CommonTemplateByte.CommonTemplate commonTemplate = CommonTemplateByte.Instance.Tem(channelName);
 
-            fiveStarRateScript.url = commontemp.RATE_URL;
+            fiveStarRateScript.url = commonTemplate.RATE_URL;
             fiveStarRateScript.OnFinishRate = () =>
             {
                 PlayerPrefs.SetInt("IsFiveRate", 1);
                 if (imageListSceneManager != null)
                 {
                     imageListSceneManager.ratePoint.gameObject.SetActive(false);
-                    GameObject[] gbjs = GameObject.FindGameObjectsWithTag("FiveRate");
-                    foreach (GameObject g in gbjs)
+                    GameObject[] fiveRateObjects = GameObject.FindGameObjectsWithTag("FiveRate");
+                    foreach (GameObject g in fiveRateObjects)
                     {
                         g.gameObject.SetActive(false);
                     }

@@ -18,9 +18,9 @@ namespace ColorMyWorld
 
         void Start()
         {
-            var picClass = ParseJsonData.artistDataDic;
+            var artistDataDic = ParseJsonData.artistDataDic;
             ArtistClass artistClass;
-            if (picClass.TryGetValue(picKey, out artistClass))
+            if (artistDataDic.TryGetValue(picKey, out artistClass))
             {
                 var _tex = ResourcesManager.LoadMainAppResource(artistClass.iconPath) as Texture2D;
                 picImage.texture = _tex;
@@ -29,15 +29,15 @@ namespace ColorMyWorld
 
                 ring.gameObject.SetActive(true);
                 Button button = rateMask.gameObject.GetComponent<Button>();
-                Invoke("animFun", 5);
+                Invoke("PlayCloseAnim", 5);
                 button.onClick.AddListener(() =>
                 {
-                    animFun();
+                    PlayCloseAnim();
                 });
             }
         }
 
-        void animFun()
+        void PlayCloseAnim()
         {
             if (canTouch)
             {
