@@ -89,8 +89,8 @@ namespace ColorMyWorld
             var loadInfo = new ImageDownloadInfo("LRU_Image/TaskIcon", taskInfo.rewardPath,
             tex =>
             {
-                Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(tex.width / 2, tex.height / 2));
-                icon.sprite = sp;
+                Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(tex.width / 2, tex.height / 2));
+                icon.sprite = sprite;
                 icon.SetNativeSize();
                 icon.transform.localScale = Vector3.one * 2f;
             });
@@ -122,7 +122,7 @@ namespace ColorMyWorld
             if (itemStatus != ETaskItemStatus.Completed)
             {
                 step.text = string.Format("{0}/{1}", taskInfo.completeNum, taskInfo.taskNum);
-                progressbar.fillAmount = (float)taskInfo.completeNum / (float)taskInfo.taskNum;
+                progressbar.fillAmount = (float)taskInfo.completeNum / taskInfo.taskNum;
             }
             else
             {
