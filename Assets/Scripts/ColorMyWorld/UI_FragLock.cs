@@ -46,9 +46,9 @@ public class UI_FragLock : UIBase<UI_FragLock>
 
         string fragLockPath = "Contents/General/P000/piece_lock.png";
         ResourcesManager.LoadByRelativePathPromise(typeof(Texture2D), fragLockPath).Then(
-            sprite => 
+            texture => 
             {
-                this.getFreeIcon.texture = sprite as Texture2D;
+                this.getFreeIcon.texture = texture as Texture2D;
                 this.getFreeIcon.SetNativeSize();
             });
 
