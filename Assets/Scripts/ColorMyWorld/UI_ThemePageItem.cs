@@ -23,13 +23,13 @@ namespace ColorMyWorld
         private Vector2 cellSize_Theme = new Vector2(680, 330);
 		private Vector2 spacing_Theme = new Vector2(0, 40);
 		private int constraintCount_Theme = 1;
-		private Vector3 cotentPosition;
+		private Vector3 contentPosition;
 		private List<UI_PageItem>  allPageItems;
 		private bool isInit;
 
 		void Awake()
 		{
-			cotentPosition = themePageItemScroll.content.transform.localPosition;
+			contentPosition = themePageItemScroll.content.transform.localPosition;
 		}
 		// Use this for initialization
 		void Start () {
