@@ -66,13 +66,13 @@ namespace ColorMyWorld
             detailScroll.enabled = false;
             Vector3 detailOriginPos = detailScroll.content.transform.localPosition;
             ResourcesManager.LoadByRelativePathPromise(typeof(GameObject), PageRequire.PageDic["PageItem"])
-                .Then((detailItem) =>
+                .Then((pageItemPrefab) =>
                 {
                     for (int i = 0; i < themeData.artistkeyList.Count; i++)
                     {
                         if (ParseJsonData.artistDataDic.TryGetValue(themeData.artistkeyList[i], out ArtistClass artistClass))
                         {
-                            GameObject go = Instantiate(detailItem as GameObject, detailScroll.content.transform);
+                            GameObject go = Instantiate(pageItemPrefab as GameObject, detailScroll.content.transform);
                             go.gameObject.name = artistClass.key;
                             go.GetComponent<UI_PageItem>().SetParam(artistClass, 2, gridLayoutGroup.cellSize, imageListSceneManager, i, 0, true, () =>
                             {
