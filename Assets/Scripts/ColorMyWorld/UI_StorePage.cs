@@ -41,7 +41,7 @@ namespace ColorMyWorld
             commodityItems = new List<Transform>();
             Vector2 bigSize = commodityBigPrefab.sizeDelta;
             Vector2 smallSize = commoditySmallPrefab.sizeDelta;
-            Vector2 spaceing = new Vector2(25, 0);
+            Vector2 spacing = new Vector2(25, 0);
             var contentRT = scrollRect.content.GetComponent<RectTransform>();
             float sizeY = 0;
             ServerManager.Instance.GetProducts(() =>
@@ -56,9 +56,9 @@ namespace ColorMyWorld
                         var frameType = storeList[i-1].frameType;
                         if (lastPos.x == 0)
                         {
-                            if (frameType == 1 || storeList[i].frameType == 1)
+                            if (frameType == (int)FrameType.Big || storeList[i].frameType == (int)FrameType.Big)
                             {
-                                if (frameType == 1)
+                                if (frameType == (int)FrameType.Big)
                                 {
                                     pos = new Vector2(0, lastPos.y - (bigSize.y + 30));
                                 }
@@ -69,7 +69,7 @@ namespace ColorMyWorld
                             }
                             else
                             {
-                                pos = new Vector2(smallSize.x + spaceing.x, lastPos.y);
+                                pos = new Vector2(smallSize.x + spacing.x, lastPos.y);
                             }
                         }
                         else
@@ -78,7 +78,7 @@ namespace ColorMyWorld
                         }
                     }
 
-                    if (storeList[i].frameType == 1)
+                    if (storeList[i].frameType == (int)FrameType.Big)
                     {
                         var item = Instantiate(commodityBigPrefab.gameObject, scrollRect.content);
                         item.GetComponent<UI_CommodityBig>().CreatCommodityItem(storeList[i], font,successCallBack,
