@@ -26,11 +26,11 @@ namespace ColorMyWorld
 
             //点加载更多界面的图标，跳转到Ads界面
             buttonBase.InitButton(null, (GameObject obj) => {
-                LockManager.SetMTAdsSource(1, "MTIAPSource");
-                UIBase<UI_PurchasePage>.Create(PageRequire.PageDic["UI_PurchasePage"], imageListSceneManager.screenCenter, (UI_PurchasePage uiPurchaseLock) => {
-                    uiPurchaseLock.imageListSceneManager = imageListSceneManager;
-                    uiPurchaseLock.purchaseThemeKey = themeData.key;
-                    uiPurchaseLock.index = index;
+                LockManager.SetMTAdsSource((int)LockManager.MTIAPSourceEnum.SubTheme, LockManager.MTIAPSource);
+                UIBase<UI_PurchasePage>.Create(PageRequire.PageDic["UI_PurchasePage"], imageListSceneManager.screenCenter, (UI_PurchasePage uiPurchasePage) => {
+                    uiPurchasePage.imageListSceneManager = imageListSceneManager;
+                    uiPurchasePage.purchaseThemeKey = themeData.key;
+                    uiPurchasePage.index = index;
                 });
             });
 

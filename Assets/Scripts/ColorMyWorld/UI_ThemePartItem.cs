@@ -26,11 +26,11 @@ namespace ColorMyWorld
 			}, delegate(GameObject obj)
 			{
 				UIBase<UI_PurchasePage>.Create(PageRequire.PageDic["UI_PurchasePage"], imageListSceneManager.screenCenter,
-					(uiPurchaseLock) =>
+					(uiPurchasePage) =>
 					{
-						uiPurchaseLock.imageListSceneManager = imageListSceneManager;
-						uiPurchaseLock.purchaseThemeKey = themeData.key;
-						uiPurchaseLock.index = index;
+						uiPurchasePage.imageListSceneManager = imageListSceneManager;
+						uiPurchasePage.purchaseThemeKey = themeData.key;
+						uiPurchasePage.index = index;
 					});
 			});
 			
