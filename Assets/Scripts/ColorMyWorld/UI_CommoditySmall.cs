@@ -124,15 +124,15 @@ namespace ColorMyWorld
             Sequence sequence = DOTween.Sequence();
             for (int i = 0; i <addNum; i++)
             {
-                RectTransform go = Instantiate(uiStorePage.rewordGo, uiStorePage.rewordGo.transform.parent)
+                RectTransform centerReward = Instantiate(uiStorePage.rewordGo, uiStorePage.rewordGo.transform.parent)
                     .GetComponent<RectTransform>();
-                lstReward.Add(go);
-                go.gameObject.SetActive(true);
-                go.localScale = Vector3.zero;
-                go.anchoredPosition = new Vector3(UnityEngine.Random.Range(-200f, 200f), UnityEngine.Random.Range(-200f, 200f));
-                go.gameObject.SetActive(true);
-                sequence.Join(go.DOScale(Vector3.one * 1f, 0.2f));
-                sequence.Join(go.DOMove(uiStorePage.point.transform.position, 1f).SetDelay(0.2f).OnComplete(() =>
+                lstReward.Add(centerReward);
+                centerReward.gameObject.SetActive(true);
+                centerReward.localScale = Vector3.zero;
+                centerReward.anchoredPosition = new Vector3(UnityEngine.Random.Range(-200f, 200f), UnityEngine.Random.Range(-200f, 200f));
+                centerReward.gameObject.SetActive(true);
+                sequence.Join(centerReward.DOScale(Vector3.one * 1f, 0.2f));
+                sequence.Join(centerReward.DOMove(uiStorePage.point.transform.position, 1f).SetDelay(0.2f).OnComplete(() =>
                 {
                     SoundUtil.PlaySoundEffect("Common:009");
                 }));
