@@ -224,10 +224,10 @@ public class UI_FindPage : MonoBehaviour
             this.themePart.gameObject.SetActive(false);
         }
 
-        float dailyContdownHeitht = 0;
+        float dailyCountdownHeight = 0;
         if(this.countDown.gameObject.activeSelf)
         {
-            dailyContdownHeitht = this.countDown.sizeDelta.y;
+            dailyCountdownHeight = this.countDown.sizeDelta.y;
         }
 
         float dailyPartHeight = this.dailyPart.sizeDelta.y;
@@ -240,13 +240,13 @@ public class UI_FindPage : MonoBehaviour
         var gridPos = this.grid.transform.localPosition;
 
         this.countDown.localPosition = new Vector3(countDownPos.x, -dailyPartHeight, countDownPos.z);
-        this.allArtistTitle.transform.parent.localPosition = new Vector3(allArtPos.x, -dailyPartHeight - dailyContdownHeitht - themePartPos, allArtPos.z);
-        this.grid.localPosition = new Vector3(gridPos.x, -dailyPartHeight - themePartPos - allArtHeight - dailyContdownHeitht - 10, gridPos.z); //-10是目前找到在竖屏下刚好完整显示的值
+        this.allArtistTitle.transform.parent.localPosition = new Vector3(allArtPos.x, -dailyPartHeight - dailyCountdownHeight - themePartPos, allArtPos.z);
+        this.grid.localPosition = new Vector3(gridPos.x, -dailyPartHeight - themePartPos - allArtHeight - dailyCountdownHeight - 10, gridPos.z); //-10是目前找到在竖屏下刚好完整显示的值
 
-        float contentHeightTemp = contentHeight + dailyPartHeight + themePartPos + allArtHeight + dailyContdownHeitht + 50; //50 滑动到底部需要预留空间 
+        float contentHeightTemp = contentHeight + dailyPartHeight + themePartPos + allArtHeight + dailyCountdownHeight + 50; //50 滑动到底部需要预留空间 
         this.scrollContentRT.sizeDelta = new Vector2(contentAreaSize.x, contentHeightTemp);
 
-        this.otherPercentage = (dailyPartHeight + themePartPos + allArtHeight + dailyContdownHeitht + 50 ) / (contentHeightTemp);
+        this.otherPercentage = (dailyPartHeight + themePartPos + allArtHeight + dailyCountdownHeight + 50 ) / (contentHeightTemp);
     }  
 }
 }
