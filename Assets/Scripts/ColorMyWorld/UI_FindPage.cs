@@ -63,8 +63,8 @@ public class UI_FindPage : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        Font f = CJQUtil.GetFont();
-        this.allArtistTitle.font = f;
+        Font font = CJQUtil.GetFont();
+        this.allArtistTitle.font = font;
         this.allArtistTitle.fontStyle = FontStyle.Normal;
         this.allArtistTitle.text = StringsTemplateByte.Instance.Tem("title:allArt").Text;
         this.stateValue.Value = (int)UI_FindPage.StateEnum.Ready;
@@ -175,8 +175,8 @@ public class UI_FindPage : MonoBehaviour
             {
                 if(LockManager.find_PartIndex == (int)ImageListSceneManager.FindPartIndex.Find_Pair)
                 {
-                    var normailItems = this.allPageItems.Where (t=> t && t.isActiveAndEnabled);
-                    this.findPageScroll.verticalNormalizedPosition = 1 - ((float)(LockManager.picIndex - 2) / (float)(normailItems.Count() - 1) + this.otherPercentage); //滑动到第三个（动画开始的位置）
+                    var normalItems = this.allPageItems.Where (t=> t && t.isActiveAndEnabled);
+                    this.findPageScroll.verticalNormalizedPosition = 1 - ((float)(LockManager.picIndex - 2) / (normalItems.Count() - 1) + this.otherPercentage); //滑动到第三个（动画开始的位置）
                     LockManager.find_PartIndex = (int)ImageListSceneManager.FindPartIndex.Find_Pair;
                     LockManager.picIndex = int.MaxValue;
                 }
@@ -209,7 +209,7 @@ public class UI_FindPage : MonoBehaviour
 
     public void FreshScroll()
     {       
-        var contentHeight = CJQUtil.HandleSelfFittingAlongAxis(this.grid, this.gridFitter, 1);
+        var contentHeight = CJQUtil.HandleSelfFittingAlongAxis(this.grid, this.gridFitter, (int)RectTransform.Axis.Vertical);
 
         Vector2 contentAreaSize = this.findPageScroll.content.GetComponent<RectTransform>().sizeDelta;
 
@@ -224,10 +224,10 @@ public class UI_FindPage : MonoBehaviour
             this.themePart.gameObject.SetActive(false);
         }
 
-        float dailyContdownHeitht = 0;
+        float dailyCountdownHeight = 0;
         if(this.countDown.gameObject.activeSelf)
         {
-            dailyContdownHeitht = this.countDown.sizeDelta.y;
+            dailyCountdownHeight = this.countDown.sizeDelta.y;
         }
 
         float dailyPartHeight = this.dailyPart.sizeDelta.y;
@@ -240,13 +240,13 @@ public class UI_FindPage : MonoBehaviour
         var gridPos = this.grid.transform.localPosition;
 
         this.countDown.localPosition = new Vector3(countDownPos.x, -dailyPartHeight, countDownPos.z);
-        this.allArtistTitle.transform.parent.localPosition = new Vector3(allArtPos.x, -dailyPartHeight - dailyContdownHeitht - themePartPos, allArtPos.z);
-        this.grid.localPosition = new Vector3(gridPos.x, -dailyPartHeight - themePartPos - allArtHeight - dailyContdownHeitht - 10, gridPos.z); //-10是目前找到在竖屏下刚好完整显示的值
+        this.allArtistTitle.transform.parent.localPosition = new Vector3(allArtPos.x, -dailyPartHeight - dailyCountdownHeight - themePartPos, allArtPos.z);
+        this.grid.localPosition = new Vector3(gridPos.x, -dailyPartHeight - themePartPos - allArtHeight - dailyCountdownHeight - 10, gridPos.z); //-10是目前找到在竖屏下刚好完整显示的值
 
-        float contentHeightTemp = contentHeight + dailyPartHeight + themePartPos + allArtHeight + dailyContdownHeitht + 50; //50 滑动到底部需要预留空间 
+        float contentHeightTemp = contentHeight + dailyPartHeight + themePartPos + allArtHeight + dailyCountdownHeight + 50; //50 滑动到底部需要预留空间 
         this.scrollContentRT.sizeDelta = new Vector2(contentAreaSize.x, contentHeightTemp);
 
-        this.otherPercentage = (dailyPartHeight + themePartPos + allArtHeight + dailyContdownHeitht + 50 ) / (contentHeightTemp);
+        this.otherPercentage = (dailyPartHeight + themePartPos + allArtHeight + dailyCountdownHeight + 50 ) / (contentHeightTemp);
     }  
 }
 }
