@@ -72,7 +72,7 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         {
             string themeKey = string.Empty;
             var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
-            MagicTavernHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 4, LockManager.featureKey == (int)ImageListSceneManager.Features.reward ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             Close();
         });
         goPaintBtn.InitButton(delegate (GameObject obj)
@@ -82,7 +82,7 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
         {
             string themeKey = string.Empty;
             var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
-            MagicTavernHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 3, LockManager.featureKey == (int)ImageListSceneManager.Features.reward ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             if (LBNative.Instance.IsNetworkAvailable())
             {
                 LockManager.featureKey = 3;
@@ -137,13 +137,13 @@ public class UI_UnlockCollectPopup : UIBase<UI_UnlockCollectPopup>
             icon.gameObject.SetActive(true);
             string themeKey = string.Empty;
             var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
-            MagicTavernHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 2, LockManager.featureKey == (int)ImageListSceneManager.Features.reward ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
         }
         else
         {
             string themeKey = string.Empty;
             var hasTheme = ParseJsonData.artistCorrespondThemeDic.TryGetValue(_artistClass.key, out themeKey);
-            MagicTavernHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == 3 ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
+            MagicTavernHelper.Track("bonusPage", new object[] { 1, LockManager.featureKey == (int)ImageListSceneManager.Features.reward ? "2" : "", _artistClass.key, hasTheme ? themeKey : "" });
             BornItem(itemRow, itemCol, itemWidth, itemHeight);
 
             var mask = transform.Find("Mask").gameObject;

@@ -402,7 +402,7 @@ namespace ColorMyWorld
               }, ButtonBase.EffectTypes.SCALE, "Common:button");
           }).Then(() =>
           {
-              findPageCS.stateValue.Value = 2;
+              findPageCS.stateValue.Value = (int)UI_FindPage.StateEnum.DailyReady;
           });
         }
         public string GetTimeToNextDay()
